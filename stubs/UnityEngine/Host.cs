@@ -1,0 +1,42 @@
+// Stand-in for the Unity player's side of the engine: what the host program calls to build
+// scenes, run frames and deliver input.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class SceneObject
+	{
+		public string Name;
+		public Type[] Components;
+		public SceneObject() { }
+		public SceneObject(string name, params Type[] components) { Name = name; Components = components; }
+	}
+
+	public static class EngineHost
+	{
+		public static string RunFolder = "run";
+		public static string DataFolder = "data";
+		public static Action<string> SceneBuilder;
+		public static Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
+		public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
+		public static bool QuitRequested;
+		public static int PendingRequests { get { return WWW.s_pending; } }
+
+		public static IEnumerable<GameObject> RootObjects { get { return Runtime.Roots(); } }
+		public static GameObject[] CreateSceneObjects(params SceneObject[] roots) { return Runtime.CreateSceneObjects(roots); }
+		public static void Frame(float deltaTime) { Runtime.Frame(deltaTime); }
+		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.SetMouse(screenPosition, buttonDown); }
+		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
+		public static void SendApplicationPause(bool paused) { Runtime.SendApplicationPause(paused); }
+		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
+
+		internal static string Folder(string name)
+		{
+			string path = Path.GetFullPath(Path.Combine(RunFolder, name));
+			Directory.CreateDirectory(path);
+			return path;
+		}
+	}
+}
