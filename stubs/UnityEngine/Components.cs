@@ -299,6 +299,8 @@ namespace UnityEngine
 	public class Font : Object
 	{
 		public Material material;
+		public Action textureRebuildCallback;
+		public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
 	}
 
 	public class Shader : Object

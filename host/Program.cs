@@ -1,0 +1,82 @@
+// The host example's console: starts the game server stand-in (unless --server names one), starts
+// the game at its Logo scene, then reads one typed command a line from standard input.
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace GameHost
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			string repo = FindRepo();
+			string run = Path.Combine(repo, "run");
+			string server = null;
+			int port = 8470;
+			for (int i = 0; i < args.Length; ++i)
+			{
+				switch (args[i])
+				{
+				case "--run": run = Path.GetFullPath(args[++i]); break;
+				case "--server": server = args[++i]; break;
+				case "--port": port = int.Parse(args[++i]); break;
+				}
+			}
+			Directory.CreateDirectory(run);
+			Process serverProcess = null;
+			if (server == null)
+			{
+				serverProcess = StartServer(port, Path.Combine(repo, "data"), Path.Combine(run, "server-state"));
+				server = "http://127.0.0.1:" + port + "/";
+			}
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
+			try
+			{
+				Host host = new Host(run, Path.Combine(repo, "data"));
+				host.Start();
+				host.Frames(1);
+				string line;
+				while (!UnityEngine.EngineHost.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
+				{
+					Console.Write(host.Execute(line));
+					Console.Out.Flush();
+				}
+			}
+			finally
+			{
+				if (serverProcess != null && !serverProcess.HasExited)
+					serverProcess.Kill();
+			}
+			return 0;
+		}
+
+		// The game server stand-in, built beside the host; returns once it listens.
+		public static Process StartServer(int port, string data, string state)
+		{
+			ProcessStartInfo info = new ProcessStartInfo("dotnet");
+			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+			foreach (string arg in new[] { port.ToString(), "--data", data, "--state", state })
+				info.ArgumentList.Add(arg);
+			info.RedirectStandardOutput = true;
+			Process p = Process.Start(info);
+			p.StandardOutput.ReadLine();
+			p.BeginOutputReadLine();
+			return p;
+		}
+
+		// The folder holding Game.sln, above the working folder or the program.
+		public static string FindRepo()
+		{
+			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+			{
+				for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
+				{
+					if (File.Exists(Path.Combine(dir.FullName, "Game.sln")))
+						return dir.FullName;
+				}
+			}
+			return Directory.GetCurrentDirectory();
+		}
+	}
+}
