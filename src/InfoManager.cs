@@ -946,6 +946,12 @@ public class InfoManager : MonoBehaviour {
         return dicCashItemData[id];
     }
 
+    // use_timing values of the item table; Start1 marks the items chosen before a stage.
+    public static class CashType
+    {
+        public const int Start1 = 1;
+    }
+
     public List<CashItemData> GetCashItemData(int use_timing)
     {
         List<CashItemData> temp = new List<CashItemData>();

@@ -1,0 +1,7 @@
+public class NPCFriendData
+{
+	public int npc_id;
+	public string sendStaminaTime;
+	public int lastStageNum;
+	public int SendType;
+}
