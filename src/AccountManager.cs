@@ -607,7 +607,7 @@ public class AccountManager : MonoBehaviour
 		listFriends.Remove(friend);
 	}
 
-	public List<string> GetFriendUIDList(FindFriendType type, int arg)
+	public List<string> GetFriendUIDList(FindFriendType type, int arg = 0)
 	{
 		List<string> return_list = new List<string>();
 

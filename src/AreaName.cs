@@ -1,4 +1,3 @@
-using INM;
 using UnityEngine;
 
 /// <summary>

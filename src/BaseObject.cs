@@ -19,6 +19,8 @@ public class BaseObject : MonoBehaviour {
 	/// direction and the units digit a variant.
 	/// </summary>
 	protected const int PIECE_MODE_RANGE = 100;
+	public const int PIECE_DEFAULT_DEPTH_START = 50;
+	public const int PIECE_UPPER_DEPTH_START = 70;
 	protected const int PIECE_DIRECTION_RANGE = 10;
 	private const float MOVE_OUT_POSITION = -530.0f;
 
@@ -405,7 +407,7 @@ public class BaseObject : MonoBehaviour {
 	protected virtual void MoveCompleted() {
 	}
 
-	protected virtual void ActivateShowEffAni(string main_ani_name, bool is_show_person) {
+	protected virtual void ActivateShowEffAni(string main_ani_name = null, bool is_show_person = false) {
 		if(!string.IsNullOrEmpty(main_ani_name) && animationObj != null)
 			ActiveAnimation.Play(animationObj, main_ani_name, AnimationOrTween.Direction.Forward);
 

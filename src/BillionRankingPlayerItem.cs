@@ -1,5 +1,4 @@
 using UnityEngine;
-using INM;
 using System.IO;
 using System.Security.Cryptography;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using puzzle;
 using PuzzleCommon;
 
 public class BuyItemButton : MonoBehaviour

@@ -542,7 +542,7 @@ public class EventManager : MonoBehaviour {
 			// list. It assumes count is no larger than list.Count; otherwise Range(0,0) reads an
 			// empty list. The caller's list is changed by this.
 			Piece _target = list[UnityEngine.Random.Range(0, list.Count)];
-			if(_target.Upgrade == Defines.PieceType.None && (_target as PieceBomb) == null)
+			if(_target.Upgrade == Defines.CoinUpgrade.None && (_target as PieceBomb) == null)
 			{
 				_is_upgraded = true;
 				_target.SetUpgrade(Defines.PieceType.EVOLVING_MODE2, Defines.Direction.MAX, false);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using INM;
 using PuzzleCommon;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using puzzle;
 
 public class FacebookMenu : MonoBehaviour
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using INM;
-using puzzle;
 
 public class GlobalUI : MonoBehaviour
 {

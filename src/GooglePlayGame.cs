@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
-using GooglePlayGames.BasicApi;
 using System.Collections.Generic;
 
 /// <summary>

@@ -285,7 +285,7 @@ public class InGameInput : MonoBehaviour
 
         int min = InfoManager.Instance.GetConfigIntValue("MIN_INPUT_COUNT");
         if (TutorialManager.Instance.IsValidInput(listInputed) == false)
-            min = Defines.INVALID_INT_VALUE;
+            min = int.MaxValue;
 
         float dpiDiff = 1f;
         if (Screen.dpi > 320f) {

@@ -1,8 +1,8 @@
 using UnityEngine;
-using cheetah;
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using PanelPopupTutorial = OutGameUI.PanelPopupTutorial;
 
 public class InGameUI : MonoBehaviour {
     private static InGameUI instance = null;

@@ -1788,7 +1788,7 @@ public class ObjectManager : MonoBehaviour
 			// 랜덤하게 삽입
 			Tile	dst_tile = temp_tiles[UnityEngine.Random.Range(0, temp_tiles.Count)];
 
-			p.SetPos(dst_tile);
+			p.SetPos(dst_tile, 0f);
 			DIC.Add(dst_tile, p);
 			temp_tiles.Remove(dst_tile);
 		}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using LitJson;
-using CommonDefine;
+using static CommonDefine;
 
 public class OutGameInput : MonoBehaviour
 {

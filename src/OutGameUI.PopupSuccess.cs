@@ -252,11 +252,11 @@ public partial class OutGameUI {
 
         void ShowFBLoginPopup()
         {
-            // The Facebook reminder appears once, only for GPGS accounts past the stage threshold;
+            // The Facebook reminder appears once, only for guest accounts past the stage threshold;
             // every other case goes straight to the result process.
             if (playedStage >= AccountManager.Instance.nRemainStageToPopupFB &&
                     AccountManager.Instance.GetFBLoginPopupDisabled() == false &&
-                    AccountManager.Instance.accountType == AccountManager.AccountType.eGPGS)
+                    AccountManager.Instance.accountType == AccountManager.AccountType.eGuest)
             {
                 // 이전에 팝업을 띄운적이 없는 유저. 리마인드팝업을 띄워준다.
                 PanelPopupMsg popup = GlobalUI.Instance.PopupMsg;

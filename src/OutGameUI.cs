@@ -1,7 +1,7 @@
 using UnityEngine;
 using Defines;
 
-public class OutGameUI : MonoBehaviour
+public partial class OutGameUI : MonoBehaviour
 {
     public enum SlideType
     {

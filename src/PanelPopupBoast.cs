@@ -102,9 +102,9 @@ public class PanelPopupBoast : UIPopupDropAniPanel
         upPlayer.SetData(AccountManager.Instance.MainPlayer, my_score, my_rank);
         Defines.PlayerInfo player_info = AccountManager.Instance.GetPlayerInfo(down_uid);
 
-        // On Google accounts an unknown uid is treated as an NPC whose name is looked up by that
+        // On guest accounts an unknown uid is treated as an NPC whose name is looked up by that
         // uid.
-        if(player_info == null && AccountManager.Instance.accountType == Defines.AccountType.Google)
+        if(player_info == null && AccountManager.Instance.accountType == AccountManager.AccountType.eGuest)
         {
             player_info = new Defines.PlayerInfo();
             player_info.UID = down_uid;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla.Profile;
 
 /// <summary>
 /// Popup with a scratch-off cover: the player rubs the cover texture until enough pixels are

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Soomla.Profile;
 
 /// <summary>
 /// Event scratch card: the same scratch mechanic as the daily card, but the reward and the

@@ -124,9 +124,9 @@ public class PanelPopupPlayerDetail : UIPopupDropAniPanel
     {
         if (clicked == btnAsk)
         {
-            // AccountType.None takes the NPC path: a confirm box, then a cooldown stored on the
+            // A guest account takes the NPC path: a confirm box, then a cooldown stored on the
             // device instead of a server request.
-            if (AccountManager.Instance.accountType == AccountType.None)
+            if (AccountManager.Instance.accountType == AccountManager.AccountType.eGuest)
             {
                 string strNotiMsgDesc = Localization.instance.Get("Noti_Msg_Ask_Stamina", playerInfo.Name);
                 PanelPopupMsg pn = GlobalUI.Instance.PopupMsg;
@@ -141,7 +141,7 @@ public class PanelPopupPlayerDetail : UIPopupDropAniPanel
         }
         else if (clicked == btnPresent)
         {
-            if (AccountManager.Instance.accountType == AccountType.None)
+            if (AccountManager.Instance.accountType == AccountManager.AccountType.eGuest)
             {
                 string strNotiMsgDesc = Localization.instance.Get("Noti_Msg_Send_Stamina", playerInfo.Name);
                 PanelPopupMsg pn = GlobalUI.Instance.PopupMsg;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Ranks the player against registered friends by cleared stage, or, for an event mission, against

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
 /// <summary>
@@ -57,7 +56,7 @@ public class PanelPopupReady : UIPopupDropAniPanel
 		{
 			string targetScore = GlobalData.GetMoneyString(levelInfo.targetScore);
 			string clearCondition = string.Empty;
-			if (levelInfo.clear_type == StageClearType.Turn)
+			if (levelInfo.clear_type == StageJsonData.ClearType.Turn)
 			{
 				clearCondition = string.Format(Localization.Localize("Outgame_Goal_Text_Turn"), levelInfo.turnNum, targetScore);
 			}

@@ -183,7 +183,7 @@ public class PanelPopupReward : UIPopupDropAniPanel
 		
 		string		tempStr							= null;
 		StringBuilder	stb							= new StringBuilder();
-		byte		type		= mActivatedData.PaymentType;
+		byte		type		= (byte)mActivatedData.PaymentType;
 		switch((PuzzleCommon.ePaymentType)type)
 		{
 			case PuzzleCommon.ePaymentType.ePaymentType_SocialPoint:
@@ -243,7 +243,7 @@ public class PanelPopupReward : UIPopupDropAniPanel
 		// with no leading space.
 		byte	temp;
 		int		preReward	= 0;
-		temp	= mActivatedData.EventType;
+		temp	= (byte)mActivatedData.EventType;
 		switch((PuzzleCommon.eEventType)temp)
 		{
 			case PuzzleCommon.eEventType.eEventType_InviteFriend:

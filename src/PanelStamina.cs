@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Defines = PuzzleCommon.Defines;
 
 public class PanelStamina : MonoBehaviour
 {

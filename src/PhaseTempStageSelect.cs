@@ -4,7 +4,7 @@ public class PhaseTempStageSelect : PhaseBase {
 	public PanelTest panelTest;
 
 	public override void OnInit() {
-		panelTest.Initialize();
+		for (int i = 1, n = InfoManager.Instance.GetMaxStages(true); i <= n; ++i) panelTest.AddItem(i);
 	}
 
 	public override void OnEnter() {

@@ -626,7 +626,7 @@ public class Piece : BaseObject {
 	void SetAchievementEvent(int type) {
 		var game_state = StageManager.Instance.GetCurrentState();
 		// No achievement progress is sent once the stage is cleared or further along.
-		if (game_state >= StageManager.GameState.STAGE_CLEAR) {
+		if (game_state >= StageManager.PlayStep.BonusReady) {
 			return;
 		}
 

@@ -77,15 +77,15 @@ public class PieceEnergy : Piece
         {
             if (!CommonDefine.isAchievementComplete(Defines.AchieveType.RemoveEnergyBlock_10))
             {
-                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_10, sendType: Defines.AchieveType.RemoveEnergyBlock_50);
+                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_10, 1, Defines.AchieveType.RemoveEnergyBlock_50);
             }
             else if (!CommonDefine.isAchievementComplete(Defines.AchieveType.RemoveEnergyBlock_50))
             {
-                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_50, sendType: Defines.AchieveType.RemoveEnergyBlock_200);
+                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_50, 1, Defines.AchieveType.RemoveEnergyBlock_200);
             }
             else if (!CommonDefine.isAchievementComplete(Defines.AchieveType.RemoveEnergyBlock_200))
             {
-                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_200, sendType: Defines.AchieveType.None);
+                CommonDefine.SendAchievementPoint(Defines.AchieveType.RemoveEnergyBlock_200, 1, Defines.AchieveType.None);
             }
         }
 
@@ -111,7 +111,7 @@ public class PieceEnergy : Piece
             countDisplay.prefix = PREFIX_PLUS;
 
 			// Both branches pick the same label; only the prefix differs by sign.
-			if (StageManager.Complete_Type == Defines.StageCompleteType.Clear)
+			if (StageManager.Complete_Type == StageJsonData.ClearType.Turn)
 				m_strTurn.text = Localization.Localize ("Turn_Moves");
 			else
 				m_strTurn.text = Localization.Localize ("Turn_Secs");
@@ -121,7 +121,7 @@ public class PieceEnergy : Piece
         {
             countDisplay.prefix = PREFIX_MINUS;
 
-			if (StageManager.Complete_Type == Defines.StageCompleteType.Clear)
+			if (StageManager.Complete_Type == StageJsonData.ClearType.Turn)
 				m_strTurn.text = Localization.Localize ("Turn_Moves");
 			else
 				m_strTurn.text = Localization.Localize ("Turn_Secs");

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Defines = PuzzleCommon.Defines;
 
 public class PlayerCheckItem : PlayerItem
 {

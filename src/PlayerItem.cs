@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Defines = PuzzleCommon.Defines;
 using WWWObject = WWWManager.WWWObject;
 using UnityEngine.SceneManagement;
 

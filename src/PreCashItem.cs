@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using ItemData = PuzzleCommon.Defines.ItemData;
+using ItemData = Defines.ItemData;
 /// <summary>
 /// A pre-purchase item toggle. With no item in stock, a click opens the buy popup; with stock, a
 /// click toggles use, and the shown count is one less while the item is active.

@@ -9,7 +9,7 @@ public class StageJsonData : LevelJsonData
 {
     public enum ClearType
     {
-        Turn, Time
+        Turn, Time, Step = Turn
     }
 
     protected const string leveldata_gameClearType = "gameClearType";

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using PanelPopupTutorial = OutGameUI.PanelPopupTutorial;
 
 /// <summary>
 /// Drives one stage as a step machine: ChangeStep records the target step and schedules
@@ -743,7 +744,7 @@ public class StageManager : MonoBehaviour {
             {
                 if (mSetAbort == false)
                 {
-                    InGameUI.CutinType type = (Complete_Type == StageJsonData.ClearType.Step) ? InGameUI.CutinType.Result_Fail_Step : InGameUI.CutinType.Result_Fail_Time;
+                    InGameUI.CutinType type = (Complete_Type == StageJsonData.ClearType.Step) ? InGameUI.CutinType.Result_Turnup : InGameUI.CutinType.Result_Timeup;
                     InGameUI.Instance.ShowCutin(type,
                         field_manager.GetMassCount(),
                         StageGoalManager.Instance.ActivatedLevelData.targetScore - mStageMoney.Value);
