@@ -31,6 +31,7 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Instantiate(original, null, Quaternion.identity); }
 		public static void Destroy(Object obj) { Runtime.Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { Runtime.Destroy(obj, t); }
+		public static void DestroyObject(Object obj) { Runtime.Destroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Runtime.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
@@ -217,6 +218,7 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool m_awoken, m_started, m_onEnabled;
+		public bool useGUILayout = true;
 
 		public void Invoke(string methodName, float time) { Runtime.Invoke(this, methodName, time, 0f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.Invoke(this, methodName, time, repeatRate); }
