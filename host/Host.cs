@@ -28,6 +28,8 @@ namespace GameHost
 			EngineHost.RunFolder = runFolder;
 			EngineHost.DataFolder = dataFolder;
 			EngineHost.SceneBuilder = name => EngineHost.CreateSceneObjects(Scenes[name]);
+			EngineHost.ArrayLengths["Logo.logos"] = 1;
+			EngineHost.ArrayLengths["TitleScene.m_cameras"] = 1;
 		}
 
 		public void Start()

@@ -60,8 +60,19 @@ namespace GameHost
 				info.ArgumentList.Add(arg);
 			info.RedirectStandardOutput = true;
 			Process p = Process.Start(info);
-			p.StandardOutput.ReadLine();
 			p.BeginOutputReadLine();
+			for (int i = 0; i < 200 && !p.HasExited; ++i)
+			{
+				try
+				{
+					using (new System.Net.Sockets.TcpClient("127.0.0.1", port))
+						return p;
+				}
+				catch (System.Net.Sockets.SocketException)
+				{
+					System.Threading.Thread.Sleep(50);
+				}
+			}
 			return p;
 		}
 
