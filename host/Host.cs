@@ -15,21 +15,11 @@ namespace GameHost
 	{
 		public const float FrameTime = 1f / 30f;
 
-		// The scenes' root objects. Unity reads them from the scene files, which are not written.
-		public static readonly Dictionary<string, SceneObject[]> Scenes = new Dictionary<string, SceneObject[]>
-		{
-			{ "Logo", new[] { new SceneObject("Logo", typeof(Logo)) } },
-			{ "Title", new[] { new SceneObject("UICamera", typeof(Camera), typeof(UICamera)), new SceneObject("TitleScene", typeof(TitleScene)) } },
-			{ "Game", new[] { new SceneObject("UICamera", typeof(Camera), typeof(UICamera)), new SceneObject("PhaseManager", typeof(PhaseManager)) } },
-		};
-
 		public Host(string runFolder, string dataFolder)
 		{
 			EngineHost.RunFolder = runFolder;
 			EngineHost.DataFolder = dataFolder;
-			EngineHost.SceneBuilder = name => EngineHost.CreateSceneObjects(Scenes[name]);
-			EngineHost.ArrayLengths["Logo.logos"] = 1;
-			EngineHost.ArrayLengths["TitleScene.m_cameras"] = 1;
+			Scenes.Install();
 		}
 
 		public void Start()

@@ -21,6 +21,13 @@ namespace UnityEngine
 		public static Action<string> SceneBuilder;
 		public static Dictionary<string, int> ArrayLengths = new Dictionary<string, int>();
 		public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
+		// What the scene and prefab files would give a filled field, keyed "TypeName.fieldName": more
+		// components on its object, and whether the object starts inactive (a field, or a type name
+		// for every field holding that type).
+		public static Dictionary<string, Type[]> FieldComponents = new Dictionary<string, Type[]>();
+		public static HashSet<string> Inactive = new HashSet<string>();
+		// Runs on a built scene's roots after their fields are filled and before Awake.
+		public static Action<GameObject[]> BeforeAwake;
 		public static bool QuitRequested;
 		public static int PendingRequests { get { return WWW.s_pending; } }
 

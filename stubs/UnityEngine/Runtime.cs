@@ -537,7 +537,7 @@ namespace UnityEngine
 						continue;
 					Array na = Array.CreateInstance(ft.GetElementType(), n);
 					for (int i = 0; i < n; i++)
-						na.SetValue(MakeChild(c, f.Name + i, ft.GetElementType(), scene, depth, path), i);
+						na.SetValue(MakeChild(c, f.Name + i, f.Name, ft.GetElementType(), scene, depth, path), i);
 					f.SetValue(c, na);
 				}
 				else if (IsEngineObject(ft) && (cur == null || !(Object)cur))
@@ -546,25 +546,31 @@ namespace UnityEngine
 					if (same != null && same.Count == 1)
 						f.SetValue(c, same[0]);
 					else if (depth < 6 && !path.Contains(ft) && !ft.IsAbstract)
-						f.SetValue(c, MakeChild(c, f.Name, ft, scene, depth, path));
+						f.SetValue(c, MakeChild(c, f.Name, f.Name, ft, scene, depth, path));
 				}
 			}
 		}
 
-		static Object MakeChild(Component owner, string name, Type type, List<Component> scene, int depth, List<Type> path)
+		static Object MakeChild(Component owner, string name, string field, Type type, List<Component> scene, int depth, List<Type> path)
 		{
 			if (type.IsAbstract)
 				return null;
 			GameObject go = new GameObject(name) { layer = owner.m_go.layer };
 			go.transform.m_parent = owner.transform;
 			owner.transform.m_children.Add(go.transform);
-			if (type == typeof(GameObject))
-				return go;
-			Component c = AddComponent(go, type, false);
-			foreach (Component k in go.m_components)
+			Component c = type == typeof(GameObject) ? null : AddComponent(go, type, false);
+			if (EngineHost.FieldComponents.TryGetValue(owner.GetType().Name + "." + field, out Type[] more))
+				foreach (Type t in more)
+					AddComponent(go, t, false);
+			for (Type b = type; b != null; b = b.BaseType)
+				if (EngineHost.Inactive.Contains(b.Name))
+					go.m_activeSelf = false;
+			if (EngineHost.Inactive.Contains(owner.GetType().Name + "." + field))
+				go.m_activeSelf = false;
+			foreach (Component k in go.m_components.ToArray())
 				if (!IsEngine(k.GetType()))
 					Fill(k, scene, depth + 1, new List<Type>(path) { type });
-			return c;
+			return c != null ? c : go;
 		}
 
 		internal static GameObject[] CreateSceneObjects(SceneObject[] roots)
@@ -583,6 +589,8 @@ namespace UnityEngine
 				foreach (Component c in go.m_components.ToArray())
 					if (!IsEngine(c.GetType()))
 						Fill(c, scene, 0, new List<Type> { c.GetType() });
+			if (EngineHost.BeforeAwake != null)
+				EngineHost.BeforeAwake(made.ToArray());
 			s_suspend--;
 			foreach (GameObject go in made)
 				if (go.activeInHierarchy)
