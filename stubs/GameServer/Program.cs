@@ -166,7 +166,7 @@ class Call
 	}
 }
 
-class Player
+partial class Player
 {
 	public int UserID;
 	public string UID;
