@@ -56,14 +56,14 @@ namespace GameHost
 				Click(Find(words[1]));
 				return "";
 			case "drag":
-				Drag(words.Skip(1).Select(Find).ToArray());
+				Drag(words.Skip(1).ToArray());
 				return "";
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
+				// A tap, as of a phone's back key: down and up within one frame.
 				EngineHost.SetKey(key, true);
-				Frames(1);
 				EngineHost.SetKey(key, false);
-				Frames(1);
+				Frames(2);
 				return "";
 			case "type":
 				UICamera.Notify(Find(words[1]), "OnInput", string.Join(" ", words.Skip(2)));
@@ -93,12 +93,21 @@ namespace GameHost
 			GameObject found = null;
 			foreach (string name in names)
 			{
-				found = level.Where(go => go != null && go.activeInHierarchy && go.name == name).FirstOrDefault();
+				found = level.Where(go => go != null && go.activeInHierarchy && PathName(go) == name).FirstOrDefault();
 				if (found == null)
 					throw new ArgumentException("no active object at " + path);
 				level = Children(found);
 			}
 			return found;
+		}
+
+		// The name in a path: the second and later active objects of one name among their siblings get "#n".
+		static string PathName(GameObject go)
+		{
+			Transform parent = go.transform.parent;
+			IEnumerable<GameObject> siblings = parent != null ? Children(parent.gameObject) : EngineHost.RootObjects;
+			int n = siblings.Where(s => s.activeSelf && s.name == go.name).TakeWhile(s => s != go).Count() + 1;
+			return n > 1 ? go.name + "#" + n : go.name;
 		}
 
 		static IEnumerable<GameObject> Children(GameObject go)
@@ -123,13 +132,18 @@ namespace GameHost
 			Wait(0.25f);
 		}
 
-		// The pointer goes down on the first object, moves over the others and is released.
-		void Drag(GameObject[] path)
+		// The pointer goes down on the first point, moves over the others and is released. A point is
+		// an object's PATH, or "x,y" in screen pixels over no object (the map).
+		void Drag(string[] points)
 		{
-			for (int i = 0; i < path.Length; ++i)
+			foreach (string point in points)
 			{
-				Camera cam = CameraOf(path[i]);
-				Vector3 pos = cam != null ? cam.WorldToScreenPoint(path[i].transform.position) : path[i].transform.position;
+				string[] xy = point.Split(',');
+				GameObject go = xy.Length == 2 ? null : Find(point);
+				Camera cam = go != null ? CameraOf(go) : null;
+				Vector3 pos = go == null ? new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f)
+					: cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
+				UICamera.hoveredObject = go;
 				EngineHost.SetMouse(pos, true);
 				Frames(2);
 			}
@@ -160,16 +174,33 @@ namespace GameHost
 
 		static void Print(StringBuilder sb, GameObject go, int depth)
 		{
-			if (go == null || !go.activeSelf)
+			if (go == null || !go.activeSelf || !Shows(go))
 				return;
-			sb.Append(' ', depth * 2).Append(go.name);
+			sb.Append(' ', depth * 2).Append(PathName(go));
 			foreach (UILabel label in go.GetComponents<UILabel>())
 				sb.Append(" [label \"").Append((label.text ?? "").Replace("\n", "\\n")).Append("\"]");
 			foreach (UISprite sprite in go.GetComponents<UISprite>())
 				sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
+			foreach (Camera cam in go.GetComponents<Camera>())
+				sb.Append(string.Format(CultureInfo.InvariantCulture, " [camera at {0:0},{1:0}]", cam.transform.position.x, cam.transform.position.y));
 			sb.Append('\n');
 			foreach (GameObject child in Children(go))
 				Print(sb, child, depth + 1);
 		}
+
+		// Whether the object or an active one below it shows a widget or takes a click.
+		static bool Shows(GameObject go)
+		{
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c is UIWidget || c is Collider || c is UIEventListener || c is Camera)
+					return true;
+				if (c is MonoBehaviour && (c.GetType().GetMethod("OnClick", Members) != null || c.GetType().GetMethod("OnPress", Members) != null))
+					return true;
+			}
+			return Children(go).Any(child => child.activeSelf && Shows(child));
+		}
+
+		const System.Reflection.BindingFlags Members = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
 	}
 }

@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace GameHost
 {
@@ -13,6 +14,7 @@ namespace GameHost
 			string repo = FindRepo();
 			string run = Path.Combine(repo, "run");
 			string server = null;
+			string serverArgs = "";
 			int port = 8470;
 			for (int i = 0; i < args.Length; ++i)
 			{
@@ -21,13 +23,14 @@ namespace GameHost
 				case "--run": run = Path.GetFullPath(args[++i]); break;
 				case "--server": server = args[++i]; break;
 				case "--port": port = int.Parse(args[++i]); break;
+				case "--server-args": serverArgs = args[++i]; break;
 				}
 			}
 			Directory.CreateDirectory(run);
 			Process serverProcess = null;
 			if (server == null)
 			{
-				serverProcess = StartServer(port, Path.Combine(repo, "data"), Path.Combine(run, "server-state"));
+				serverProcess = StartServer(port, Path.Combine(repo, "data"), Path.Combine(run, "server-state"), serverArgs.Split(' ', StringSplitOptions.RemoveEmptyEntries));
 				server = "http://127.0.0.1:" + port + "/";
 			}
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", server);
@@ -39,27 +42,41 @@ namespace GameHost
 				string line;
 				while (!UnityEngine.EngineHost.QuitRequested && (line = Console.ReadLine()) != null && line.Trim() != "quit")
 				{
-					Console.Write(host.Execute(line));
+					try
+					{
+						Console.Write(host.Execute(line));
+					}
+					catch (ArgumentException e)
+					{
+						Console.WriteLine("error: " + e.Message);
+					}
 					Console.Out.Flush();
 				}
 			}
 			finally
 			{
+				// A request still under way (the logout on quitting) is answered, and so saved, first.
+				for (int waited = 0; UnityEngine.EngineHost.PendingRequests > 0 && waited < 5000; waited += 10)
+					System.Threading.Thread.Sleep(10);
 				if (serverProcess != null && !serverProcess.HasExited)
 					serverProcess.Kill();
 			}
 			return 0;
 		}
 
-		// The game server stand-in, built beside the host; returns once it listens.
-		public static Process StartServer(int port, string data, string state)
+		// The game server stand-in, built beside the host, with its extra settings; returns once it
+		// listens. What it prints (each request and reply) goes to server.log beside its state folder.
+		public static Process StartServer(int port, string data, string state, params string[] extra)
 		{
+			Directory.CreateDirectory(state);
+			StreamWriter log = new StreamWriter(Path.Combine(state, "..", "server.log"), true) { AutoFlush = true };
 			ProcessStartInfo info = new ProcessStartInfo("dotnet");
 			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
-			foreach (string arg in new[] { port.ToString(), "--data", data, "--state", state })
+			foreach (string arg in new[] { port.ToString(), "--data", data, "--state", state }.Concat(extra))
 				info.ArgumentList.Add(arg);
 			info.RedirectStandardOutput = true;
 			Process p = Process.Start(info);
+			p.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (log) log.WriteLine(e.Data); };
 			p.BeginOutputReadLine();
 			for (int i = 0; i < 200 && !p.HasExited; ++i)
 			{

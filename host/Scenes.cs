@@ -20,7 +20,7 @@ namespace GameHost
 				new SceneObject("OutGameUI", typeof(OutGameUI)), new SceneObject("AreaManager", typeof(AreaManager)),
 				new SceneObject("InGameUI", typeof(InGameUI)), new SceneObject("StageManager", typeof(StageManager)),
 				new SceneObject("EventManager", typeof(EventManager)), new SceneObject("EffectManager", typeof(EffectManager)),
-				new SceneObject("InputManager", typeof(InputManager)) } },
+				new SceneObject("InputManager", typeof(InputManager)), new SceneObject("FadeProcess", typeof(FadeProcess)) } },
 		};
 
 		public static void Install()
@@ -32,6 +32,10 @@ namespace GameHost
 			Title();
 			Worldmap();
 			Play();
+			Account();
+			Shop();
+			Events();
+			Social();
 		}
 
 		static void Title()
@@ -44,16 +48,173 @@ namespace GameHost
 		static void Worldmap()
 		{
 			EngineHost.ArrayLengths["PhaseManager.m_cameras"] = 1;
+			// The effect pools that EffectManager.Start fills.
+			EngineHost.FieldComponents["EffectManager.prefabRadialEffect"] = new[] { typeof(RadialStar) };
+			EngineHost.FieldComponents["EffectManager.prefabBombSmokeEffect"] = new[] { typeof(AniEffect) };
+			// A stage icon: the button's press animation, three stars.
+			EngineHost.FieldComponents["AreaManager.prefabStageIcon"] = new[] { typeof(InputAni) };
+			EngineHost.Inactive.Add("AreaManager.prefabStageIcon");
+			EngineHost.ArrayLengths["StageIcon.aniObjs"] = 3;
+			EngineHost.Inactive.Add("StageIcon.aniObjs");
+			EngineHost.Inactive.Add("StageIcon.EventScratch");
+			// Where up to three friends stand on an icon, and where they spread to.
+			EngineHost.ArrayLengths["StageIcon.friendDefaultPos"] = 3;
+			EngineHost.ArrayLengths["StageIcon.friendSpreadPos"] = 3;
+			// The map's drag input, on while OutGameInput is activated.
+			EngineHost.FieldComponents["OutGameInput.objDragProcessor"] = new[] { typeof(DragProcessor) };
+			EngineHost.Inactive.Add("OutGameInput.objDragProcessor");
+			// The notice's web view corners, which the back key passes on its way to the exit popup.
+			EngineHost.ArrayLengths["PanelPopupNotice.transRect"] = 2;
+			EngineHost.Inactive.Add("PanelPopupNotice");
+			// The avatars and the scratch chest on the map.
+			EngineHost.FieldComponents["PlayerManager.prefabPlayer"] = new[] { typeof(Player) };
+			EngineHost.FieldComponents["PlayerManager.prefabFriend"] = new[] { typeof(Player) };
+			EngineHost.FieldComponents["PlayerManager.prefabTreasure"] = new[] { typeof(TreasureChest) };
+			foreach (string prefab in new[] { "prefabPlayer", "prefabFriend", "prefabTreasure", "mtreasurechest" })
+				EngineHost.Inactive.Add("PlayerManager." + prefab);
+		}
+
+		static void Account()
+		{
+			// The UI root, tagged as GlobalUI.Init looks for it, holds the message popups.
+			Action<GameObject[]> link = EngineHost.BeforeAwake;
+			EngineHost.BeforeAwake = roots =>
+			{
+				link(roots);
+				foreach (GameObject go in roots.Where(go => go.name == "UICamera"))
+					go.tag = "Respawn";
+				// The like button sits in the Facebook menu's root, which hides once the page is liked.
+				foreach (FacebookMenu menu in roots.SelectMany(go => go.GetComponentsInChildren<FacebookMenu>(true)))
+					Field(menu, "btnFacebook").transform.parent = Field(menu, "objRoot").transform;
+			};
+			GameObject Field(object o, string name) => (GameObject)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+			// The option switches show their state with a sprite; the language popup checks one of five.
+			foreach (string button in new[] { "btnBgm", "btnSe", "btnAlarm" })
+				EngineHost.FieldComponents["PanelPopupOption." + button] = new[] { typeof(UISprite) };
+			EngineHost.ArrayLengths["PanelPopupLanguege.m_sprCheck"] = 5;
+			// PanelPopupReward.Show opens it only while it is hidden.
+			EngineHost.Inactive.Add("PanelPopupReward");
+			// The world map's found-account popup.
+			EngineHost.PrefabTypes["PanelPopupdata"] = typeof(PanelPopupUserDataFound);
 		}
 
 		static void Play()
 		{
+			// The ready popup: three stars, three goal lines.
+			EngineHost.ArrayLengths["PanelPopupReady.objGainedStar"] = 3;
+			EngineHost.ArrayLengths["PanelPopupReady.goals"] = 3;
+			// PhasePlay sizes the third camera (the in-game one) from the second.
+			EngineHost.ArrayLengths["PhaseManager.m_cameras"] = 3;
+			// The board's pools: tiles and pieces with the colliders that clicks and the input's
+			// raycasts find, the drag's lines.
+			Prefab("FieldManager.prefabTile", typeof(Tile), typeof(BoxCollider));
+			Prefab("ObjectManager.prefabPiece", typeof(Piece), typeof(SphereCollider));
+			Prefab("ObjectManager.prefabPieceBomb", typeof(PieceBomb), typeof(SphereCollider));
+			Prefab("ObjectManager.prefabPieceEnergy", typeof(PieceEnergy), typeof(SphereCollider));
+			Prefab("ObjectManager.prefabQuestion", typeof(PieceQuestion), typeof(SphereCollider));
+			Prefab("ObjectManager.prefabEnemy", typeof(Enemy));
+			Prefab("ObjectManager.prefabEnemyFence", typeof(EnemyFence));
+			Prefab("ObjectManager.prefabEnemyKey", typeof(EnemyKey));
+			Prefab("InGameInput.prefabLine", typeof(Line));
+			Prefab("InGameInput.prefabBills", typeof(LineBills));
+		}
+
+		// A prefab asset held by a field, with its components.
+		static void Prefab(string field, params Type[] components)
+		{
+			EngineHost.FieldComponents[field] = components;
+			EngineHost.Prefabs.Add(field);
+		}
+
+		static void Shop()
+		{
+			EngineHost.FieldComponents["PanelPopupShop.scroll.itemPrefab"] = new[] { typeof(CashItem) };
+			EngineHost.Inactive.Add("PanelPopupShop.scroll.itemPrefab");
+			EngineHost.FieldComponents["PanelPopupShop.btnHeart"] = new[] { typeof(BoxCollider) };
+			EngineHost.ArrayLengths["PanelPopupItemDetail.items"] = 2;
+			// The pre-game items (use_timing 1), the stage's items (6 to 10) and the six directions.
+			EngineHost.ArrayLengths["PrepareItems.itemData"] = 5;
+			EngineHost.FieldComponents["PreCashItem.objSocialPoint"] = new[] { typeof(UISprite) };
+			EngineHost.ArrayLengths["InGameTop.items"] = 5;
+			EngineHost.ArrayLengths["PanelPopupSelectDirection.btnDirs"] = (int)Defines.Direction.MAX;
+			EngineHost.BeforeAwake += roots =>
+			{
+				InGameTop top = roots.SelectMany(go => go.GetComponentsInChildren<InGameTop>(true)).FirstOrDefault();
+				if (top != null)
+				{
+					InGameItem[] items = (InGameItem[])typeof(InGameTop).GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(top);
+					for (int i = 0; i < items.Length; ++i)
+						items[i].itemIdnr = 6 + i;
+				}
+			};
+		}
+
+		static void Events()
+		{
+			Roots["Game"] = Roots["Game"].Append(new SceneObject("LocalPushManager", typeof(LocalPushManager))).ToArray();
+			EngineHost.PrefabTypes["PanelPopupScratch"] = typeof(PanelPopupEventScrach);
+			EngineHost.FieldComponents["PanelPopupMsgBox.btnMsg"] = new[] { typeof(MsgBoxTab) };
+			EngineHost.FieldComponents["PanelPopupMsgBox.btnGift"] = new[] { typeof(MsgBoxTab) };
+			EngineHost.FieldComponents["PanelPopupMsgBox.scroll.itemPrefab"] = new[] { typeof(MsgboxMessageItem) };
+			EngineHost.Inactive.Add("PanelPopupMsgBox.scroll.itemPrefab");
+			// The scratch cards' covers.
+			EngineHost.FieldComponents["PanelPopupDailyScratch.Cover"] = new[] { typeof(BoxCollider), typeof(ScratchCard) };
+			EngineHost.FieldComponents["PanelPopupEventScrach.Cover"] = new[] { typeof(BoxCollider), typeof(ScratchCard) };
+			// GCMManager's push server is the game server stand-in.
+			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			if (server != null)
+				EngineHost.HostMap["push.example"] = new Uri(server).Authority;
+		}
+
+		// A mailbox tab: tells the popup its checkbox's new state, as the prefab's checkbox eventReceiver
+		// and functionName do.
+		public class MsgBoxTab : MonoBehaviour
+		{
+			void OnClick()
+			{
+				SendMessageUpwards(name == "btnMsg" ? "OnMsgActivate" : "OnGiftActivate", GetComponent<UICheckbox>().isChecked, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		// A scratch card's cover as its prefab has it: on the "ScrachMove" layer, the size of its texture
+		// (a unit a pixel) and deep enough for every popup layer, with rows of points to drag over
+		// (L0 to R7, 32 apart). Its popup gets the texture and a brush that clears the alpha.
+		public class ScratchCard : MonoBehaviour
+		{
+			const int SIZE = 256;
+
+			void Awake()
+			{
+				gameObject.layer = LayerMask.NameToLayer("ScrachMove");
+				GetComponent<BoxCollider>().size = new Vector3(SIZE, SIZE, 4000f);
+				for (int row = 0; row < 8; ++row)
+				{
+					foreach (int side in new[] { -1, 1 })
+					{
+						GameObject point = new GameObject((side < 0 ? "L" : "R") + row);
+						point.transform.parent = transform;
+						point.transform.localPosition = new Vector3(side * 112f, 112f - row * 32f, 0f);
+					}
+				}
+				MonoBehaviour popup = transform.parent.GetComponents<MonoBehaviour>().First(c => c is PanelPopupDailyScratch || c is PanelPopupEventScrach);
+				Set(popup, "baseTex", new Texture2D(SIZE, SIZE));
+				Set(popup, "BrushColor", Color.clear);
+			}
+		}
+
+		static void Social()
+		{
+			// A stage icon's places for up to three friends.
+			EngineHost.ArrayLengths["StageIcon.friendDefaultPos"] = 3;
 		}
 
 		// The links between a scene's roots that the scene file holds and the field filling can't make.
 		static void Link(GameObject[] roots)
 		{
 			Func<string, GameObject> root = name => roots.FirstOrDefault(go => go.name == name);
+			// The title's music, which starts the audio managers.
+			if (root("TitleScene") != null)
+				Set(root("TitleScene").GetComponent<TitleScene>(), "bgmClip", new AudioClip { name = "Title" });
 			PhaseManager phases = roots.Select(go => go.GetComponent<PhaseManager>()).FirstOrDefault(c => c != null);
 			if (phases == null)
 				return;
@@ -63,6 +224,14 @@ namespace GameHost
 			};
 			Set(root("PhaseWorldmap").GetComponent<PhaseWorldmap>(), "objWorldmaps", new[] { root("OutGameUI"), root("AreaManager") });
 			Set(root("PhasePlay").GetComponent<PhasePlay>(), "objGames", new[] { root("InGameUI"), root("StageManager") });
+			Set(root("FadeProcess").GetComponent<FadeProcess>(), "objSelf", root("FadeProcess"));
+			// One ranking strip: the one the map's panel slides.
+			OutGameUI outGame = root("OutGameUI").GetComponent<OutGameUI>();
+			Set(outGame, "panelBottomStageRanking", ((PanelOutGameUI)outGame.GetPopupPanel(OutGameUI.PopupType.MainOutGame)).rankingUI);
+			// The arrows' scratch icons show through their objects.
+			StageMoveMenu move = root("OutGameUI").GetComponentsInChildren<StageMoveMenu>(true)[0];
+			move.spriteScrathcPrev.transform.parent = move.ScrathcPrev.transform;
+			move.spriteScrathcNext.transform.parent = move.ScrathcNext.transform;
 		}
 
 		public static void Set(object target, string field, object value)

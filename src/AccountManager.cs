@@ -814,12 +814,17 @@ public class AccountManager : MonoBehaviour
 				listCrossPromotionInfo.Add(one);
 		}
 
+		// The NPC friends of the NPC table play beside the platform's friends.
+		listFriends.RemoveAll(r => r.IsNPC);
+		listFriends.AddRange(listNPCFriends);
+
 		// Friends update before the stage and event data. UpdateFriendsInfo returns early when
 		// listFriends is empty, so the friend list must already be filled for this step to change
 		// anything.
 		UpdateFriendsInfo(data.FriendInfo);
 		UpdateStageCompleteInfo(data.UserStageInfo);
 		UpdateEventInfo(data.EventInfo);
+		AreaManager.ReserveRewards(data.NotifyRewardInfo);
 
 		if (!string.IsNullOrEmpty(profileUrl))
 		{

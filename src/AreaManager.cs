@@ -144,6 +144,7 @@ public partial class AreaManager : MonoBehaviour
 		{
 		case PlayStep.WaitInput:
 			OutGameUI.Instance.UpdateInfos();
+			ShowEventPopups();
 			break;
 
 		case PlayStep.Result:
@@ -212,13 +213,11 @@ public partial class AreaManager : MonoBehaviour
 			break;
 
 		case PlayStep.DailyScratch:
-			// TODO(issue 25): ReqDailyScratch; its reward opens PanelPopupDailyScratch.Show(payType, itemID, cnt), whose OK ends the step.
-			ChangeStep(PlayStep.WaitInput);
+			ProcessDailyScratch();
 			break;
 
 		case PlayStep.BillionSelector:
-			// TODO(issue 20): ReqPrepareBillionStage; its MissionID, RefreshResetRemainTime and UserRabTimeInfo fill the ranking.
-			Popup<PanelPopupBillionRanking>(OutGameUI.PopupType.BillionRanking).Show(mBillionMissionID, 0);
+			ProcessBillionSelector();
 			break;
 		}
 	}
@@ -228,39 +227,12 @@ public partial class AreaManager : MonoBehaviour
 	/// </summary>
 	private void ShowResult()
 	{
-		AccountManager account = AccountManager.Instance;
-		Defines.SelectedStageRecordData stage = account.SelectedStage;
-		int star = stage.gained_star.Value;
-		if (stage.is_billion_mode)
-		{
-			// TODO(issue 20): ReqPlayEndForBillionMode; ResPlayEndForBillionMode gives the record kept.
-			if (star == 0)
-			{
-				Popup<PanelPopupBillionFail>(OutGameUI.PopupType.Billion_Result_Fail).Show();
-				return;
-			}
-			bool is_best = account.MainPlayer.lapTime <= 0f || stage.lap_time < account.MainPlayer.lapTime;
-			if (is_best)
-				account.UpdateBillionRecord(account.MainPlayer.UID, stage.lap_time);
-			Popup<PanelPopupBillionSuccess>(OutGameUI.PopupType.Billion_Result_Success).Show(stage.lap_time, is_best);
-			return;
-		}
-
-		// TODO(issue 16): ReqPlayEndForStoryMode; ResPlayEndForStoryMode's Stamina, Cash, SocialPoint, TotalGainStar, UserInventory and NotifyRewardInfo update the player.
-		if (star == 0)
-		{
-			Popup<PanelPopupFail>(OutGameUI.PopupType.Result_Fail).Show(stage.visible_num, stage.gained_money.Value);
-			return;
-		}
-		bool is_first = account.GetGainedStar(stage.stage_id, false) <= 0;
-		mIsProxyPlaySuccess = IsProxyPlay;
-		mIsProceed = !IsProxyPlay && stage.stage_id == account.TargetStageID;
-		if (!IsProxyPlay)
-		{
-			account.UpdateStageScore(stage.stage_id, star, stage.gained_money.Value);
-			account.UpdateStageClearInfo(stage.stage_id);
-		}
-		Popup<OutGameUI.PanelPopupSuccess>(OutGameUI.PopupType.Result_Success).Show(stage.visible_num, star, stage.gained_money.Value, is_first, mIsProceed);
+		if (AccountManager.Instance.SelectedStage.is_billion_mode)
+			ProcessPlayEndForBillion();
+		else if (IsProxyPlay)
+			ProcessProxyPlayEnd();
+		else
+			ProcessPlayEnd();
 	}
 
 	/// <summary>
@@ -273,8 +245,8 @@ public partial class AreaManager : MonoBehaviour
 		{
 		case OutGameUI.PopupType.Result_Success:
 			mResultArg = arg;
-			// TODO(issue 21): PanelPopupBoast first when this score passed a friend's record.
-			ChangeStep(PlayStep.ResultAni);
+			if (!ShowBoast())
+				ChangeStep(PlayStep.ResultAni);
 			break;
 
 		case OutGameUI.PopupType.Boast:
@@ -485,9 +457,7 @@ public partial class AreaManager : MonoBehaviour
 		}
 		else if (gained_star <= 0)
 		{
-			IsLoadingReadyPanel = true;
-			// TODO(issue 19): ReqCheckUnlockStage; ResCheckUnlockStage gives the helpers' UIDs and RemainUnlockSec.
-			Popup<OutGameUI.PanelPopupUnlockAsk>(OutGameUI.PopupType.Unlock).Show(string.Empty, string.Empty, string.Empty);
+			ProcessUnlock();
 		}
 	}
 
@@ -522,11 +492,10 @@ public partial class AreaManager : MonoBehaviour
 			ProcessRanking(true);
 			break;
 		case ShortcutMenu.Type.Invite:
-			Popup<PanelPopupInvite>(OutGameUI.PopupType.Invite).Show();
+			ProcessFriendsInviteInfo(true);
 			break;
 		case ShortcutMenu.Type.Mail:
-			// TODO(issue 24): ReqOpenMessages first; AccountManager.UpdateMessage fills the mailbox from ResOpenMessages.
-			Popup<PanelPopupMsgBox>(OutGameUI.PopupType.MsgBox).Show();
+			ProcessOpenMessages();
 			break;
 		case ShortcutMenu.Type.Config:
 			Popup<PanelPopupOption>(OutGameUI.PopupType.Option).Show();

@@ -589,6 +589,8 @@ public class InfoManager : MonoBehaviour {
             friendData.prevStageNum.Value = lastStageNum;
             friendData.UID = data.npc_id.ToString();
             friendData.staminaOnOff = true;
+            friendData.isRegistered = true;
+            friendData.name = Localization.Localize("NPC_CodeName_" + friendData.UID);
 
             AccountManager.Instance.listNPCFriends.Add(friendData);
         }

@@ -214,12 +214,14 @@ public class PanelPopupInvite : UIPopupDropAniPanel
 
     private void OnSendKakaoMsg(string uid)
     {
-        // The confirm callback only stores the UID.
         m_uid = uid;
+        FacebookManager.Instance.sendInviteComplete = OnKakaoCallback;
+        FacebookManager.Instance.InviteFriend(uid);
     }
 
     private void OnKakaoCallback()
     {
+        AreaManager.Instance.ProcessInviteFriend(new List<string> { m_uid });
     }
 
     private void OnClick(GameObject clicked)

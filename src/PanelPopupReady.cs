@@ -98,6 +98,7 @@ public class PanelPopupReady : UIPopupDropAniPanel
 			gridSort.Reposition();
 		}
 
+		prepareItems.Activate(delegate(int item_id) { AudioResources.Instance.Play(Defines.SEType.CheckButton); }, false);
 		AreaManager.Instance.StepEnd(9);
 		// A continuous show uses Play instead of PlayPopup.
 		if (!is_continuous_show)

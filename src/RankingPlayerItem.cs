@@ -216,6 +216,10 @@ public class RankingPlayerItem : MonoBehaviour {
 
     public void SetMyData(int ranking, Defines.PlayerInfo data, Defines.VoidStringDelegate callback)
     {
+        SetData(ranking, data, callback);
+
+        if (objSendDisable != null)
+            UIEventListener.Get(objSendDisable).onClick = OnBtnClicked;
     }
 
     public void SetData(int ranking, Defines.PlayerInfo data, Defines.VoidStringDelegate callback) {

@@ -1154,6 +1154,7 @@ public class TitleScene : MonoBehaviour
 	IEnumerator LoadStageJsonProcess(List<object> _list_normal)
 	{
 		yield return StartCoroutine (InfoManager.Instance.LoadStageJsonData(_list_normal, true));
+		yield return StartCoroutine (InfoManager.Instance.LoadStageJsonData(InfoManager.Instance.ReadStageJsonData("weekly"), false));
 		NextState();
 	}
 }

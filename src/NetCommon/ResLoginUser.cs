@@ -163,6 +163,10 @@ namespace NetCommon
 			{
 				AdvertisingGamePlayCnt = ((int)(_dic["AdvertisingGamePlayCnt"]));
 			}
+			if (_dic.ContainsKey("RemainUnlockSec")) 
+			{
+				RemainUnlockSec = ((int)(_dic["RemainUnlockSec"]));
+			}
 			if (_dic.ContainsKey("UserInventory")) 
 			{
 				List<UserInvenData> list = new List<UserInvenData>();

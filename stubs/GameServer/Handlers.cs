@@ -83,6 +83,7 @@ static partial class Handlers
 		player.LoggedIn = true;
 		player.LastLoginTime = DateTime.UtcNow;
 		call.Player = player;
+		RefillStamina(player);
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply["UserID"] = player.UserID;
@@ -90,21 +91,22 @@ static partial class Handlers
 		reply["LastStageNum"] = player.LastStageNum;
 		reply["Stamina"] = player.Stamina;
 		reply["MaxStamina"] = player.MaxStamina;
-		reply["RefreshRemainTime"] = 0;
-		reply["StaminaOnOff"] = true;
+		reply["RefreshRemainTime"] = StaminaRefreshRemain(player);
 		reply["GainMoney"] = player.GainMoney;
 		reply["Cash"] = player.Cash;
 		reply["SocialPoint"] = player.SocialPoint;
 		reply["PushOnOff"] = player.PushOnOff;
+		reply["IsFacebookLike"] = player.FacebookLike;
 		reply["Level"] = 1;
+		reply["AdvertisingStaminaCnt"] = player.AdvertisingDay == DateTime.Today ? player.AdvertisingStaminaCnt : 0;
+		reply["EventInfo"] = CashEvents();
 		reply["GMTTime"] = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalHours;
-		reply["UserInventory"] = player.Items.Select(item => new Dictionary<string, object> { { "ItemID", item.Key }, { "ItemCount", item.Value } }).ToList();
+		reply["UserInventory"] = Inventory(player);
 		reply["UserStageInfo"] = player.Stages.Select(stage => new Dictionary<string, object> { { "StageNum", stage.StageNum }, { "StageGold", stage.StageGold }, { "GainStar", stage.GainStar } }).ToList();
 		reply["TotalGainStar"] = player.Stages.Sum(stage => stage.GainStar);
 		reply["UserAreaInfo"] = player.AreaStars.Select(area => new Dictionary<string, object> { { "AreaID", area.Key }, { "GainStar", area.Value } }).ToList();
-		// The friends the client names who play too.
-		reply["FriendInfo"] = call.Strs("FriendUID").Select(call.State.FindPlatform).Where(friend => friend != null)
-			.Select(friend => new Dictionary<string, object> { { "FriendUID", friend.PlatformUID }, { "LastStageNum", friend.LastStageNum } }).ToList();
+		LoginEvents(call, player, reply);
+		LoginSocial(call, player, reply);
 		return reply;
 	}
 

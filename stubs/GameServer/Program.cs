@@ -104,7 +104,8 @@ class Program
 			return;
 		}
 
-		MethodInfo handler = typeof(Handlers).GetMethod(path, BindingFlags.Static | BindingFlags.Public);
+		// An api is named by its path, without an extension (the push server's pushReg.aspx).
+		MethodInfo handler = typeof(Handlers).GetMethod(Path.GetFileNameWithoutExtension(path), BindingFlags.Static | BindingFlags.Public);
 		if (handler == null)
 		{
 			Console.WriteLine("unknown api " + path);

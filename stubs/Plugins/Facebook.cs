@@ -1,11 +1,13 @@
 // Stands in for the Facebook SDK: signs in one local player and answers the Graph requests the game
 // sends from a setting, with no network. FB_USER="id:name" is the player, FB_FRIENDS="id:name,..."
 // the friends who play the game and FB_INVITABLE_FRIENDS="id:name,..." those who could be invited;
-// tests set the same through FB.User, FB.Friends and FB.InvitableFriends.
+// tests set the same through FB.User, FB.Friends and FB.InvitableFriends. As the SDK keeps its token,
+// a sign-in lasts until Logout, across runs (in PlayerPrefs).
 using System;
 using System.Collections.Generic;
 using System.Text;
 using Facebook;
+using UnityEngine;
 
 namespace Facebook
 {
@@ -40,21 +42,25 @@ public static class FB
 	public static bool IsLoggedIn { get; private set; }
 
 	static int sRequestId = 0;
+	const string SESSION_KEY = "FB.Session";
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 	{
+		IsLoggedIn = PlayerPrefs.HasKey(SESSION_KEY);
 		onInitComplete();
 	}
 
 	public static void Login(string scope, FacebookDelegate callback)
 	{
 		IsLoggedIn = true;
+		PlayerPrefs.SetInt(SESSION_KEY, 1);
 		callback(new FBResult("{}"));
 	}
 
 	public static void Logout()
 	{
 		IsLoggedIn = false;
+		PlayerPrefs.DeleteKey(SESSION_KEY);
 	}
 
 	public static void ActivateApp()

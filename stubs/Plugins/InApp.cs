@@ -27,13 +27,14 @@ public class InAppManager
 	{
 	}
 
-	// A product that a test marked bought completes (and is consumed); any other purchase fails.
+	// A product that a test marked bought completes (and is consumed) with a JSON receipt; any other
+	// purchase fails.
 	public void Purchase(string sku)
 	{
 		if (mOwned.Remove(sku))
 		{
 			if (InAppListener.PurchaseSucceededEvent != null)
-				InAppListener.PurchaseSucceededEvent(sku, "receipt:" + sku);
+				InAppListener.PurchaseSucceededEvent(sku, "{\"ProductID\":\"" + sku + "\",\"PurchaseData\":\"test:" + sku + "\",\"Signature\":\"\"}");
 		}
 		else if (InAppListener.PurchaseFailedEvent != null)
 		{

@@ -1,7 +1,9 @@
 // Stands in for the Google Play Games plug-in: as the engine's Social platform it signs the local
-// player in at once, and keeps the achievement and leaderboard reports sent while signed in.
+// player in at once, and keeps the achievement and leaderboard reports sent while signed in; its
+// screens print them.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -65,10 +67,12 @@ namespace GooglePlayGames
 
 		public void ShowAchievementsUI()
 		{
+			Debug.Log("PlayGames achievements: " + string.Join(", ", Achievements.Select(a => a.Key + "=" + a.Value)));
 		}
 
 		public void ShowLeaderboardUI()
 		{
+			Debug.Log("PlayGames leaderboards: " + string.Join(", ", Scores.Select(s => s.Key + "=" + s.Value)));
 		}
 	}
 }

@@ -1,4 +1,5 @@
-// Stands in for the web view plug-in: keeps the page and the margins it is given; nothing is shown.
+// Stands in for the web view plug-in: keeps the page and the margins it is given and logs the page
+// it loads; nothing is shown.
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
@@ -24,6 +25,7 @@ public class WebViewObject : MonoBehaviour
 	public void LoadURL(string url)
 	{
 		Url = url;
+		Debug.Log("WebViewObject.LoadURL: " + url);
 	}
 
 	// The posted data would only reach the page, which is not shown.

@@ -26,6 +26,10 @@ namespace UnityEngine
 		// for every field holding that type).
 		public static Dictionary<string, Type[]> FieldComponents = new Dictionary<string, Type[]>();
 		public static HashSet<string> Inactive = new HashSet<string>();
+		// The fields ("TypeName.fieldName") that hold a prefab asset rather than a scene object.
+		public static HashSet<string> Prefabs = new HashSet<string>();
+		// The component of a prefab file named otherwise ("PanelPopupScratch" holds PanelPopupEventScrach).
+		public static Dictionary<string, Type> PrefabTypes = new Dictionary<string, Type>();
 		// Runs on a built scene's roots after their fields are filled and before Awake.
 		public static Action<GameObject[]> BeforeAwake;
 		public static bool QuitRequested;
@@ -37,6 +41,7 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.SetMouse(screenPosition, buttonDown); }
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 		public static void SendApplicationPause(bool paused) { Runtime.SendApplicationPause(paused); }
+		public static void Reset() { Runtime.Reset(); }
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		internal static string Folder(string name)

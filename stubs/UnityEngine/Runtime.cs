@@ -229,6 +229,19 @@ namespace UnityEngine
 
 		// --- destroy ----------------------------------------------------------------------------
 
+		// A new player run in the same process (tests): every object goes, with what waits on them.
+		internal static void Reset()
+		{
+			foreach (GameObject go in s_objects.ToArray())
+				if (go.transform.m_parent == null)
+					DestroyNow(go);
+			s_invokes.Clear();
+			s_coroutines.Clear();
+			s_destroys.Clear();
+			s_pendingLevel = null;
+			PlayerPrefs.Forget();
+		}
+
 		internal static void Destroy(Object o, float t)
 		{
 			if (!ReferenceEquals(o, null))
@@ -530,6 +543,9 @@ namespace UnityEngine
 			{
 				Type ft = f.FieldType;
 				object cur = f.GetValue(c);
+				// A serialized array or list is never null after loading.
+				if (cur == null && (ft.IsArray || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+					f.SetValue(c, cur = ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : Activator.CreateInstance(ft));
 				if (ft.IsArray && IsEngineObject(ft.GetElementType()))
 				{
 					Array arr = cur as Array;
@@ -540,12 +556,22 @@ namespace UnityEngine
 						na.SetValue(MakeChild(c, f.Name + i, f.Name, ft.GetElementType(), scene, depth, path), i);
 					f.SetValue(c, na);
 				}
+				else if (ft.IsArray && ft.GetElementType().IsValueType && ((Array)cur).Length == 0 && EngineHost.ArrayLengths.TryGetValue(c.GetType().Name + "." + f.Name, out int v))
+					f.SetValue(c, Array.CreateInstance(ft.GetElementType(), v));
+				else if (ft.IsArray && ft.GetElementType().IsDefined(typeof(SerializableAttribute), false) && ((Array)cur).Length == 0
+					&& EngineHost.ArrayLengths.TryGetValue(c.GetType().Name + "." + f.Name, out int m))
+				{
+					Array na = Array.CreateInstance(ft.GetElementType(), m);
+					for (int i = 0; i < m; i++)
+						na.SetValue(MakeElement(c, f.Name + i, f.Name, ft.GetElementType(), scene, depth, path), i);
+					f.SetValue(c, na);
+				}
 				else if (IsEngineObject(ft) && (cur == null || !(Object)cur))
 				{
 					List<Component> same = IsGameType(ft) ? scene.FindAll(ft.IsInstanceOfType) : null;
 					if (same != null && same.Count == 1)
 						f.SetValue(c, same[0]);
-					else if (depth < 6 && !path.Contains(ft) && !ft.IsAbstract)
+					else if (depth < 6 && (ft == typeof(GameObject) || !path.Contains(ft)) && !ft.IsAbstract)
 						f.SetValue(c, MakeChild(c, f.Name, f.Name, ft, scene, depth, path));
 				}
 			}
@@ -555,22 +581,60 @@ namespace UnityEngine
 		{
 			if (type.IsAbstract)
 				return null;
+			// A prefab held by the field is an asset outside the scene, its clones the scene's.
+			bool asset = EngineHost.Prefabs.Contains(owner.GetType().Name + "." + field);
+			if (asset)
+				s_assetMode++;
 			GameObject go = new GameObject(name) { layer = owner.m_go.layer };
-			go.transform.m_parent = owner.transform;
-			owner.transform.m_children.Add(go.transform);
+			if (!asset)
+			{
+				go.transform.m_parent = owner.transform;
+				owner.transform.m_children.Add(go.transform);
+			}
 			Component c = type == typeof(GameObject) ? null : AddComponent(go, type, false);
 			if (EngineHost.FieldComponents.TryGetValue(owner.GetType().Name + "." + field, out Type[] more))
+				foreach (Type t in more)
+					AddComponent(go, t, false);
+			// A key can name the owner through the field that holds it: "PanelPopupShop.scroll.itemPrefab".
+			string nested = path.Count > 1 ? path[path.Count - 2].Name + "." + owner.m_go.name + "." + field : "";
+			if (EngineHost.FieldComponents.TryGetValue(nested, out more))
 				foreach (Type t in more)
 					AddComponent(go, t, false);
 			for (Type b = type; b != null; b = b.BaseType)
 				if (EngineHost.Inactive.Contains(b.Name))
 					go.m_activeSelf = false;
-			if (EngineHost.Inactive.Contains(owner.GetType().Name + "." + field))
+			if (EngineHost.Inactive.Contains(owner.GetType().Name + "." + field) || EngineHost.Inactive.Contains(nested))
 				go.m_activeSelf = false;
 			foreach (Component k in go.m_components.ToArray())
 				if (!IsEngine(k.GetType()))
 					Fill(k, scene, depth + 1, new List<Type>(path) { type });
+			if (asset)
+				s_assetMode--;
 			return c != null ? c : go;
+		}
+
+		// An element of a serializable class: one child object holds its GameObject and component fields.
+		static object MakeElement(Component owner, string name, string field, Type type, List<Component> scene, int depth, List<Type> path)
+		{
+			object e = Activator.CreateInstance(type);
+			GameObject go = (GameObject)MakeChild(owner, name, field, typeof(GameObject), scene, depth, path);
+			foreach (FieldInfo f in SerializedFields(type))
+			{
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(e, go);
+				else if (IsEngineObject(f.FieldType))
+				{
+					Component k = go.GetComponent(f.FieldType);
+					if (k == null)
+					{
+						k = AddComponent(go, f.FieldType, false);
+						if (!IsEngine(k.GetType()))
+							Fill(k, scene, depth + 1, new List<Type>(path) { f.FieldType });
+					}
+					f.SetValue(e, k);
+				}
+			}
+			return e;
 		}
 
 		internal static GameObject[] CreateSceneObjects(SceneObject[] roots)
@@ -601,10 +665,12 @@ namespace UnityEngine
 		// A prefab asset: an object holding the script named like the prefab, its fields filled.
 		internal static GameObject MakePrefab(string name)
 		{
-			Type t = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
+			// A prefab whose component is named otherwise than its file is named in EngineHost.PrefabTypes.
+			Type t = EngineHost.PrefabTypes.TryGetValue(name, out Type named) ? named : AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
 				.FirstOrDefault(x => x.Name == name && !x.IsAbstract && typeof(MonoBehaviour).IsAssignableFrom(x));
 			s_assetMode++;
-			GameObject go = new GameObject(name);
+			// A prefab saved hidden is named in EngineHost.Inactive.
+			GameObject go = new GameObject(name) { m_activeSelf = !EngineHost.Inactive.Contains(name) };
 			if (t != null)
 			{
 				Component c = AddComponent(go, t, false);

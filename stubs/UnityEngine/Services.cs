@@ -191,6 +191,7 @@ namespace UnityEngine
 			}
 		}
 		static string File() { return Path.Combine(EngineHost.Folder(""), "PlayerPrefs.json"); }
+		internal static void Forget() { s_values = null; }
 		static string Get(string key, char type) { return Values.TryGetValue(key, out string v) && v[0] == type ? v.Substring(1) : null; }
 		static void Set(string key, char type, string value)
 		{

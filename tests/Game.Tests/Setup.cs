@@ -9,12 +9,16 @@ namespace Game.Tests
 {
 	static class Setup
 	{
-		public static readonly string Repo = GameHost.Program.FindRepo();
+		// The repository holding this file, wherever the build put the tests.
+		public static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", ".."));
+
+		static string ThisFile([System.Runtime.CompilerServices.CallerFilePath] string path = "") { return path; }
 
 		// A fresh run folder whose cache holds the resource patch, as the title's patch step leaves it.
 		public static string PatchedRunFolder()
 		{
 			string run = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			EngineHost.Reset();
 			EngineHost.RunFolder = run;
 			EngineHost.DataFolder = Path.Combine(Repo, "data");
 			string cache = Application.temporaryCachePath;
