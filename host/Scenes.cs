@@ -49,12 +49,12 @@ namespace GameHost
 		{
 			EngineHost.ArrayLengths["PhaseManager.m_cameras"] = 1;
 			// The effect pools that EffectManager.Start fills.
-			EngineHost.FieldComponents["EffectManager.prefabRadialEffect"] = new[] { typeof(RadialStar) };
-			EngineHost.FieldComponents["EffectManager.prefabBombSmokeEffect"] = new[] { typeof(AniEffect) };
+			Prefab("EffectManager.prefabRadialEffect", typeof(RadialStar));
+			Prefab("EffectManager.prefabBombSmokeEffect", typeof(AniEffect));
 			// A stage icon: the button's press animation, three stars.
-			EngineHost.FieldComponents["AreaManager.prefabStageIcon"] = new[] { typeof(InputAni) };
-			EngineHost.Inactive.Add("AreaManager.prefabStageIcon");
+			Prefab("AreaManager.prefabStageIcon", typeof(InputAni));
 			EngineHost.ArrayLengths["StageIcon.aniObjs"] = 3;
+			EngineHost.FieldComponents["StageIcon.aniObjs"] = new[] { typeof(UISprite) };
 			EngineHost.Inactive.Add("StageIcon.aniObjs");
 			EngineHost.Inactive.Add("StageIcon.EventScratch");
 			// Where up to three friends stand on an icon, and where they spread to.
@@ -66,12 +66,18 @@ namespace GameHost
 			// The notice's web view corners, which the back key passes on its way to the exit popup.
 			EngineHost.ArrayLengths["PanelPopupNotice.transRect"] = 2;
 			EngineHost.Inactive.Add("PanelPopupNotice");
+			// The ranking strip's places, hidden until filled.
+			EngineHost.ArrayLengths["RankingUsers.rankingIcons"] = 3;
+			EngineHost.Inactive.Add("RankingUsers.rankingIcons");
+			// The world map popup: an area on the map and a row of the area list, each copied per area.
+			EngineHost.Inactive.Add("PanelPopupWorldMap.m_WorldMapChildContent");
+			EngineHost.FieldComponents["PanelPopupWorldMap.scroll.itemPrefab"] = new[] { typeof(WorldNavContent) };
+			EngineHost.Inactive.Add("PanelPopupWorldMap.scroll.itemPrefab");
 			// The avatars and the scratch chest on the map.
-			EngineHost.FieldComponents["PlayerManager.prefabPlayer"] = new[] { typeof(Player) };
-			EngineHost.FieldComponents["PlayerManager.prefabFriend"] = new[] { typeof(Player) };
-			EngineHost.FieldComponents["PlayerManager.prefabTreasure"] = new[] { typeof(TreasureChest) };
-			foreach (string prefab in new[] { "prefabPlayer", "prefabFriend", "prefabTreasure", "mtreasurechest" })
-				EngineHost.Inactive.Add("PlayerManager." + prefab);
+			Prefab("PlayerManager.prefabPlayer", typeof(Player));
+			Prefab("PlayerManager.prefabFriend", typeof(Player));
+			Prefab("PlayerManager.prefabTreasure", typeof(TreasureChest));
+			EngineHost.Empty.Add("PlayerManager.mtreasurechest");
 		}
 
 		static void Account()
@@ -96,6 +102,7 @@ namespace GameHost
 			EngineHost.Inactive.Add("PanelPopupReward");
 			// The world map's found-account popup.
 			EngineHost.PrefabTypes["PanelPopupdata"] = typeof(PanelPopupUserDataFound);
+			EngineHost.Empty.Add("PanelPopupUserDataFound.m_titleScene");
 		}
 
 		static void Play()
@@ -157,9 +164,13 @@ namespace GameHost
 			EngineHost.FieldComponents["PanelPopupMsgBox.btnGift"] = new[] { typeof(MsgBoxTab) };
 			EngineHost.FieldComponents["PanelPopupMsgBox.scroll.itemPrefab"] = new[] { typeof(MsgboxMessageItem) };
 			EngineHost.Inactive.Add("PanelPopupMsgBox.scroll.itemPrefab");
+			// The mail button's badge.
+			EngineHost.FieldComponents["OutGameBottom.m_objMailNew"] = new[] { typeof(UISprite) };
 			// The scratch cards' covers.
 			EngineHost.FieldComponents["PanelPopupDailyScratch.Cover"] = new[] { typeof(BoxCollider), typeof(ScratchCard) };
 			EngineHost.FieldComponents["PanelPopupEventScrach.Cover"] = new[] { typeof(BoxCollider), typeof(ScratchCard) };
+			EngineHost.Inactive.Add("PanelPopupDailyScratch.itemImage");
+			EngineHost.Inactive.Add("PanelPopupEventScrach.itemImage");
 			// GCMManager's push server is the game server stand-in.
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (server != null)
@@ -176,9 +187,10 @@ namespace GameHost
 			}
 		}
 
-		// A scratch card's cover as its prefab has it: on the "ScrachMove" layer, the size of its texture
-		// (a unit a pixel) and deep enough for every popup layer, with rows of points to drag over
-		// (L0 to R7, 32 apart). Its popup gets the texture and a brush that clears the alpha.
+		// A scratch card as its prefab has it. The cover is on the "ScrachMove" layer, the size of its
+		// texture (a unit a pixel) and deep enough for every popup layer, with rows of points to drag over
+		// (L0 to R7, 32 apart). The popup gets the texture and a brush that clears the alpha; the prize's
+		// picture lies under the cover and its name and text on the result panel.
 		public class ScratchCard : MonoBehaviour
 		{
 			const int SIZE = 256;
@@ -196,7 +208,11 @@ namespace GameHost
 						point.transform.localPosition = new Vector3(side * 112f, 112f - row * 32f, 0f);
 					}
 				}
-				MonoBehaviour popup = transform.parent.GetComponents<MonoBehaviour>().First(c => c is PanelPopupDailyScratch || c is PanelPopupEventScrach);
+				Transform root = transform.parent;
+				root.Find("ItemSprite").parent = root.Find("itemImage");
+				root.Find("ItemName_label").parent = root.Find("ItemResult");
+				root.Find("ItemMenual_label").parent = root.Find("ItemResult");
+				MonoBehaviour popup = root.GetComponents<MonoBehaviour>().First(c => c is PanelPopupDailyScratch || c is PanelPopupEventScrach);
 				Set(popup, "baseTex", new Texture2D(SIZE, SIZE));
 				Set(popup, "BrushColor", Color.clear);
 			}
@@ -206,6 +222,30 @@ namespace GameHost
 		{
 			// A stage icon's places for up to three friends.
 			EngineHost.ArrayLengths["StageIcon.friendDefaultPos"] = 3;
+			// The friend lists' rows.
+			foreach (string list in new[] { "PanelPopupRanking", "PanelPopupSend", "PanelPopupChoking", "PanelPopupHelpFriend", "PanelPopupInvite" })
+			{
+				EngineHost.FieldComponents[list + ".scroll.itemPrefab"] = new[] { list == "PanelPopupRanking" ? typeof(RankingPlayerItem) : list == "PanelPopupInvite" ? typeof(InvitePlayerItem) : typeof(AskPlayerItem) };
+				EngineHost.Inactive.Add(list + ".scroll.itemPrefab");
+			}
+			EngineHost.ArrayLengths["PanelPopupInvite.rewards"] = 4;
+			EngineHost.ArrayLengths["PanelPopupUnlockAsk.helpers"] = 3;
+			EngineHost.ArrayLengths["PanelPopupUnlock.helpers"] = 3;
+			EngineHost.FieldComponents["PanelPopupPlayerDetail.timerAsk"] = new[] { typeof(TimerButton) };
+			EngineHost.FieldComponents["PanelPopupPlayerDetail.timerPresent"] = new[] { typeof(TimerButton) };
+		}
+
+		// A friend's detail: each timer shows its button once the wait is over, its countdown until then.
+		public class TimerButton : MonoBehaviour
+		{
+			void Awake()
+			{
+				MonoBehaviour popup = transform.parent.GetComponent<PanelPopupPlayerDetail>();
+				object button = popup.GetType().GetField(name == "timerAsk" ? "btnAsk" : "btnPresent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+				OnOffTimer timer = GetComponent<OnOffTimer>();
+				UILabel label = (UILabel)typeof(OnOffTimer).GetField("labelTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
+				Set(timer, "objects", new[] { (GameObject)button, label.gameObject });
+			}
 		}
 
 		// The links between a scene's roots that the scene file holds and the field filling can't make.

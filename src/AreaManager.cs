@@ -95,6 +95,8 @@ public partial class AreaManager : MonoBehaviour
 
 		FadeProcess.Fade(false, FADE_TIME);
 		OutGameUI.Instance.Initialize();
+		// The area name opens the world map, whose areas MoveAreaByID jumps to.
+		UIEventListener.Get(((PanelOutGameUI)OutGameUI.Instance.GetPopupPanel(OutGameUI.PopupType.MainOutGame)).areaNameUI.gameObject).onClick = OnClickAreaName;
 		outGameInput.SetCallback(OnMapDragged);
 		outGameInput.SetActivate(true);
 		SetArea(is_returned_from_play ? AccountManager.Instance.SelectedStage.area_id : AccountManager.Instance.TargetAreaID);
@@ -293,6 +295,12 @@ public partial class AreaManager : MonoBehaviour
 	{
 		if (is_forced || mStep == PlayStep.WaitInput)
 			StartMoveArea(mSelectedArea + (is_prev ? -1 : 1));
+	}
+
+	private void OnClickAreaName(GameObject clicked)
+	{
+		if (mStep == PlayStep.WaitInput && !UIPopupLayerPanel.IsPopupActivated)
+			Popup<PanelPopupWorldMap>(OutGameUI.PopupType.WorldMap).Show();
 	}
 
 	public void MoveAreaByID(int area_id)

@@ -15,23 +15,25 @@ public enum eVersionCheckErrorCode
 
 /// <summary>
 /// Sets of PanelOutGameUI.SlideParts bits (AreaName 1, Top 2, AreaMove 4, ShortcutMenu 8,
-/// EventMenu 16, Bottom_Ranking 32) that OutGameUI slides in or out together.
+/// EventMenu 16, Bottom_Ranking 32) that OutGameUI slides in or out together. The ranking strip
+/// (PopupReadyRank_Intro) is the ready popup's: Popup brings it in with the top bar, the map's
+/// own sets leave it out.
 /// </summary>
 public enum OutGameLayerType
 {
 	Effect_Light = 1,
 	Top = 2,
-	Popup = 2,
+	Popup = 34,
 	OutZoom_Popup = 2,
 	OutZoom_TopMovArea = 6,
 	OutZoom_LeftUI = 16,
-	Ready = 61,
+	Ready = 29,
 	Zoom_NoTopUI = 61,
-	Default = 63,
-	Main = 63,
-	Normal = 63,
+	Default = 31,
+	Main = 31,
+	Normal = 31,
 	OutGameObject = 63,
-	Zoom_AllUI = 63,
+	Zoom_AllUI = 31,
 }
 
 // Which screen asked LoginManager for the Facebook login.

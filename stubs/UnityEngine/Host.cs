@@ -26,6 +26,8 @@ namespace UnityEngine
 		// for every field holding that type).
 		public static Dictionary<string, Type[]> FieldComponents = new Dictionary<string, Type[]>();
 		public static HashSet<string> Inactive = new HashSet<string>();
+		// The fields ("TypeName.fieldName") that the scene or prefab leaves empty.
+		public static HashSet<string> Empty = new HashSet<string>();
 		// The fields ("TypeName.fieldName") that hold a prefab asset rather than a scene object.
 		public static HashSet<string> Prefabs = new HashSet<string>();
 		// The component of a prefab file named otherwise ("PanelPopupScratch" holds PanelPopupEventScrach).

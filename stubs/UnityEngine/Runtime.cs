@@ -541,6 +541,8 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in SerializedFields(c.GetType()))
 			{
+				if (EngineHost.Empty.Contains(c.GetType().Name + "." + f.Name))
+					continue;
 				Type ft = f.FieldType;
 				object cur = f.GetValue(c);
 				// A serialized array or list is never null after loading.

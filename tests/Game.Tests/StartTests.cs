@@ -1,0 +1,64 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using GameHost;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StartTests
+	{
+		// The game from its Logo scene, in a fresh run folder, on a game server stand-in of its own;
+		// a guest's Start leads to the world map.
+		internal static Host StartGame(out Process server)
+		{
+			EngineHost.Reset();
+			string run = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			string data = Path.Combine(Setup.Repo, "data");
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+			free.Stop();
+			server = Program.StartServer(new Uri(url).Port, data, Path.Combine(run, "server-state"));
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+			Server.Instance.SetBaseUrl(url);
+			Host host = new Host(run, data);
+			host.Start();
+			host.Wait(4);
+			host.Execute("click TitleScene/panelTitle/btnStart");
+			host.Wait(6);
+			return host;
+		}
+
+		internal static void EndGame(Process server)
+		{
+			server.Kill();
+			EngineHost.Reset();
+		}
+
+		[Fact]
+		public void FirstStartRegistersAGuestAndShowsItsWorldMap()
+		{
+			Host host = StartGame(out Process server);
+			try
+			{
+				Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
+				Assert.Equal(CommonDefine.Phase.Worldmap, PhaseManager.Instance.CurrentPhase);
+				Assert.Equal(0, AreaManager.Instance.SelectedArea);
+				Assert.Equal(32, player.UID.Length);
+				Assert.Equal(player.UID, AccountManager.Instance.GetMainPlayerUID());
+				Assert.Equal(1, AccountManager.Instance.GetMainPlayerPID());
+				Assert.Equal(5, player.stamina.Value);
+				Assert.Equal(1000, player.money.Value);
+				Assert.Equal("5", host.Find("OutGameUI/panelOutGameUI/topUI/panelStamina/labelHeart").GetComponent<UILabel>().text);
+			}
+			finally
+			{
+				EndGame(server);
+			}
+		}
+	}
+}
