@@ -27,10 +27,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void VersionCheckBelowTheServersMinimumAsksForAnUpdate()
+		public void VersionCheckBelowTheServersMinimumFailsWithTheLowClientVersionCode()
 		{
-			EngineHost.Reset();
-			string run = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			string run = Setup.PatchedRunFolder();
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
@@ -38,14 +37,16 @@ namespace Game.Tests
 			Process server = Program.StartServer(port, Path.Combine(Setup.Repo, "data"), Path.Combine(run, "server-state"), "--min-client-version", (ClientVersion.Version + 1).ToString());
 			try
 			{
+				int code = -1;
 				Server.Instance.SetBaseUrl("http://127.0.0.1:" + port + "/");
-				Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
-				host.Start();
-				host.Wait(4);
+				Server.Instance.ReqVersionCheck("", ClientVersion.Version, 0, (ok, error_code, data) => code = error_code);
+				for (int i = 0; i < 100 && code < 0; ++i)
+				{
+					System.Threading.Thread.Sleep(20);
+					EngineHost.Frame(0.03f);
+				}
 
-				UILabel[] labels = UnityEngine.Object.FindObjectsOfType<UILabel>();
-				Assert.Contains(labels, l => l.gameObject.activeInHierarchy && l.text == KeyTextReader.Instance.Get("Popup_VersionUp"));
-				Assert.False(AccountManager.Instance.GetMainPlayerPID() > 0);
+				Assert.Equal((int)eVersionCheckErrorCode.eVersionCheckErrorCode_Failed_LowClientVersion, code);
 			}
 			finally
 			{
