@@ -136,19 +136,26 @@ namespace GameHost
 		// an object's PATH, or "x,y" in screen pixels over no object (the map).
 		void Drag(string[] points)
 		{
-			foreach (string point in points)
+			try
 			{
-				string[] xy = point.Split(',');
-				GameObject go = xy.Length == 2 ? null : Find(point);
-				Camera cam = go != null ? CameraOf(go) : null;
-				Vector3 pos = go == null ? new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f)
-					: cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
-				UICamera.hoveredObject = go;
-				EngineHost.SetMouse(pos, true);
+				foreach (string point in points)
+				{
+					string[] xy = point.Split(',');
+					GameObject go = xy.Length == 2 ? null : Find(point);
+					Camera cam = go != null ? CameraOf(go) : null;
+					Vector3 pos = go == null ? new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0f)
+						: cam != null ? cam.WorldToScreenPoint(go.transform.position) : go.transform.position;
+					UICamera.hoveredObject = go;
+					EngineHost.SetMouse(pos, true);
+					Frames(2);
+				}
+			}
+			finally
+			{
+				// A point gone midway still ends the drag.
+				EngineHost.SetMouse(Input.mousePosition, false);
 				Frames(2);
 			}
-			EngineHost.SetMouse(Input.mousePosition, false);
-			Frames(2);
 		}
 
 		static Camera CameraOf(GameObject go)
@@ -183,6 +190,12 @@ namespace GameHost
 				sb.Append(" [sprite ").Append(sprite.spriteName).Append(']');
 			foreach (Camera cam in go.GetComponents<Camera>())
 				sb.Append(string.Format(CultureInfo.InvariantCulture, " [camera at {0:0},{1:0}]", cam.transform.position.x, cam.transform.position.y));
+			// Where on the screen a piece to drag over stands.
+			foreach (SphereCollider sphere in go.GetComponents<SphereCollider>())
+			{
+				Vector3 at = CameraOf(go).WorldToScreenPoint(sphere.transform.position);
+				sb.Append(string.Format(CultureInfo.InvariantCulture, " [at {0:0},{1:0}]", at.x, at.y));
+			}
 			sb.Append('\n');
 			foreach (GameObject child in Children(go))
 				Print(sb, child, depth + 1);

@@ -110,6 +110,16 @@ namespace GameHost
 			// The ready popup: three stars, three goal lines.
 			EngineHost.ArrayLengths["PanelPopupReady.objGainedStar"] = 3;
 			EngineHost.ArrayLengths["PanelPopupReady.goals"] = 3;
+			// The stage's goal popup lists up to four goals; the result popup three it missed.
+			EngineHost.ArrayLengths["PanelPopupStageGoal.goalItems"] = 4;
+			EngineHost.ArrayLengths["PanelPopupStageResult.itemGoals"] = 3;
+			EngineHost.Inactive.Add("GoalItem");
+			// Scores show as digit sprites.
+			EngineHost.ArrayLengths["CountDisplay.sprNums"] = 7;
+			// The result popup's three stars, each with its particles.
+			EngineHost.ArrayLengths["PanelPopupSuccess.objStars"] = 3;
+			EngineHost.FieldComponents["PanelPopupSuccess.objStars"] = new[] { typeof(UISprite) };
+			EngineHost.ArrayLengths["PanelPopupSuccess.particles"] = 3;
 			// PhasePlay sizes the third camera (the in-game one) from the second.
 			EngineHost.ArrayLengths["PhaseManager.m_cameras"] = 3;
 			// The board's pools: tiles and pieces with the colliders that clicks and the input's
@@ -122,8 +132,62 @@ namespace GameHost
 			Prefab("ObjectManager.prefabEnemy", typeof(Enemy));
 			Prefab("ObjectManager.prefabEnemyFence", typeof(EnemyFence));
 			Prefab("ObjectManager.prefabEnemyKey", typeof(EnemyKey));
+			// The cut-ins whose prefab is named otherwise than their script.
+			EngineHost.PrefabTypes["PanelCutinStepup"] = typeof(PanelCutinStepUp);
+			foreach (string cutin in new[] { "PanelCutinShuffle", "PanelCutinComplete", "PanelCutinBonus", "PanelCutinFail" })
+				EngineHost.PrefabTypes[cutin] = typeof(UIPopupCallbackPanel);
+			// A cut-in goes out by itself once shown.
+			EngineHost.PrefabMade += go =>
+			{
+				if (go.name.StartsWith("PanelCutin") && go.name != "PanelCutinFireCracker")
+					go.GetComponent<UIPopupPanel>().isAutomaticallyOut = true;
+				// The success popup drops in, then shows its stars.
+				if (go.name == "PanelPopupSuccess")
+					typeof(UIPopupDropAniPanel).GetField("dropInAnimations", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<UIPopupDropAniPanel>(), new[] { new AnimationClip() });
+			};
+			// The effects of a fired piece, by their kinds.
+			EngineHost.ArrayLengths["EffectManager.prefabParticleCoin"] = 4;
+			EngineHost.ArrayLengths["EffectManager.prefabParticleBills"] = 4;
+			foreach (string effect in new[] { "prefabParticleCoin", "prefabParticleBills", "prefabParticleRock", "prefabParticleRock2", "prefabParticleGlass1", "prefabParticleGlass2", "prefabParticleGlass3" })
+				Prefab("EffectManager." + effect, typeof(EffectParticle));
+			Prefab("EffectManager.prefabExplosionEffect", typeof(ParticleEffect));
+			Prefab("EffectManager.prefabParticleShutterSmoke", typeof(ParticleEffect));
+			Prefab("EffectManager.prefabPersonEffect", typeof(PersonEffect));
+			Prefab("EffectManager.prefabPieceFxEffect", typeof(PieceFxEffect));
+			Prefab("EffectManager.prefabEnergyEffect", typeof(EnergyEffect));
+			Prefab("EffectManager.prefabPersonBackEffect", typeof(AniEffect));
+			Prefab("EffectManager.prefabBrickEffect", typeof(AniEffect));
+			EngineHost.FieldComponents["InGameInput.objDragProcessor"] = new[] { typeof(DragProcessor) };
+			Prefab("EventManager.prefabBullet", typeof(BulletEvent), typeof(SphereCollider));
+			EngineHost.FieldComponents["BulletEvent.objTrail"] = new[] { typeof(UISprite) };
 			Prefab("InGameInput.prefabLine", typeof(Line));
 			Prefab("InGameInput.prefabBills", typeof(LineBills));
+			// The tutorial popup waits hidden; it takes a tap where it shows no chain to drag, and one
+			// on its item focus.
+			EngineHost.Inactive.Add("PanelPopupTutorial");
+			EngineHost.FieldComponents["PanelPopupTutorial"] = new[] { typeof(BoxCollider) };
+			EngineHost.FieldComponents["PanelPopupTutorial.m_obItemFocus"] = new[] { typeof(BoxCollider) };
+			// The object pool places the pieces on the stage's own field.
+			Action<GameObject[]> link = EngineHost.BeforeAwake;
+			EngineHost.BeforeAwake = roots =>
+			{
+				link(roots);
+				Func<object, string, object> field = (o, name) => o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+				foreach (StageManager stage in roots.Select(go => go.GetComponent<StageManager>()).Where(c => c != null))
+				{
+					FieldManager fields = (FieldManager)field(stage, "field_manager");
+					((ObjectManager)field(stage, "object_manager")).field_Manager = fields;
+					// The input's camera looks at the board from in front of it, as NGUI sets its cameras.
+					((Camera)field(field(stage, "input_manager"), "gameCamera")).nearClipPlane = -10f;
+					// A tile's collider covers it, so a bill's bullet flying over triggers it.
+					((GameObject)field(fields, "prefabTile")).GetComponent<BoxCollider>().size = new Vector3(80f, 80f, 100f);
+				}
+				foreach (EventManager events in roots.Select(go => go.GetComponent<EventManager>()).Where(c => c != null))
+					((GameObject)field(events, "prefabBullet")).GetComponent<SphereCollider>().radius = 10f;
+				// The board's roots lie under NGUI's UIRoot, which scales pixels to the cameras' units.
+				foreach (GameObject go in roots.Where(go => go.name == "StageManager" || go.name == "EventManager" || go.name == "EffectManager"))
+					go.transform.localScale = Vector3.one * (2f / UnityEngine.Screen.height);
+			};
 		}
 
 		// A prefab asset held by a field, with its components.
@@ -171,6 +235,12 @@ namespace GameHost
 			EngineHost.FieldComponents["PanelPopupEventScrach.Cover"] = new[] { typeof(BoxCollider), typeof(ScratchCard) };
 			EngineHost.Inactive.Add("PanelPopupDailyScratch.itemImage");
 			EngineHost.Inactive.Add("PanelPopupEventScrach.itemImage");
+			// The billion rankings' rows, and the ready popup's two goals.
+			EngineHost.FieldComponents["PanelPopupBillionRanking.scroll.itemPrefab"] = new[] { typeof(BillionRankingPlayerItem) };
+			EngineHost.Inactive.Add("PanelPopupBillionRanking.scroll.itemPrefab");
+			EngineHost.FieldComponents["PanelPopupWeeklyRanking.scroll.itemPrefab"] = new[] { typeof(WeeklyRankingPlayerItem) };
+			EngineHost.Inactive.Add("PanelPopupWeeklyRanking.scroll.itemPrefab");
+			EngineHost.ArrayLengths["PanelPopupBillionReady.goals"] = 2;
 			// GCMManager's push server is the game server stand-in.
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (server != null)

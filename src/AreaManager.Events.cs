@@ -292,7 +292,7 @@ public partial class AreaManager
 		stage.stage_id = stage.visible_num = data.target_stage_id;
 		stage.area_id = mSelectedArea;
 		InputManager.Instance.Activate(false);
-		Server.Instance.ReqPlayStartForBillionMode(data.mission_id, OnResPlayStartForBillionMode);
+		Server.Instance.ReqPlayStartForBillionMode(data.mission_id, AccountManager.Instance.GetSelectedStartItems(), OnResPlayStartForBillionMode);
 	}
 
 	private void OnResPlayStartForBillionMode(bool is_success, int error_code, string response_data)

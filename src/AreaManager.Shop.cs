@@ -138,9 +138,10 @@ public partial class AreaManager
 		AccountManager.Instance.SetCash(res.Cash);
 		OutGameUI.Instance.UpdateInfos();
 
-		// A restore goes on with the next product left in the store; its end shows the done message.
+		// A restore goes on with the next product left in the store, in the open shop (the map's or
+		// the stage's); its end shows the done message.
 		if (PanelPopupShop._isProductConsuming)
-			Popup<PanelPopupShop>(OutGameUI.PopupType.Shop).ConsumeRemainProduct();
+			((PanelPopupShop)FindObjectOfType(typeof(PanelPopupShop))).ConsumeRemainProduct();
 		else
 			GlobalUI.Instance.ShowMessagebox(PanelPopupMsg.PopupMsgType.OneButton, Localization.Localize("OK"), Localization.Localize("Msg_Request_Done"), null, null);
 	}

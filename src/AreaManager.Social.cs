@@ -382,10 +382,11 @@ public partial class AreaManager
 			Popup<PanelPopupInvite>(OutGameUI.PopupType.Invite).Show();
 	}
 
+	// The invite popup open on the map, or in a stage.
 	private void OnResFriendsInviteInfo(bool is_success, int error_code, string response_data)
 	{
-		PanelPopupInvite invite = Popup<PanelPopupInvite>(OutGameUI.PopupType.Invite);
-		if (UpdateInviteInfo(is_success, error_code, response_data) && invite.IsActivated())
+		PanelPopupInvite invite = FindObjectOfType(typeof(PanelPopupInvite)) as PanelPopupInvite;
+		if (UpdateInviteInfo(is_success, error_code, response_data) && invite != null && invite.IsActivated())
 			invite.RefreshList();
 	}
 

@@ -13,6 +13,7 @@ public class PanelBottomRanking : UIPopupPanel
     {
         base.OnIn(isFirstCall);
         gameObject.SetActive(false);
+        mIsRankingIn = false;
     }
 
     public void ShowRanking(int stage_id, int money) { ranking.ShowRanking(stage_id, money); }

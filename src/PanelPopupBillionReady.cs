@@ -111,6 +111,7 @@ public class PanelPopupBillionReady : UIPopupDropAniPanel
             gridSort.Reposition();
         }
 
+        prepareItems.Activate(OnItemActivated, false);
         UIPopupPanelManager.Play(this);
     }
 

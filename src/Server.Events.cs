@@ -75,12 +75,13 @@ public partial class Server
 	}
 
 	/// <summary>
-	/// The first play of a day is free; later ones take a heart.
+	/// Spends the start items chosen; the first play of a day is free, later ones take a heart.
 	/// </summary>
-	public void ReqPlayStartForBillionMode(int mission_id, ResponseCallback callback)
+	public void ReqPlayStartForBillionMode(int mission_id, List<int> item_ids, ResponseCallback callback)
 	{
 		Dictionary<string, object> param = new Dictionary<string, object>();
 		param["MissionID"] = mission_id;
+		param["ItemID"] = item_ids;
 		SendRequest("PlayStartForBillionMode", param, callback);
 	}
 

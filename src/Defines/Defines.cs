@@ -38,8 +38,8 @@ namespace Defines
 		GLASS_MODE2 = 1610,
 		GLASS_MODE3 = 1620,
 		SHUTTER_MODE = 1700,
-		// Not board codes: a force type for blasts and a goal type.
-		SPACE_MODE = 1800,
+		// Not board codes: a blast that takes any object (FireObject's filter off) and a goal type.
+		SPACE_MODE = 0,
 		COD_BILLS_MODE = 1900,
 	}
 

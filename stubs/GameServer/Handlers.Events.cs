@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using System.Xml.Linq;
 
 partial class Player
@@ -10,9 +11,6 @@ partial class Player
 	public Dictionary<int, List<string>> StageKeys = new Dictionary<int, List<string>>();
 	public DateTime FreePassEnd;
 	public DateTime LottoDay;
-	public DateTime LoginRewardDay;
-	// Rewards that the next login reports (NotifyRewardInfo).
-	public List<RewardNotice> Rewards = new List<RewardNotice>();
 	// The event scratch card: its state (2, 3, 6, 7; 0 when the event is over), stage and prize.
 	public int ScratchState = 2;
 	public int ScratchStage = 2;
@@ -26,14 +24,6 @@ partial class Player
 	public DateTime BillionPlayDay;
 }
 
-class RewardNotice
-{
-	public int EventType;
-	public int PaymentType;
-	public int ItemID;
-	public int ItemCount;
-}
-
 /// <summary>
 /// A player's best lap of a billion mission in the week starting on Week (a Monday).
 /// </summary>
@@ -42,6 +32,7 @@ class LapRecord
 	public int MissionID;
 	public DateTime Week;
 	public int RabTime;
+	public bool Rewarded;
 	public bool ResetShown;
 }
 
@@ -56,20 +47,21 @@ static partial class Handlers
 	const int ERROR_SCRATCH_STATE = 22;
 	const int ERROR_NO_STAMINA = 23;
 	// PuzzleCommon.eEventType and ePaymentType values.
-	const int EVENT_DELIVER_UNLOCK_KEY = 3, EVENT_BOAST = 6, EVENT_NPC1_OVERTAKE = 15, EVENT_LOTTO = 25, EVENT_LOGIN = 26;
-	const int EVENT_SCRATCH = 29, EVENT_FREE_PASS = 31, EVENT_REWARD_MANAGE = 34;
+	const int EVENT_DELIVER_UNLOCK_KEY = 3, EVENT_BOAST = 6, EVENT_HIGH_RANK_1 = 12, EVENT_NPC1_OVERTAKE = 15, EVENT_LOTTO = 25;
+	const int EVENT_FREE_PASS = 31, EVENT_REWARD_MANAGE = 34;
 	const int PAY_CASH = 0, PAY_SOCIAL_POINT = 1, PAY_STAMINA = 2, PAY_ITEM = 3;
 	// The config's UNLOCK_FRIEND_COUNT and DEFAULT_LAP_TIME (a lap not run, in 1/100 s).
 	const int UNLOCK_FRIEND_COUNT = 3;
 	const int DEFAULT_LAP_TIME = 18000;
 	const int LOTTO_CASH = 3;
-	const int LOGIN_REWARD_CASH = 1;
+	// The cross promotion on offer, the promoted app's id (GAME_SERVER_PROMOTION); none if unset.
+	static readonly string s_promotion = Environment.GetEnvironmentVariable("GAME_SERVER_PROMOTION");
 	// The scratch cards in turn: state, payment type, item, count.
 	static readonly int[][] s_scratchCards = { new[] { 2, PAY_CASH, 0, 3 }, new[] { 3, PAY_ITEM, 4, 1 }, new[] { 6, PAY_CASH, 0, 5 }, new[] { 7, PAY_ITEM, 4, 2 } };
 
 	/// <summary>
-	/// The login's keys of this part. The day's first login gives a reward, and a new player's
-	/// mailbox gets the welcome messages.
+	/// The login's keys of this part. A new player's mailbox gets the welcome messages, and a past
+	/// billion week's top three ranks their reward.
 	/// </summary>
 	static void LoginEvents(Call call, Player player, Dictionary<string, object> reply)
 	{
@@ -82,29 +74,39 @@ static partial class Handlers
 			player.Gifts.Add(new Gift { GiftID = id + 1, EventType = EVENT_REWARD_MANAGE, PaymentType = PAY_STAMINA, ItemCount = 1, GiftSenderUID = "GM", ExpirationTime = DateTime.UtcNow.AddDays(7) });
 			player.Gifts.Add(new Gift { GiftID = id + 2, EventType = EVENT_FREE_PASS, ItemCount = 1, GiftSenderUID = "GM" });
 		}
-		if (player.LoginRewardDay != DateTime.Today)
+		DateTime week = WeekStart(DateTime.Now);
+		List<object> rewards = new List<object>();
+		foreach (LapRecord lap in player.LapRecords.Where(r => r.Week < week && !r.Rewarded))
 		{
-			player.LoginRewardDay = DateTime.Today;
-			player.Cash += LOGIN_REWARD_CASH;
-			player.Rewards.Add(new RewardNotice { EventType = EVENT_LOGIN, PaymentType = PAY_CASH, ItemCount = LOGIN_REWARD_CASH });
+			lap.Rewarded = true;
+			XElement mission = Table(call, "_RefBillionStageData").FirstOrDefault(r => Field(r, "MissionID") == lap.MissionID);
+			int rank = 1 + Laps(call, lap.MissionID, lap.Week, true).Count(l => (int)l["RabTime"] < lap.RabTime)
+				+ Enumerable.Range(1, 4).Count(npc => mission != null && Field(mission, "Npc" + npc) < lap.RabTime);
+			if (mission != null && rank <= 3)
+			{
+				rewards.Add(CashReward(player, EVENT_HIGH_RANK_1 + rank - 1, Field(mission, new[] { "FirstRewardCount", "SecondRewardCount", "ThirdRewardCount" }[rank - 1])));
+			}
 		}
 		reply["Cash"] = player.Cash;
-		reply["NotifyRewardInfo"] = player.Rewards.Select(Notice).ToList();
-		player.Rewards.Clear();
+		reply["NotifyRewardInfo"] = rewards;
 		reply["IsMessageOwn"] = player.Gifts.Count > 0;
 		reply["FreePassRemainTime"] = FreePassRemain(player);
 		reply["TodayLottoState"] = player.LottoDay == DateTime.Today ? 1 : 0;
 		ScratchKeys(player, reply);
-		DateTime week = WeekStart(DateTime.Now);
 		reply["IsBillionWeeklyReset"] = player.LapRecords.Any(r => r.Week < week && !r.ResetShown);
 		reply["IsTodayBillionPlay"] = player.BillionPlayDay == DateTime.Today;
-		reply["CrossPromotionInfo"] = new List<object> { new Dictionary<string, object> { { "PromoCode", "P01" }, { "Category", 0 }, { "CategoryValue", "com.example.othergame" },
-			{ "PromoCheck", true }, { "BannerImgURL", call.BaseUrl + "Patch/promotion.png" }, { "BannerMarketLinkURL", "market://details?id=com.example.othergame" } } };
+		if (s_promotion != null)
+		{
+			reply["CrossPromotionInfo"] = new List<object> { new Dictionary<string, object> { { "PromoCode", "P01" }, { "Category", 0 }, { "CategoryValue", s_promotion },
+				{ "PromoCheck", true }, { "BannerImgURL", call.BaseUrl + "Patch/promotion.png" }, { "BannerMarketLinkURL", "market://details?id=" + s_promotion } } };
+		}
 	}
 
-	static Dictionary<string, object> Notice(RewardNotice r)
+	// Cash given, with its reward notice (NotifyRewardInfo) of event_type.
+	static Dictionary<string, object> CashReward(Player player, int event_type, int cash)
 	{
-		return new Dictionary<string, object> { { "EventType", r.EventType }, { "PaymentType", r.PaymentType }, { "ItemID", r.ItemID }, { "ItemCount", r.ItemCount } };
+		player.Cash += cash;
+		return new Dictionary<string, object> { { "EventType", event_type }, { "PaymentType", PAY_CASH }, { "ItemID", 0 }, { "ItemCount", cash } };
 	}
 
 	static int FreePassRemain(Player player)
@@ -231,10 +233,9 @@ static partial class Handlers
 			return Fail(ERROR_LOTTO_PLAYED);
 
 		player.LottoDay = DateTime.Today;
-		player.Cash += LOTTO_CASH;
 		Dictionary<string, object> reply = new Dictionary<string, object>();
+		reply["NotifyRewardInfo"] = new List<object> { CashReward(player, EVENT_LOTTO, LOTTO_CASH) };
 		reply["Cash"] = player.Cash;
-		reply["NotifyRewardInfo"] = new List<object> { Notice(new RewardNotice { EventType = EVENT_LOTTO, PaymentType = PAY_CASH, ItemCount = LOTTO_CASH }) };
 		return reply;
 	}
 
@@ -342,7 +343,8 @@ static partial class Handlers
 	}
 
 	/// <summary>
-	/// The day's first play is free; later ones take a heart, unless a free pass runs.
+	/// The start items are spent; the day's first play is free, later ones take a heart, unless a
+	/// free pass runs.
 	/// </summary>
 	public static Dictionary<string, object> PlayStartForBillionMode(Call call)
 	{
@@ -358,6 +360,15 @@ static partial class Handlers
 			player.Stamina--;
 		}
 		player.BillionPlayDay = DateTime.Today;
+		JsonElement items;
+		if (call.Param.TryGetProperty("ItemID", out items))
+		{
+			foreach (int item_id in items.EnumerateArray().Select(e => e.GetInt32()))
+			{
+				if (player.Items.ContainsKey(item_id) && --player.Items[item_id] <= 0)
+					player.Items.Remove(item_id);
+			}
+		}
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply["Stamina"] = player.Stamina;
@@ -386,11 +397,7 @@ static partial class Handlers
 			{
 				int npc_time = Field(mission, "Npc" + npc);
 				if (rab_time < npc_time && old >= npc_time)
-				{
-					RewardNotice reward = new RewardNotice { EventType = EVENT_NPC1_OVERTAKE + npc - 1, PaymentType = PAY_CASH, ItemCount = Field(mission, "Npc" + npc + "OverReward") };
-					player.Cash += reward.ItemCount;
-					rewards.Add(Notice(reward));
-				}
+					rewards.Add(CashReward(player, EVENT_NPC1_OVERTAKE + npc - 1, Field(mission, "Npc" + npc + "OverReward")));
 			}
 			if (lap == null)
 				player.LapRecords.Add(lap = new LapRecord { MissionID = mission_id, Week = week, RabTime = rab_time });

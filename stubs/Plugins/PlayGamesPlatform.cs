@@ -1,6 +1,6 @@
 // Stands in for the Google Play Games plug-in: as the engine's Social platform it signs the local
-// player in at once, and keeps the achievement and leaderboard reports sent while signed in; its
-// screens print them.
+// player in at once, and keeps the achievement and leaderboard reports sent while signed in. The
+// sign-in and its screens print to the log.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,7 @@ namespace GooglePlayGames
 		public void Authenticate(Action<bool> callback)
 		{
 			authenticated = true;
+			Debug.Log("PlayGames: signed in");
 			if (callback != null)
 				callback(true);
 		}

@@ -34,12 +34,11 @@ public class iTween : MonoBehaviour
 		Launch(target, Kind.Move, local, local ? trans.localPosition : trans.position, (Vector3)args["position"], args);
 	}
 
+	// Moves by amount along the object's own axes, in world units (iTween's Space.Self).
 	public static void MoveAdd(GameObject target, Hashtable args)
 	{
-		bool local = args["islocal"] is bool && (bool)args["islocal"];
 		Transform trans = target.transform;
-		Vector3 from = local ? trans.localPosition : trans.position;
-		Launch(target, Kind.Move, local, from, from + (Vector3)args["amount"], args);
+		Launch(target, Kind.Move, false, trans.position, trans.position + trans.TransformDirection((Vector3)args["amount"]), args);
 	}
 
 	public static void ScaleTo(GameObject target, Vector3 scale, float time)

@@ -1,11 +1,12 @@
 // Stand-in for the Unity engine: the built-in components and assets. Camera, colliders and Physics
-// really map and hit; audio, animation, particles and trails only hold their state.
+// really map, hit and trigger; audio, animation, particles and trails only hold their state.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -103,6 +104,41 @@ namespace UnityEngine
 					hits.Add(h);
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
+
+		// Trigger messages, after each physics step: an enabled collider whose object has an
+		// OnTriggerEnter gets it once for each enabled collider it comes to overlap (world bounds).
+		static HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
+		static readonly Dictionary<Type, bool> s_triggered = new Dictionary<Type, bool>();
+		internal static void SendTriggers()
+		{
+			Collider[] all = (Collider[])Object.FindObjectsOfType(typeof(Collider));
+			HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+			foreach (Collider a in all)
+			{
+				if (!a.gameObject.GetComponents<MonoBehaviour>().Any(m => HasTrigger(m.GetType())))
+					continue;
+				foreach (Collider b in all)
+				{
+					if (!a.enabled || !b.enabled || b.gameObject == a.gameObject || !Overlap(a.WorldBounds(), b.WorldBounds()))
+						continue;
+					touching.Add((a, b));
+					if (!s_touching.Contains((a, b)))
+						a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+			s_touching = touching;
+		}
+		static bool HasTrigger(Type t)
+		{
+			if (!s_triggered.TryGetValue(t, out bool has))
+				s_triggered[t] = has = t.GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null;
+			return has;
+		}
+		static bool Overlap(Bounds a, Bounds b)
+		{
+			Vector3 d = a.center - b.center, e = a.extents + b.extents;
+			return Math.Abs(d.x) <= e.x && Math.Abs(d.y) <= e.y && Math.Abs(d.z) <= e.z;
+		}
 	}
 
 	public class Collider : Component
@@ -120,6 +156,7 @@ namespace UnityEngine
 			return true;
 		}
 		internal virtual bool HitTest(Ray ray, out float t, out Vector2 uv) { t = 0f; uv = Vector2.zero; return false; }
+		internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
 	}
 
 	public class BoxCollider : Collider
@@ -153,6 +190,11 @@ namespace UnityEngine
 			uv = new Vector2(size.x != 0f ? (p.x - min.x) / size.x : 0f, size.y != 0f ? (p.y - min.y) / size.y : 0f);
 			return true;
 		}
+		internal override Bounds WorldBounds()
+		{
+			Vector3 e = Vector3.Scale(size, transform.lossyScale);
+			return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(e.x), Math.Abs(e.y), Math.Abs(e.z)));
+		}
 	}
 
 	public class SphereCollider : Collider
@@ -170,6 +212,12 @@ namespace UnityEngine
 			if (t < 0f && disc >= 0f)
 				t = oc.sqrMagnitude <= r * r ? 0f : -1f;
 			return t >= 0f;
+		}
+		internal override Bounds WorldBounds()
+		{
+			Vector3 s = transform.lossyScale;
+			float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+			return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
 		}
 	}
 
@@ -229,6 +277,8 @@ namespace UnityEngine
 		{
 			get
 			{
+				// A clip name that a prefab would give and none does: the unnamed clip.
+				name = name ?? "";
 				if (!m_states.TryGetValue(name, out AnimationState s))
 					m_states[name] = s = new AnimationState { name = name, clip = clip != null && clip.name == name ? clip : null, wrapMode = wrapMode };
 				return s;

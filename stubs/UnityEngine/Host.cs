@@ -34,6 +34,8 @@ namespace UnityEngine
 		public static Dictionary<string, Type> PrefabTypes = new Dictionary<string, Type>();
 		// Runs on a built scene's roots after their fields are filled and before Awake.
 		public static Action<GameObject[]> BeforeAwake;
+		// Runs on a prefab asset made for Resources.Load: the values its file would set.
+		public static Action<GameObject> PrefabMade;
 		public static bool QuitRequested;
 		public static int PendingRequests { get { return WWW.s_pending; } }
 
@@ -43,7 +45,9 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 screenPosition, bool buttonDown) { Input.SetMouse(screenPosition, buttonDown); }
 		public static void SetKey(KeyCode key, bool down) { Input.SetKey(key, down); }
 		public static void SendApplicationPause(bool paused) { Runtime.SendApplicationPause(paused); }
-		public static void Reset() { Runtime.Reset(); }
+		// A new player run in the same process (tests); AfterReset lets the caller reset more.
+		public static Action AfterReset;
+		public static void Reset() { Runtime.Reset(); if (AfterReset != null) AfterReset(); }
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		internal static string Folder(string name)

@@ -676,11 +676,17 @@ namespace UnityEngine
 			if (t != null)
 			{
 				Component c = AddComponent(go, t, false);
+				// The prefab's other components are named in EngineHost.FieldComponents under its name.
+				if (EngineHost.FieldComponents.TryGetValue(name, out Type[] more))
+					foreach (Type m in more)
+						AddComponent(go, m, false);
 				foreach (Component k in go.m_components.ToArray())
 					if (!IsEngine(k.GetType()))
 						Fill(k, new List<Component> { c }, 0, new List<Type> { k.GetType() });
 			}
 			s_assetMode--;
+			if (EngineHost.PrefabMade != null)
+				EngineHost.PrefabMade(go);
 			return go;
 		}
 
@@ -710,6 +716,7 @@ namespace UnityEngine
 				Time.s_inFixed = true;
 				RunMessage("FixedUpdate");
 				Time.s_inFixed = false;
+				Physics.SendTriggers();
 			}
 			RunMessage("Update");
 

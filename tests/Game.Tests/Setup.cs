@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +13,26 @@ namespace Game.Tests
 {
 	static class Setup
 	{
+		// Each EngineHost.Reset stands for a new player process: the static fields of the game and of
+		// its libraries go back to the values their initializers gave them.
+		static readonly List<KeyValuePair<FieldInfo, object>> s_statics = new List<KeyValuePair<FieldInfo, object>>();
+
+		[ModuleInitializer]
+		internal static void Init()
+		{
+			foreach (string name in new[] { "Game", "NGUI", "Plugins" })
+				foreach (Type t in Assembly.Load(name).GetTypes())
+				{
+					if (t.IsGenericTypeDefinition)
+						continue;
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							s_statics.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+				}
+			EngineHost.AfterReset = () => s_statics.ForEach(kv => kv.Key.SetValue(null, kv.Value));
+		}
+
 		// The repository holding this file, wherever the build put the tests.
 		public static readonly string Repo = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(ThisFile()), "..", ".."));
 

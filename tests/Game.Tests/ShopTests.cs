@@ -95,5 +95,27 @@ namespace Game.Tests
 				Assert.False(PlayerPrefs.HasKey("CggI_tXHmwoQAhAD"));
 			}
 		}
+
+		[Fact]
+		public void AnUnpaidPurchaseAddsNoCashAndAnItemPastTheCashIsRefusedWithTheShop()
+		{
+			using (Game game = new Game())
+			{
+				int cash = AccountManager.Instance.MainPlayer.cash.Value;
+				AreaManager.Instance.ProcessBuyCashStep1("cash_10");
+				game.Host.Wait(1);
+				Assert.Equal(cash, AccountManager.Instance.MainPlayer.cash.Value);
+				Assert.Equal("Purchase failed", game.Host.Find("UICamera/PanelPopupMsg(Clone)/labelTitle").GetComponent<UILabel>().text);
+				game.Host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
+
+				// Three of item 6 cost 15.
+				AreaManager.Instance.ProcessBuyItem(6, 2);
+				game.Host.Wait(1);
+				game.Host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
+				Assert.Equal(cash, AccountManager.Instance.MainPlayer.cash.Value);
+				Assert.Null(AccountManager.Instance.GetItem(6));
+				Assert.NotNull(game.Host.Find("OutGameUI/m_outGameTransform/PanelPopupShop(Clone)/scroll"));
+			}
+		}
 	}
 }
