@@ -20,7 +20,8 @@ namespace GameHost
 				new SceneObject("OutGameUI", typeof(OutGameUI)), new SceneObject("AreaManager", typeof(AreaManager)),
 				new SceneObject("InGameUI", typeof(InGameUI)), new SceneObject("StageManager", typeof(StageManager)),
 				new SceneObject("EventManager", typeof(EventManager)), new SceneObject("EffectManager", typeof(EffectManager)),
-				new SceneObject("InputManager", typeof(InputManager)), new SceneObject("FadeProcess", typeof(FadeProcess)) } },
+				new SceneObject("InputManager", typeof(InputManager)), new SceneObject("FadeProcess", typeof(FadeProcess)),
+				new SceneObject("LocalPushManager", typeof(LocalPushManager)) } },
 		};
 
 		public static void Install()
@@ -222,7 +223,6 @@ namespace GameHost
 
 		static void Events()
 		{
-			Roots["Game"] = Roots["Game"].Append(new SceneObject("LocalPushManager", typeof(LocalPushManager))).ToArray();
 			EngineHost.PrefabTypes["PanelPopupScratch"] = typeof(PanelPopupEventScrach);
 			EngineHost.FieldComponents["PanelPopupMsgBox.btnMsg"] = new[] { typeof(MsgBoxTab) };
 			EngineHost.FieldComponents["PanelPopupMsgBox.btnGift"] = new[] { typeof(MsgBoxTab) };
