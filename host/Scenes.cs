@@ -110,6 +110,7 @@ namespace GameHost
 		{
 			// The ready popup: three stars, three goal lines.
 			EngineHost.ArrayLengths["PanelPopupReady.objGainedStar"] = 3;
+			EngineHost.FieldComponents["PanelPopupReady.objGainedStar"] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["PanelPopupReady.goals"] = 3;
 			// The stage's goal popup lists up to four goals; the result popup three it missed.
 			EngineHost.ArrayLengths["PanelPopupStageGoal.goalItems"] = 4;
@@ -117,6 +118,8 @@ namespace GameHost
 			EngineHost.Inactive.Add("GoalItem");
 			// Scores show as digit sprites.
 			EngineHost.ArrayLengths["CountDisplay.sprNums"] = 7;
+			// The rate popup waits hidden until a result shows it.
+			EngineHost.Inactive.Add("PanelPopupRate");
 			// The result popup's three stars, each with its particles.
 			EngineHost.ArrayLengths["PanelPopupSuccess.objStars"] = 3;
 			EngineHost.FieldComponents["PanelPopupSuccess.objStars"] = new[] { typeof(UISprite) };
@@ -168,6 +171,7 @@ namespace GameHost
 			EngineHost.Inactive.Add("PanelPopupTutorial");
 			EngineHost.FieldComponents["PanelPopupTutorial"] = new[] { typeof(BoxCollider) };
 			EngineHost.FieldComponents["PanelPopupTutorial.m_obItemFocus"] = new[] { typeof(BoxCollider) };
+			EngineHost.FieldComponents["PanelPopupTutorial.indicator"] = new[] { typeof(UISprite) };
 			// The object pool places the pieces on the stage's own field.
 			Action<GameObject[]> link = EngineHost.BeforeAwake;
 			EngineHost.BeforeAwake = roots =>

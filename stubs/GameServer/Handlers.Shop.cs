@@ -185,7 +185,7 @@ static partial class Handlers
 		}
 		player.AdvertisingStaminaCnt++;
 		// eEventType_RewardManage, ePaymentType_Stamina
-		player.Gifts.Add(new Gift { GiftID = DateTime.UtcNow.Ticks, EventType = 34, PaymentType = 2, ItemCount = 1, ExpirationTime = DateTime.UtcNow.AddDays(7) });
+		player.Gifts.Add(new Gift { GiftID = DateTime.UtcNow.Ticks, EventType = 34, PaymentType = 2, ItemCount = 1, GiftSenderUID = "GM", ExpirationTime = DateTime.UtcNow.AddDays(7) });
 		reply["AdvertisingStaminaCnt"] = player.AdvertisingStaminaCnt;
 		reply["IsMessageOwn"] = true;
 	}
