@@ -336,7 +336,8 @@ namespace GameHost
 				new PhaseManager.PhaseInfo { type = CommonDefine.Phase.Worldmap, phase = root("PhaseWorldmap").GetComponent<PhaseBase>() },
 				new PhaseManager.PhaseInfo { type = CommonDefine.Phase.Play, phase = root("PhasePlay").GetComponent<PhaseBase>() },
 			};
-			Set(root("PhaseWorldmap").GetComponent<PhaseWorldmap>(), "objWorldmaps", new[] { root("OutGameUI"), root("AreaManager") });
+			// OutGameUI stays on in play: a failed stage's help request opens its friends popup.
+			Set(root("PhaseWorldmap").GetComponent<PhaseWorldmap>(), "objWorldmaps", new[] { root("AreaManager") });
 			Set(root("PhasePlay").GetComponent<PhasePlay>(), "objGames", new[] { root("InGameUI"), root("StageManager") });
 			Set(root("FadeProcess").GetComponent<FadeProcess>(), "objSelf", root("FadeProcess"));
 			// One ranking strip: the one the map's panel slides.

@@ -82,8 +82,10 @@ public partial class AreaManager
 		switch (data.event_type)
 		{
 		case PuzzleCommon.eEventType.eEventType_RequestStaminaChoking:
+			ProcessResponseChoking(data);
+			return;
 		case PuzzleCommon.eEventType.eEventType_RequestUnLockStage:
-			// TODO(issue 23, 19): a friend's request for a heart (ResResponseChoking) or a key (ResFriendResponseToUnLock).
+			ProcessResponseToUnlock(data);
 			return;
 		case PuzzleCommon.eEventType.eEventType_RewarStaminaFreePass:
 			Server.Instance.ReqReceiveStaminaFreePass(data.gift_id, OnResReceiveStaminaFreePass);

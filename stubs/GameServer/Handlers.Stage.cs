@@ -105,7 +105,7 @@ static partial class Handlers
 	}
 
 	/// <summary>
-	/// A video watched, by PuzzleCommon.eAdvertisingType: 1 a heart, 2 a continue (counted).
+	/// A video watched, by PuzzleCommon.eAdvertisingType: 0 an unlock, 1 a heart, 2 a continue (counted).
 	/// </summary>
 	public static Dictionary<string, object> RewardAdvertising(Call call)
 	{
@@ -113,6 +113,9 @@ static partial class Handlers
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		switch (call.Int("AdvertisingType"))
 		{
+		case 0:
+			RewardUnlockAdvertising(call, reply);
+			break;
 		case 1:
 			RewardStaminaAdvertising(player, reply);
 			break;
