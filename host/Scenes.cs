@@ -213,6 +213,7 @@ namespace GameHost
 			EngineHost.FieldComponents["PreCashItem.objSocialPoint"] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["InGameTop.items"] = 5;
 			EngineHost.ArrayLengths["PanelPopupSelectDirection.btnDirs"] = (int)Defines.Direction.MAX;
+			EngineHost.FieldComponents["PanelPopupSelectDirection.btnDirs"] = new[] { typeof(BoxCollider) };
 			EngineHost.BeforeAwake += roots =>
 			{
 				InGameTop top = roots.SelectMany(go => go.GetComponentsInChildren<InGameTop>(true)).FirstOrDefault();

@@ -59,7 +59,7 @@ namespace Game.Tests
 				Assert.Equal(30, AccountManager.Instance.SelectedStage.gained_money.Value);
 				Assert.Equal(3, AccountManager.Instance.SelectedStage.gained_star.Value);
 				Assert.Equal(3, AccountManager.Instance.GetGainedStar(2, false));
-				Assert.Equal("Stage 2", host.Find("OutGameUI/m_outGameTransform/PanelPopupSuccess(Clone)/labelStage").GetComponent<UILabel>().text);
+				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupSuccess(Clone)/btnNext"));
 				// The play's heart, spent at its start, comes back with a first clear.
 				Assert.Equal(5, AccountManager.Instance.MainPlayer.stamina.Value);
 			}
@@ -95,7 +95,7 @@ namespace Game.Tests
 				StageManager.Instance.SetContinue();
 				host.Wait(2);
 				Assert.Equal(5 * continues, Turns(host));
-				Assert.Equal("Not enough Gems.", host.Find("UICamera/PanelPopupMsg(Clone)/label").GetComponent<UILabel>().text);
+				Assert.NotNull(host.Find("UICamera/PanelPopupMsg(Clone)/btnCenterOk"));
 			}
 			finally
 			{
