@@ -76,20 +76,17 @@ namespace GameHost
 				info.ArgumentList.Add(arg);
 			info.RedirectStandardOutput = true;
 			Process p = Process.Start(info);
-			p.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (log) log.WriteLine(e.Data); };
-			p.BeginOutputReadLine();
-			for (int i = 0; i < 200 && !p.HasExited; ++i)
+			// Its first line says it listens. (Probing the port with a connection could connect the
+			// probe to itself on this machine's loopback and take the port from the server.)
+			System.Threading.ManualResetEventSlim listening = new System.Threading.ManualResetEventSlim();
+			p.OutputDataReceived += (sender, e) =>
 			{
-				try
-				{
-					using (new System.Net.Sockets.TcpClient("127.0.0.1", port))
-						return p;
-				}
-				catch (System.Net.Sockets.SocketException)
-				{
-					System.Threading.Thread.Sleep(50);
-				}
-			}
+				listening.Set();
+				if (e.Data != null)
+					lock (log) log.WriteLine(e.Data);
+			};
+			p.BeginOutputReadLine();
+			listening.Wait(20000);
 			return p;
 		}
 

@@ -7,7 +7,8 @@ using System.Collections.Generic;
 /// </summary>
 public partial class AreaManager
 {
-	// A paid product whose second step the server has not taken yet; the shop's restore button sends it again.
+	// A paid product whose second step the server has not taken yet; the shop's restore button
+	// sends it again.
 	private const string PREFS_PURCHASE_SKU = "CggI_tXHmwoQAhAD";
 	private const string PREFS_PURCHASE_RECEIPT = "CggI_tXHmwoQAhAE";
 
@@ -39,6 +40,9 @@ public partial class AreaManager
 		AccountManager.Instance.SetSocialPoint(res.SocialPoint);
 		AccountManager.Instance.UpdateInventory(res.UserInventory);
 		OutGameUI.Instance.UpdateInfos();
+		// The open ready popup's pre-game items show the bought one, checked.
+		foreach (PrepareItems items in FindObjectsOfType(typeof(PrepareItems)))
+			items.UpdateData();
 
 		ItemShopData shop_data = InfoManager.Instance.GetItemShopData(res.ShopIndex, res.ShopSubIndex);
 		string item_name = Localization.Localize(InfoManager.Instance.GetCashItem(shop_data.item_id).name);

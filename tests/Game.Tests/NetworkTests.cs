@@ -30,15 +30,11 @@ namespace Game.Tests
 		public void VersionCheckBelowTheServersMinimumFailsWithTheLowClientVersionCode()
 		{
 			string run = Setup.PatchedRunFolder();
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
-			free.Stop();
-			Process server = Program.StartServer(port, Path.Combine(Setup.Repo, "data"), Path.Combine(run, "server-state"), "--min-client-version", (ClientVersion.Version + 1).ToString());
+			Process server = Setup.StartServer(run, out string url, "--min-client-version", (ClientVersion.Version + 1).ToString());
 			try
 			{
 				int code = -1;
-				Server.Instance.SetBaseUrl("http://127.0.0.1:" + port + "/");
+				Server.Instance.SetBaseUrl(url);
 				Server.Instance.ReqVersionCheck("", ClientVersion.Version, 0, (ok, error_code, data) => code = error_code);
 				for (int i = 0; i < 100 && code < 0; ++i)
 				{

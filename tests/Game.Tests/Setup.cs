@@ -38,6 +38,23 @@ namespace Game.Tests
 
 		static string ThisFile([System.Runtime.CompilerServices.CallerFilePath] string path = "") { return path; }
 
+		// The game server stand-in for a test's run, on a free port. A port that the system hands out
+		// again while the last server's connections still hold it can't be bound: then another.
+		public static System.Diagnostics.Process StartServer(string run, out string url, params string[] extra)
+		{
+			while (true)
+			{
+				System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+				free.Start();
+				int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+				free.Stop();
+				System.Diagnostics.Process server = GameHost.Program.StartServer(port, Path.Combine(Repo, "data"), Path.Combine(run, "server-state"), extra);
+				url = "http://127.0.0.1:" + port + "/";
+				if (!server.HasExited)
+					return server;
+			}
+		}
+
 		// A fresh run folder whose cache holds the resource patch, as the title's patch step leaves it.
 		public static string PatchedRunFolder()
 		{

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using GameHost;
 using UnityEngine;
 using Xunit;
@@ -13,39 +9,8 @@ namespace Game.Tests
 {
 	public class ShopTests
 	{
-		// The game from its start to the world map, on the game server stand-in.
-		sealed class Game : IDisposable
-		{
-			public readonly Host Host;
-			readonly Process mServer;
-
-			public Game()
-			{
-				string run = Setup.PatchedRunFolder();
-				string data = Path.Combine(Setup.Repo, "data");
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				int port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-				mServer = GameHost.Program.StartServer(port, data, Path.Combine(run, "server-state"));
-				Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/");
-				Server.Instance.SetBaseUrl("http://127.0.0.1:" + port + "/");
-				Host = new Host(run, data);
-				Host.Start();
-				Host.Wait(4);
-				Host.Execute("click TitleScene/panelTitle/btnStart");
-				Host.Wait(6);
-			}
-
-			public void Dispose()
-			{
-				mServer.Kill();
-				foreach (GameObject go in EngineHost.RootObjects.ToList())
-					UnityEngine.Object.DestroyImmediate(go);
-			}
-		}
-
-		static void LoadTables()
+		[Fact]
+		public void PanelStaminaRefillsAHeartEachRefreshTimeUpToTheCap()
 		{
 			Setup.PatchedRunFolder();
 			InfoManager.Instance.Clear();
@@ -53,12 +18,6 @@ namespace Game.Tests
 			InfoManager.Instance.GetLoadingFuncs(ref loaders);
 			foreach (Defines.VoidDelegate load in loaders)
 				load();
-		}
-
-		[Fact]
-		public void PanelStaminaRefillsAHeartEachRefreshTimeUpToTheCap()
-		{
-			LoadTables();
 			EventGameManager.Instance.Clear();
 			Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
 			player.max_stamina.Value = 5;
@@ -82,39 +41,87 @@ namespace Game.Tests
 		[Fact]
 		public void APurchaseTheStoreCompletesGivesItsCashThroughStep2()
 		{
-			using (Game game = new Game())
+			Host host = StartTests.StartGame(out Process server);
+			try
 			{
 				int cash = AccountManager.Instance.MainPlayer.cash.Value;
 				InAppManager.SetPurchase("cash_50");
 
 				AreaManager.Instance.ProcessBuyCashStep1("cash_50");
-				game.Host.Wait(1);
+				host.Wait(1);
 
 				// 50 and the running event's 10.
 				Assert.Equal(cash + 60, AccountManager.Instance.MainPlayer.cash.Value);
 				Assert.False(PlayerPrefs.HasKey("CggI_tXHmwoQAhAD"));
+			}
+			finally
+			{
+				StartTests.EndGame(server);
 			}
 		}
 
 		[Fact]
 		public void AnUnpaidPurchaseAddsNoCashAndAnItemPastTheCashIsRefusedWithTheShop()
 		{
-			using (Game game = new Game())
+			Host host = StartTests.StartGame(out Process server);
+			try
 			{
 				int cash = AccountManager.Instance.MainPlayer.cash.Value;
 				AreaManager.Instance.ProcessBuyCashStep1("cash_10");
-				game.Host.Wait(1);
+				host.Wait(1);
 				Assert.Equal(cash, AccountManager.Instance.MainPlayer.cash.Value);
-				Assert.Equal("Purchase failed", game.Host.Find("UICamera/PanelPopupMsg(Clone)/labelTitle").GetComponent<UILabel>().text);
-				game.Host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
+				Assert.Equal("Purchase failed", host.Find("UICamera/PanelPopupMsg(Clone)/labelTitle").GetComponent<UILabel>().text);
+				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
 
 				// Three of item 6 cost 15.
 				AreaManager.Instance.ProcessBuyItem(6, 2);
-				game.Host.Wait(1);
-				game.Host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
+				host.Wait(1);
+				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
 				Assert.Equal(cash, AccountManager.Instance.MainPlayer.cash.Value);
 				Assert.Null(AccountManager.Instance.GetItem(6));
-				Assert.NotNull(game.Host.Find("OutGameUI/m_outGameTransform/PanelPopupShop(Clone)/scroll"));
+				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupShop(Clone)/scroll"));
+			}
+			finally
+			{
+				StartTests.EndGame(server);
+			}
+		}
+
+		// Stage 1's tutorial chain leaves a bill on tile 18; the bill item, bought in play, fires it.
+		[Fact]
+		public void AnItemBoughtInPlayIsUsedOnATileThroughTheServer()
+		{
+			const string TILES = "StageManager/field_manager/objTileParent/prefabTile(Clone)";
+			Host host = StartTests.StartGame(out Process server);
+			try
+			{
+				Defines.SelectedStageRecordData stage = AccountManager.Instance.SelectedStage;
+				stage.Clear();
+				stage.stage_id = stage.visible_num = 1;
+				AreaManager.Instance.ProcessStartGame(true);
+				host.Wait(4);
+				host.Execute("click PhasePlay/m_inGameGransform/PanelPopupStageGoal(Clone)");
+				host.Wait(3);
+				host.Execute("drag " + TILES + "#3 " + TILES + "#8 " + TILES + "#13 " + TILES + "#18");
+				host.Wait(4);
+				host.Execute("click InGameUI/m_inGameGransform/PanelPopupTutorial(Clone)");
+				host.Wait(4);
+				StageManager.Instance.ProcessBuyItem(7, 1);
+				host.Wait(1);
+				Assert.Equal(1, AccountManager.Instance.GetItem(7).count.Value);
+
+				Assert.True(StageManager.Instance.UseInputItems(7));
+				host.Wait(1);
+				host.Execute("click " + TILES + "#18");
+				host.Wait(6);
+
+				Assert.Equal(0, AccountManager.Instance.GetItem(7).count.Value);
+				Assert.Empty(BaseObject.objectManager.GetPieces(p => p.Upgrade != Defines.CoinUpgrade.Coin));
+				Assert.Equal(StageManager.PlayStep.WaitInput, StageManager.Instance.GetCurrentState());
+			}
+			finally
+			{
+				StartTests.EndGame(server);
 			}
 		}
 	}

@@ -18,11 +18,7 @@ namespace Game.Tests
 			EngineHost.Reset();
 			string run = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
 			string data = Path.Combine(Setup.Repo, "data");
-			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-			free.Start();
-			string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-			free.Stop();
-			server = Program.StartServer(new Uri(url).Port, data, Path.Combine(run, "server-state"));
+			server = Setup.StartServer(run, out string url);
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 			Server.Instance.SetBaseUrl(url);
 			Host host = new Host(run, data);
