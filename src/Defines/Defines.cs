@@ -75,7 +75,8 @@ namespace Defines
 		Green,
 		Blue,
 		Red,
-		ALL,
+		// The colour change item casts 10 to a colour (StageManager.ProcessUseItem(10)).
+		ALL = 10,
 		MAX,
 	}
 
