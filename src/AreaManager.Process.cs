@@ -9,13 +9,25 @@ public partial class AreaManager
 {
 	#region play
 
-	// Closes the rate popup and goes on with the result it came from.
+	// Closes the rate popup and goes on with the result it came from; the review's reward comes
+	// once.
 	public void ProcessReview()
 	{
 		PanelPopupRate rate = Popup<PanelPopupRate>(OutGameUI.PopupType.Rate);
 		ExeResultProcess(rate.FromLayerValue, rate.DlgArgument);
 		rate.Close();
-		// TODO(issue 16): ReqWriteReview; ResWriteReview gives the review reward.
+		if (!AccountManager.Instance.MainPlayer.isGetReviewReward)
+			Server.Instance.ReqWriteReview(OnResWriteReview);
+	}
+
+	private void OnResWriteReview(bool is_success, int error_code, string response_data)
+	{
+		NetCommon.ResWriteReview res = ReadRes(new NetCommon.ResWriteReview(), is_success, error_code, response_data) as NetCommon.ResWriteReview;
+		if (res == null)
+			return;
+		AccountManager.Instance.MainPlayer.isGetReviewReward = true;
+		AccountManager.Instance.MainPlayer.cash.Value = res.Cash;
+		OutGameUI.Instance.UpdateInfos();
 	}
 
 	#endregion

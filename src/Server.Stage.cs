@@ -4,6 +4,14 @@ public partial class Server
 {
 	#region Stage
 	/// <summary>
+	/// The review written; the reply gives its reward.
+	/// </summary>
+	public void ReqWriteReview(ResponseCallback callback)
+	{
+		SendRequest("WriteReview", new Dictionary<string, object>(), callback);
+	}
+
+	/// <summary>
 	/// Before a stage: the friends' records on it (friend_uids, those who reached it).
 	/// </summary>
 	public void ReqPrepareStage(int stage_id, List<string> friend_uids, ResponseCallback callback)

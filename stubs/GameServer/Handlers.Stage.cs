@@ -7,6 +7,7 @@ partial class Player
 {
 	public DateTime StaminaRefreshTime;
 	public int AdvertisingGamePlayCnt;
+	public bool ReviewRewarded;
 }
 
 /// <summary>
@@ -94,6 +95,8 @@ static partial class Handlers
 		return reply;
 	}
 
+	const int REVIEW_REWARD = 5;
+
 	public static Dictionary<string, object> PlayContinue(Call call)
 	{
 		Player player = call.Player;
@@ -102,6 +105,18 @@ static partial class Handlers
 
 		player.Cash -= CONTINUE_PRICE;
 		return new Dictionary<string, object> { { "Cash", player.Cash }, { "SocialPoint", player.SocialPoint } };
+	}
+
+	/// <summary>
+	/// A review written: its cash reward, once.
+	/// </summary>
+	public static Dictionary<string, object> WriteReview(Call call)
+	{
+		Player player = call.Player;
+		if (!player.ReviewRewarded)
+			player.Cash += REVIEW_REWARD;
+		player.ReviewRewarded = true;
+		return new Dictionary<string, object> { { "Cash", player.Cash } };
 	}
 
 	/// <summary>

@@ -97,6 +97,7 @@ static partial class Handlers
 		reply["SocialPoint"] = player.SocialPoint;
 		reply["PushOnOff"] = player.PushOnOff;
 		reply["IsFacebookLike"] = player.FacebookLike;
+		reply["IsReviewReward"] = player.ReviewRewarded;
 		reply["Level"] = 1;
 		reply["AdvertisingStaminaCnt"] = player.AdvertisingDay == DateTime.Today ? player.AdvertisingStaminaCnt : 0;
 		reply["EventInfo"] = CashEvents();
