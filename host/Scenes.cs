@@ -29,6 +29,22 @@ namespace GameHost
 			EngineHost.SceneBuilder = name => EngineHost.CreateSceneObjects(Roots[name]);
 			// Popups wait hidden in the scenes until they are shown.
 			EngineHost.Inactive.Add("UIPopupPanel");
+			// A checkbox tells the popup that its prefab names of a change: the mailbox's and the
+			// shop's tabs.
+			EngineHost.Empty.Add("UICheckbox.eventReceiver");
+			EngineHost.PrefabMade = go =>
+			{
+				foreach (string[] tab in new[] { new[] { "PanelPopupMsgBox", "btnMsg", "OnMsgActivate" }, new[] { "PanelPopupMsgBox", "btnGift", "OnGiftActivate" },
+					new[] { "PanelPopupShop", "btnCash", "OnCashActivate" }, new[] { "PanelPopupShop", "btnHeart", "OnHeartActivate" } })
+				{
+					MonoBehaviour popup = go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == tab[0]);
+					if (popup == null)
+						continue;
+					UICheckbox box = (UICheckbox)popup.GetType().GetField(tab[1], BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
+					box.eventReceiver = go;
+					box.functionName = tab[2];
+				}
+			};
 			EngineHost.BeforeAwake = Link;
 			Title();
 			Worldmap();
@@ -229,8 +245,6 @@ namespace GameHost
 		static void Events()
 		{
 			EngineHost.PrefabTypes["PanelPopupScratch"] = typeof(PanelPopupEventScrach);
-			EngineHost.FieldComponents["PanelPopupMsgBox.btnMsg"] = new[] { typeof(MsgBoxTab) };
-			EngineHost.FieldComponents["PanelPopupMsgBox.btnGift"] = new[] { typeof(MsgBoxTab) };
 			EngineHost.FieldComponents["PanelPopupMsgBox.scroll.itemPrefab"] = new[] { typeof(MsgboxMessageItem) };
 			EngineHost.Inactive.Add("PanelPopupMsgBox.scroll.itemPrefab");
 			// The mail button's badge.
@@ -250,16 +264,6 @@ namespace GameHost
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (server != null)
 				EngineHost.HostMap["push.example"] = new Uri(server).Authority;
-		}
-
-		// A mailbox tab: tells the popup its checkbox's new state, as the prefab's checkbox eventReceiver
-		// and functionName do.
-		public class MsgBoxTab : MonoBehaviour
-		{
-			void OnClick()
-			{
-				SendMessageUpwards(name == "btnMsg" ? "OnMsgActivate" : "OnGiftActivate", GetComponent<UICheckbox>().isChecked, SendMessageOptions.DontRequireReceiver);
-			}
 		}
 
 		// A scratch card as its prefab has it. The cover is on the "ScrachMove" layer, the size of its

@@ -60,14 +60,28 @@ public class UIButton : MonoBehaviour
 public class UICheckbox : MonoBehaviour
 {
 	[SerializeField] bool mChecked = true;
+	// Who hears of a change, and by which message, as the prefab sets them.
+	public GameObject eventReceiver;
+	public string functionName = "OnActivate";
 
-	public bool isChecked { get { return mChecked; } set { mChecked = value; } }
+	public bool isChecked
+	{
+		get { return mChecked; }
+		set
+		{
+			if (mChecked == value)
+				return;
+			mChecked = value;
+			if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
+				eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
+		}
+	}
 
 	// Runs before the UIEventListener added later, so its handler sees the new state.
 	void OnClick()
 	{
 		if (enabled)
-			mChecked = !mChecked;
+			isChecked = !mChecked;
 	}
 }
 
