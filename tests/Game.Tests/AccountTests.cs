@@ -1,4 +1,5 @@
-using System.Reflection;
+using System.Diagnostics;
+using GameHost;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
@@ -7,26 +8,37 @@ namespace Game.Tests
 {
 	public class AccountTests
 	{
+		// A guest back at the title signs in with the Facebook id of another player: the found
+		// account is offered, and its Load logs in as that account.
 		[Fact]
-		public void FacebookIdOfAnotherAccountIsHeldAndOfferedToLoad()
+		public void FacebookLoginFromTheTitleOffersTheFoundAccountAndLoadsIt()
 		{
-			Setup.PatchedRunFolder();
-			AccountManager.Instance.SaveMainPlayerPID(3);
-			AccountManager.Instance.SetTempUID(0);
-			GameObject go = EngineHost.CreateSceneObjects(new SceneObject("TitleScene", typeof(TitleScene)))[0];
+			Host host = StartTests.StartGame(out Process server);
 			try
 			{
-				typeof(TitleScene).GetMethod("OnIsExistPlatformUser", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(go.GetComponent<TitleScene>(),
-					new object[] { true, 0, "{\"resultcode\":0,\"IsExistUser\":true,\"UserID\":7,\"LastStageNum\":2,\"NickName\":\"Ann\"}" });
+				Server.Instance.ReqRegister("100", "100", "Ann", eLoginType.eLoginType_Facebook, "", true, null);
+				host.Wait(1);
+				FB.User = "100:Ann";
+				GlobalUI.Instance.OnResetScene(false, 0f);
+				host.Wait(4);
 
-				PanelPopupUserDataFound popup = go.GetComponentsInChildren<PanelPopupUserDataFound>(true)[0];
-				Assert.True(popup.gameObject.activeSelf);
-				Assert.Equal(7, AccountManager.Instance.GetTempUID());
-				Assert.Equal(3, AccountManager.Instance.GetMainPlayerPID());
+				host.Execute("click TitleScene/panelTitle/btnFacebookLogin");
+				host.Wait(4);
+				Assert.Equal(2, AccountManager.Instance.GetTempUID());
+				Assert.Equal(1, AccountManager.Instance.GetMainPlayerPID());
+				host.Execute("click TitleScene/panelUserDataReplace/m_btnLoad");
+				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnOk");
+				host.Wait(6);
+
+				Assert.Equal(CommonDefine.Phase.Worldmap, PhaseManager.Instance.CurrentPhase);
+				Assert.Equal(2, AccountManager.Instance.GetMainPlayerPID());
+				Assert.Equal(1, AccountManager.Instance.GetMainPlayerLoginType());
+				Assert.Equal("100", AccountManager.Instance.MainPlayer.UID);
+				Assert.Equal("Ann", AccountManager.Instance.MainPlayer.name);
 			}
 			finally
 			{
-				Object.DestroyImmediate(go);
+				StartTests.EndGame(server);
 			}
 		}
 
