@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using GalnevexMiniJSON;
 using GameHost;
 using PuzzleCommon;
 using UnityEngine;
@@ -109,21 +110,50 @@ namespace Game.Tests
 			}
 		}
 
+		// Billion mode opened from the map, its mission's level replaced by one row of three pieces
+		// of one colour, whose one chain earns the target.
 		[Fact]
-		public void BillionRecordsKeepThePlayersLapApartFromTheOthers()
+		public void ABillionLapFromTheMapIsKeptByTheServerAndRanksThePlayer()
 		{
-			AccountManager account = AccountManager.Instance;
-			account.ClearPlayerRecords();
-			account.MainPlayer.UID = "me";
+			Host host = StartTests.StartGame(out Process server);
+			try
+			{
+				const string POPUPS = "OutGameUI/m_outGameTransform/";
+				const string PIECES = "StageManager/object_manager/objPieceParent/prefabPiece(Clone)";
+				StageJsonData level = new StageJsonData();
+				level.ReadData((Dictionary<string, object>)Json.Deserialize("{\"level\":5,\"horizontalNum\":3,\"verticalNum\":1,\"gameClearType\":\"time\",\"totalSecond\":180,"
+					+ "\"targetScore\":30,\"colorNum\":1,\"mapData\":[1,1,1],\"rollData\":[0,0,0],\"pieceData\":[100,100,100],\"enemyData\":[]}"));
+				level.UpdateData();
+				InfoManager.Instance.GetBillionLevelDataDic[0] = level;
+				Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
+				int cash = player.cash.Value;
 
-			account.UpdateBillionRecord("me", 61.5f);
-			account.UpdateBillionRecord("friend", 80f);
-			account.UpdateBillionRecord("friend", 70.25f);
+				host.Execute("click OutGameUI/panelOutGameUI/eventStageUI/btnEventWeeklyRank");
+				host.Wait(1);
+				host.Execute("click " + POPUPS + "PanelPopupBillionRanking(Clone)/btnStart");
+				host.Execute("click " + POPUPS + "PanelPopupBillionReady(Clone)/btnPlay");
+				host.Wait(4);
+				host.Execute("click PhasePlay/m_inGameGransform/PanelPopupStageGoal(Clone)");
+				host.Wait(3);
+				host.Execute("drag " + PIECES + " " + PIECES + "#2 " + PIECES + "#3");
+				host.Wait(8);
 
-			Assert.Equal(61.5f, account.MainPlayer.lapTime);
-			Defines.RecordData record = Assert.Single(account.GetPlayerRecordsClone());
-			Assert.Equal("friend", record.uid);
-			Assert.Equal(70.25f, record.lap_time);
+				// The lap passed the mission's four NPCs: 2 + 4 + 6 + 10 cash.
+				float lap = AccountManager.Instance.SelectedStage.lap_time;
+				Assert.InRange(lap, 0.1f, 45f);
+				Assert.Equal(cash + 22, player.cash.Value);
+				host.Execute("click " + POPUPS + "PanelPopupBillionSuccess(Clone)/btnNext");
+				host.Wait(2);
+
+				// The ranking again, from the server's laps: the player's before the NPCs'.
+				Assert.Equal(Mathf.RoundToInt(lap * 100f) * 0.01f, player.lapTime, 4);
+				Assert.Equal("1", host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/itemMine/labelRanking").GetComponent<UILabel>().text);
+				Assert.Equal("2", host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/scroll/0/labelRanking").GetComponent<UILabel>().text);
+			}
+			finally
+			{
+				StartTests.EndGame(server);
+			}
 		}
 	}
 }
