@@ -6,7 +6,6 @@ using UnityEngine;
 [RequireComponent(typeof(Camera))]
 public class UICamera : MonoBehaviour
 {
-	public static UICamera current;
 	public static GameObject hoveredObject;
 
 	// Layers whose objects receive events; 0 turns this camera's input off.

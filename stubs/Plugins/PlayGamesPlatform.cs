@@ -21,8 +21,6 @@ namespace GooglePlayGames
 		}
 
 		public ILocalUser localUser { get { return this; } }
-		public string userName { get { return "Player"; } }
-		public string id { get { return "local"; } }
 		public bool authenticated { get; private set; }
 
 		public void Authenticate(Action<bool> callback)

@@ -26,12 +26,8 @@ namespace UnityEngine
 			receiver.SendMessage(methodName, value);
 		}
 		public T Call<T>(string methodName, params object[] args) { return Default<T>(); }
-		public void CallStatic(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return Default<T>(); }
-		public T Get<T>(string fieldName) { return Default<T>(); }
 		public T GetStatic<T>(string fieldName) { return Default<T>(); }
-		public void Set<T>(string fieldName, T val) { }
-		public void SetStatic<T>(string fieldName, T val) { }
 		public void Dispose() { }
 		public override string ToString() { return m_class; }
 	}

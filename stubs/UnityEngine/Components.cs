@@ -14,7 +14,7 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public bool orthographic = true;
-		public float orthographicSize = 1f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public float orthographicSize = 1f, fieldOfView = 60f, nearClipPlane = 0.3f;
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
@@ -64,7 +64,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public float distance;
 		public Vector2 textureCoord;
 		public Collider collider;
@@ -75,27 +75,19 @@ namespace UnityEngine
 	{
 		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "GUI", "GUI3DBack", "GUI3DViewportBack", "GUI3DViewport", "ScrachMove" };
 		int m_mask;
-		public int value { get { return m_mask; } set { m_mask = value; } }
 		public static implicit operator int(LayerMask mask) { return mask.m_mask; }
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { m_mask = intVal }; }
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] : ""; }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			RaycastHit[] hits = RaycastAll(ray, distance, layerMask);
 			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
 			return hits.Length > 0;
 		}
-		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
 		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
@@ -143,7 +135,7 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled = true, isTrigger;
+		public bool enabled = true;
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = new RaycastHit();
@@ -151,7 +143,6 @@ namespace UnityEngine
 				return false;
 			hitInfo.distance = t;
 			hitInfo.point = ray.GetPoint(t);
-			hitInfo.normal = -ray.direction;
 			hitInfo.collider = this;
 			return true;
 		}
@@ -229,16 +220,9 @@ namespace UnityEngine
 		public Vector3 relativeVelocity;
 	}
 
-	public class Renderer : Component
-	{
-		public bool enabled = true;
-		public Material material, sharedMaterial;
-	}
+	public class Renderer : Component { }
 
-	public class TrailRenderer : Renderer
-	{
-		public float time = 5f, startWidth = 1f, endWidth = 1f;
-	}
+	public class TrailRenderer : Renderer { }
 
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -246,7 +230,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length;
-		public WrapMode wrapMode;
 	}
 
 	// Plays for the clip's length of scaled time; an unknown name is a state of length 0.
@@ -256,11 +239,10 @@ namespace UnityEngine
 		internal bool m_playing;
 		public string name;
 		public AnimationClip clip;
-		public float speed = 1f, weight = 1f;
+		public float speed = 1f;
 		public WrapMode wrapMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float time { get { return m_playing ? (Time.time - m_start) * speed : 0f; } set { m_start = Time.time - (speed != 0f ? value / speed : 0f); } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		public bool enabled { get { return m_playing && (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever || time < length); } set { m_playing = value; } }
 	}
 
@@ -298,9 +280,7 @@ namespace UnityEngine
 			return true;
 		}
 		public void Stop() { foreach (AnimationState s in m_states.Values) s.m_playing = false; }
-		public void Stop(string name) { this[name].m_playing = false; }
 		public void Rewind() { foreach (AnimationState s in m_states.Values) s.time = 0f; }
-		public void Rewind(string name) { this[name].time = 0f; }
 		public bool IsPlaying(string name) { return m_states.TryGetValue(name, out AnimationState s) && s.enabled; }
 		public bool isPlaying { get { return m_states.Values.Any(s => s.enabled); } }
 		public IEnumerator GetEnumerator() { return m_states.Values.ToList().GetEnumerator(); }
@@ -317,15 +297,13 @@ namespace UnityEngine
 		float m_start;
 		bool m_playing;
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1f;
+		public bool loop;
 
 		public bool isPlaying { get { return m_playing && (loop || clip != null && Time.time - m_start < clip.length); } }
 		public void Play() { m_playing = clip != null; m_start = Time.time; }
 		public void Stop() { m_playing = false; }
 		public void Pause() { m_playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public class AudioListener : Behaviour
@@ -334,12 +312,10 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_playing;
 		public float duration = 5f;
-		public bool loop = true, playOnAwake = true, enableEmission = true;
-		public bool isPlaying { get { return m_playing; } }
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
+		public bool enableEmission = true;
+		public void Play() { }
+		public void Stop() { }
 		public void Clear() { }
 		public void Emit(int count) { }
 	}
@@ -348,24 +324,8 @@ namespace UnityEngine
 
 	public class Font : Object
 	{
-		public Material material;
 		public Action textureRebuildCallback;
 		public void RequestCharactersInTexture(string characters, int size, FontStyle style) { }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
-
-	public class Material : Object
-	{
-		public Shader shader;
-		public Texture mainTexture;
-		public Color color = Color.white;
-		public int renderQueue = -1;
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
@@ -382,10 +342,9 @@ namespace UnityEngine
 	{
 		int m_width, m_height;
 		Color[] m_pixels;
-		public TextureFormat format;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.format = format; Resize(width, height); }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { Resize(width, height); }
 
 		public override int width { get { return m_width; } set { } }
 		public override int height { get { return m_height; } set { } }
@@ -399,7 +358,6 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y) { return m_pixels[Mathf.Clamp(y, 0, m_height - 1) * m_width + Mathf.Clamp(x, 0, m_width - 1)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color; }
 		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return GetPixels(x, y, blockWidth, blockHeight, 0); }
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel)
 		{
 			Color[] block = new Color[blockWidth * blockHeight];
@@ -409,7 +367,6 @@ namespace UnityEngine
 			return block;
 		}
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, m_width, m_height, colors, 0); }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors) { SetPixels(x, y, blockWidth, blockHeight, colors, 0); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel)
 		{
 			for (int j = 0; j < blockHeight; j++)
@@ -417,8 +374,6 @@ namespace UnityEngine
 					SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public bool LoadImage(byte[] data)
 		{

@@ -10,7 +10,6 @@ namespace UnityEngine
 	{
 		public string Name;
 		public Type[] Components;
-		public SceneObject() { }
 		public SceneObject(string name, params Type[] components) { Name = name; Components = components; }
 	}
 
@@ -48,7 +47,6 @@ namespace UnityEngine
 		// A new player run in the same process (tests); AfterReset lets the caller reset more.
 		public static Action AfterReset;
 		public static void Reset() { Runtime.Reset(); if (AfterReset != null) AfterReset(); }
-		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
 
 		internal static string Folder(string name)
 		{

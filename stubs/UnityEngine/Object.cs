@@ -14,7 +14,6 @@ namespace UnityEngine
 		string m_name = "";
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object o) { return (o == null || o is Object) && this == (Object)o; }
 		public override int GetHashCode() { return m_id; }
@@ -27,13 +26,10 @@ namespace UnityEngine
 		internal Object CloneRaw() { Object o = (Object)MemberwiseClone(); o.m_id = ++s_nextId; return o; }
 
 		public static Object Instantiate(Object original) { return Runtime.Instantiate(original, null, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Runtime.Instantiate(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Runtime.Instantiate(original, null, Quaternion.identity); }
 		public static void Destroy(Object obj) { Runtime.Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t) { Runtime.Destroy(obj, t); }
 		public static void DestroyObject(Object obj) { Runtime.Destroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Runtime.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -50,14 +46,12 @@ namespace UnityEngine
 
 	public sealed class SerializeField : Attribute { }
 	public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 
 	public sealed class GameObject : Object
@@ -77,19 +71,12 @@ namespace UnityEngine
 			Runtime.Attach(this, m_transform);
 			Runtime.Register(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
-		}
 
 		public Transform transform { get { return m_transform; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy { get { return !m_destroyed && !m_asset && m_activeSelf && (m_transform.m_parent == null || m_transform.m_parent.m_go.activeInHierarchy); } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public void SetActive(bool value) { Runtime.SetActive(this, value); }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type componentType) { return Runtime.AddComponent(this, componentType, true); }
@@ -102,43 +89,19 @@ namespace UnityEngine
 			return null;
 		}
 		public T[] GetComponents<T>() { return (T[])Runtime.Collect(this, typeof(T), true, false); }
-		public Component[] GetComponents(Type type) { return (Component[])Runtime.Collect(this, type, true, false); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
 		public Component GetComponentInChildren(Type type) { Array a = Runtime.Collect(this, type, false, true); return a.Length > 0 ? (Component)a.GetValue(0) : null; }
 		public T[] GetComponentsInChildren<T>() { return (T[])Runtime.Collect(this, typeof(T), false, true); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return (T[])Runtime.Collect(this, typeof(T), includeInactive, true); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return (Component[])Runtime.Collect(this, type, includeInactive, true); }
-		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_transform; t != null; t = t.m_parent)
-			{
-				Component c = t.m_go.GetComponent(type);
-				if (c != null)
-					return c;
-			}
-			return null;
-		}
 
-		public void SendMessage(string methodName) { Runtime.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, 0); }
 		public void SendMessage(string methodName, object value) { Runtime.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver, 0); }
 		public void SendMessage(string methodName, SendMessageOptions options) { Runtime.SendMessage(this, methodName, null, false, options, 0); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { Runtime.SendMessage(this, methodName, value, true, options, 0); }
-		public void BroadcastMessage(string methodName) { Runtime.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver, 1); }
-		public void BroadcastMessage(string methodName, object value) { Runtime.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver, 1); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { Runtime.SendMessage(this, methodName, null, false, options, 1); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { Runtime.SendMessage(this, methodName, value, true, options, 1); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { Runtime.SendMessage(this, methodName, value, true, options, -1); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { Runtime.SendMessage(this, methodName, null, false, options, -1); }
 
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public static GameObject Find(string name)
 		{
@@ -148,7 +111,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindGameObjectWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Runtime.s_objects.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray(); }
 	}
 
@@ -159,41 +121,20 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_go; } }
 		public Transform transform { get { return m_go.transform; } }
 		public override string name { get { return m_go.name; } set { m_go.name = value; } }
-		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
 		public bool CompareTag(string t) { return m_go.tag == t; }
 		internal virtual void OnCloned() { }
 
 		public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_go.GetComponentInChildren(type); }
-		public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return m_go.GetComponentsInChildren(type); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_go.GetComponentsInChildren(type, includeInactive); }
-		public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
-		public Component GetComponentInParent(Type type) { return m_go.GetComponentInParent(type); }
 
-		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { m_go.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_go.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_go.BroadcastMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_go.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_go.SendMessageUpwards(methodName, options); }
 
 		public Camera camera { get { return m_go.camera; } }
 		public Collider collider { get { return m_go.collider; } }
-		public Renderer renderer { get { return m_go.renderer; } }
 		public Animation animation { get { return m_go.animation; } }
-		public AudioSource audio { get { return m_go.audio; } }
 		public Rigidbody rigidbody { get { return m_go.rigidbody; } }
-		public ParticleSystem particleSystem { get { return m_go.particleSystem; } }
 	}
 
 	public class Behaviour : Component
@@ -224,17 +165,11 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.Invoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Runtime.CancelInvoke(this, null); }
 		public void CancelInvoke(string methodName) { Runtime.CancelInvoke(this, methodName); }
-		public bool IsInvoking() { return Runtime.IsInvoking(this, null); }
 		public bool IsInvoking(string methodName) { return Runtime.IsInvoking(this, methodName); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return Runtime.StartCoroutine(this, methodName, null, false); }
 		public Coroutine StartCoroutine(string methodName, object value) { return Runtime.StartCoroutine(this, methodName, value, true); }
 		public void StopCoroutine(string methodName) { Runtime.StopCoroutines(this, co => co.m_name == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Runtime.StopCoroutines(this, co => co.m_routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Runtime.StopCoroutines(this, co => co == routine); }
 		public void StopAllCoroutines() { Runtime.StopCoroutines(this, null); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

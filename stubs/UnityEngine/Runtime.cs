@@ -39,9 +39,8 @@ namespace UnityEngine
 			if (t == typeof(Transform))
 				return go.transform;
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (r != null && go.GetComponent(r) == null)
-						AddComponent(go, r, awake);
+				if (go.GetComponent(rc.m_Type0) == null)
+					AddComponent(go, rc.m_Type0, awake);
 			Component c = (Component)Activator.CreateInstance(t, true);
 			Attach(go, c);
 			if (awake && c is MonoBehaviour mb && s_suspend == 0 && go.activeInHierarchy)
@@ -332,7 +331,7 @@ namespace UnityEngine
 
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string name)
 		{
-			Coroutine co = new Coroutine { m_owner = mb, m_routine = routine, m_name = name };
+			Coroutine co = new Coroutine { m_owner = mb, m_name = name };
 			if (routine == null || !mb.m_go.activeInHierarchy)
 			{
 				Debug.LogWarning("Coroutine couldn't be started because the game object '" + mb.name + "' is inactive!");

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float unscaledDeltaTime { get { return s_unscaledDelta; } }
-		public static float unscaledTime { get { return s_real; } }
 		public static float realtimeSinceStartup { get { return s_real; } }
 		public static int frameCount { get { return s_frame; } }
 
@@ -39,10 +38,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
-		public float deltaTime;
-		public int tapCount;
 		public TouchPhase phase;
 	}
 
@@ -57,27 +53,22 @@ namespace UnityEngine
 	public static class Input
 	{
 		static Vector3 s_mouse;
-		static bool s_button, s_pendDown, s_pendUp, s_down, s_up;
+		static bool s_button, s_pendDown, s_down;
 		static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_pendKeyDown = new HashSet<KeyCode>(), s_pendKeyUp = new HashSet<KeyCode>();
 		static KeyCode[] s_keyDown = new KeyCode[0], s_keyUp = new KeyCode[0];
 
 		public static Vector3 mousePosition { get { return s_mouse; } }
 		public static bool GetMouseButton(int button) { return button == 0 && s_button; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
-		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return Array.IndexOf(s_keyDown, key) >= 0; }
 		public static bool GetKeyUp(KeyCode key) { return Array.IndexOf(s_keyUp, key) >= 0; }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { return new Touch(); }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static bool multiTouchEnabled { get; set; }
 
 		internal static void SetMouse(Vector3 position, bool down)
 		{
 			s_mouse = position;
 			s_pendDown |= down && !s_button;
-			s_pendUp |= !down && s_button;
 			s_button = down;
 		}
 		internal static void SetKey(KeyCode key, bool down)
@@ -90,8 +81,7 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			s_down = s_pendDown;
-			s_up = s_pendUp;
-			s_pendDown = s_pendUp = false;
+			s_pendDown = false;
 			s_keyDown = s_pendKeyDown.ToArray();
 			s_keyUp = s_pendKeyUp.ToArray();
 			s_pendKeyDown.Clear();
@@ -107,8 +97,8 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; internal set; } = 640;
-		public static int height { get; internal set; } = 960;
+		public static int width { get; } = 640;
+		public static int height { get; } = 960;
 		public static float dpi { get { return 320f; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
@@ -153,8 +143,6 @@ namespace UnityEngine
 		public static string temporaryCachePath { get { return EngineHost.Folder("cache"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static bool runInBackground { get; set; }
 		public static int targetFrameRate { get; set; } = -1;
 	}
@@ -169,7 +157,6 @@ namespace UnityEngine
 		public static class SceneManager
 		{
 			public static Scene GetActiveScene() { return new Scene(); }
-			public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
 		}
 	}
 
@@ -201,16 +188,12 @@ namespace UnityEngine
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v != null ? int.Parse(v) : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { string v = Get(key, 'f'); return v != null ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, 'i', value.ToString()); }
-		public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, 's', value); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save() { System.IO.File.WriteAllText(File(), JsonSerializer.Serialize(Values)); }
 	}
 
@@ -221,7 +204,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (!s_cache.TryGetValue(path, out Object o) || !o)
@@ -230,7 +212,6 @@ namespace UnityEngine
 		}
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Runtime.Find(type, true); }
 		public static void UnloadAsset(Object assetToUnload) { }
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_done = true, m_progress = 1f }; }
 
 		static Object LoadFile(string path)
 		{
@@ -258,18 +239,12 @@ namespace UnityEngine
 		}
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
-
 	// Writes to the standard error stream, so the host's own output stays apart.
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
 	}
 
@@ -284,7 +259,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_routine;
 		internal string m_name;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
@@ -300,7 +274,6 @@ namespace UnityEngine
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_progress; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public class TextAsset : Object

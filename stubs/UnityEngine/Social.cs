@@ -19,23 +19,13 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
 	}
 
-	public interface IAchievement
-	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
-	}
+	public interface IAchievement { }
 
 	public interface ISocialPlatform
 	{
@@ -50,8 +40,6 @@ namespace UnityEngine.SocialPlatforms
 	public class Local : ISocialPlatform, ILocalUser
 	{
 		public ILocalUser localUser { get { return this; } }
-		public string userName { get { return ""; } }
-		public string id { get { return ""; } }
 		public bool authenticated { get { return false; } }
 		public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
 		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback?.Invoke(false); }

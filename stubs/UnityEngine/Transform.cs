@@ -17,7 +17,6 @@ namespace UnityEngine
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
 		public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
 		public Transform Find(string name)
 		{
@@ -30,7 +29,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string name) { return Find(name); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -54,7 +52,6 @@ namespace UnityEngine
 			}
 			Runtime.HierarchyChanged(m_go, was);
 		}
-		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
 
 		public Vector3 position
 		{
@@ -66,11 +63,7 @@ namespace UnityEngine
 			get { return m_parent != null ? m_parent.rotation * localRotation : localRotation; }
 			set { localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value; }
 		}
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, localScale) : localScale; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -86,10 +79,8 @@ namespace UnityEngine
 			return Div(Quaternion.Inverse(localRotation) * (p - localPosition), localScale);
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		// Scale-aware vector transforms used by the ray tests.
-		internal Vector3 TransformVector(Vector3 v) { for (Transform t = this; t != null; t = t.m_parent) v = t.localRotation * Vector3.Scale(t.localScale, v); return v; }
+		// Scale-aware vector transform used by the ray tests.
 		internal Vector3 InverseTransformVector(Vector3 v)
 		{
 			if (m_parent != null)

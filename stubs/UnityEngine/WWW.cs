@@ -16,15 +16,12 @@ namespace UnityEngine
 		byte[] m_bytes = new byte[0];
 		string m_error;
 		Texture2D m_texture;
-		public readonly string url;
 		public Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			m_task = Fetch(Map(url), postData, headers);
 		}
 
@@ -105,6 +102,5 @@ namespace UnityEngine
 				m_body.Append('&');
 			m_body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? ""));
 		}
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 }
