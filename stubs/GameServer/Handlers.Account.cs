@@ -1,3 +1,4 @@
+// Stand-in for the game's server: options (push switch, coupons, Facebook like, unregistration).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the mailbox, scratch cards, push sign-up, promotion, billion mode.
 using System;
 using System.Collections.Generic;
 using System.Linq;

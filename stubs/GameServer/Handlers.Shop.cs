@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the item, popup and cash shops, and the video that gives a heart.
 using System;
 using System.Collections.Generic;
 using System.IO;

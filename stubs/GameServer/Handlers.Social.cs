@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the friends (unlocks, rankings, hearts, invites, boasts, help).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: stage play (prepare, start, continue, end), review, video rewards.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+// Stand-in for the game's server: the version check, sign-up, login, platform user checks, logout.
 using System;
 using System.Collections.Generic;
 using System.IO;
