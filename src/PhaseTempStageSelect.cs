@@ -4,7 +4,9 @@ public class PhaseTempStageSelect : PhaseBase {
 	public PanelTest panelTest;
 
 	public override void OnInit() {
-		for (int i = 1, n = InfoManager.Instance.GetMaxStages(true); i <= n; ++i) panelTest.AddItem(i);
+		for (int i = 1, n = InfoManager.Instance.GetMaxStages(true); i <= n; ++i) {
+			panelTest.AddItem(i);
+		}
 	}
 
 	public override void OnEnter() {
