@@ -1,8 +1,10 @@
-// Stands in for the web view plug-in: logs the page it loads; nothing is shown.
+// Stands in for the web view plug-in: keeps and logs the page it loads; nothing is shown.
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour
 {
+	public string Url { get; private set; }
+
 	public void Init()
 	{
 	}
@@ -13,16 +15,19 @@ public class WebViewObject : MonoBehaviour
 
 	public void LoadURL(string url)
 	{
+		Url = url;
 		Debug.Log("WebViewObject.LoadURL: " + url);
 	}
 
 	// The posted data would only reach the page, which is not shown.
 	public void PostURLBase64(string url, string data)
 	{
+		Url = url;
 	}
 
 	public void ClearView()
 	{
+		Url = null;
 	}
 
 	public void SetVisibility(bool visibility)

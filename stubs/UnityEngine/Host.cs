@@ -46,7 +46,7 @@ namespace UnityEngine
 		public static void SendApplicationPause(bool paused) { Runtime.SendApplicationPause(paused); }
 		// A new player run in the same process (tests); AfterReset lets the caller reset more.
 		public static Action AfterReset;
-		public static void Reset() { Runtime.Reset(); if (AfterReset != null) AfterReset(); }
+		public static void Reset() { Runtime.Reset(); QuitRequested = false; if (AfterReset != null) AfterReset(); }
 
 		internal static string Folder(string name)
 		{
