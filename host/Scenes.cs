@@ -115,6 +115,16 @@ namespace GameHost
 			foreach (string button in new[] { "btnBgm", "btnSe", "btnAlarm" })
 				EngineHost.FieldComponents["PanelPopupOption." + button] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["PanelPopupLanguege.m_sprCheck"] = 5;
+			// The options' buttons are its drop targets; EnableUserGUI keeps support and unregistration
+			// hidden where they don't apply.
+			EngineHost.PrefabMade += go =>
+			{
+				PanelPopupOption option = go.GetComponent<PanelPopupOption>();
+				if (option == null)
+					return;
+				Set(option, "dropTargets", typeof(PanelPopupOption).GetFields().Where(f => f.Name.StartsWith("btn")).Select(f => (GameObject)f.GetValue(option)).ToList());
+				Set(option, "dropTargetsControl", new List<GameObject> { option.btnCustomerCounsel, option.btnUnRegistration });
+			};
 			// PanelPopupReward.Show opens it only while it is hidden.
 			EngineHost.Inactive.Add("PanelPopupReward");
 			// The world map's found-account popup.
@@ -161,8 +171,8 @@ namespace GameHost
 			{
 				if (go.name.StartsWith("PanelCutin") && go.name != "PanelCutinFireCracker")
 					go.GetComponent<UIPopupPanel>().isAutomaticallyOut = true;
-				// The success popup drops in, then shows its stars.
-				if (go.name == "PanelPopupSuccess")
+				// The success popup drops in, then shows its stars; the options' buttons drop in.
+				if (go.name == "PanelPopupSuccess" || go.name == "PanelPopupOption")
 					typeof(UIPopupDropAniPanel).GetField("dropInAnimations", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<UIPopupDropAniPanel>(), new[] { new AnimationClip() });
 			};
 			// The effects of a fired piece, by their kinds.
