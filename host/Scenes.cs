@@ -175,6 +175,19 @@ namespace GameHost
 				if (go.name == "PanelPopupSuccess" || go.name == "PanelPopupOption")
 					typeof(UIPopupDropAniPanel).GetField("dropInAnimations", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<UIPopupDropAniPanel>(), new[] { new AnimationClip() });
 			};
+			// How to play: four pictures, each with the Animation that Init looks up, the clips the arrows
+			// play (0 and 4), arrows that turn off at either end.
+			EngineHost.ArrayLengths["PanelPopupHowTo.objHowto"] = 4;
+			EngineHost.FieldComponents["PanelPopupHowTo.objHowto"] = new[] { typeof(UISprite), typeof(Animation) };
+			EngineHost.FieldComponents["PanelPopupHowTo.BtnLeft"] = EngineHost.FieldComponents["PanelPopupHowTo.BtnRight"] = new[] { typeof(BoxCollider), typeof(UISprite) };
+			EngineHost.PrefabMade += go =>
+			{
+				PanelPopupHowTo howTo = go.GetComponent<PanelPopupHowTo>();
+				if (howTo == null)
+					return;
+				Set(howTo, "m_ani", new Animation[4]);
+				Set(howTo, "HowToAniClip", Enumerable.Range(0, 5).Select(i => new AnimationClip()).ToArray());
+			};
 			// The effects of a fired piece, by their kinds.
 			EngineHost.ArrayLengths["EffectManager.prefabParticleCoin"] = 4;
 			EngineHost.ArrayLengths["EffectManager.prefabParticleBills"] = 4;
