@@ -29,13 +29,15 @@ namespace GameHost
 			EngineHost.SceneBuilder = name => EngineHost.CreateSceneObjects(Roots[name]);
 			// Popups wait hidden in the scenes until they are shown.
 			EngineHost.Inactive.Add("UIPopupPanel");
-			// A checkbox tells the popup that its prefab names of a change: the mailbox's and the
-			// shop's tabs.
+			// A checkbox tells the popup that its prefab names of a change: the mailbox's, the shop's,
+			// the ranking's and the send popup's tabs.
 			EngineHost.Empty.Add("UICheckbox.eventReceiver");
 			EngineHost.PrefabMade = go =>
 			{
 				foreach (string[] tab in new[] { new[] { "PanelPopupMsgBox", "btnMsg", "OnMsgActivate" }, new[] { "PanelPopupMsgBox", "btnGift", "OnGiftActivate" },
-					new[] { "PanelPopupShop", "btnCash", "OnCashActivate" }, new[] { "PanelPopupShop", "btnHeart", "OnHeartActivate" } })
+					new[] { "PanelPopupShop", "btnCash", "OnCashActivate" }, new[] { "PanelPopupShop", "btnHeart", "OnHeartActivate" },
+					new[] { "PanelPopupRanking", "btnNormal", "OnNormalActivate" }, new[] { "PanelPopupRanking", "btnEvent", "OnEventActivate" },
+					new[] { "PanelPopupSend", "TabWholeFriend", "OnWholeFriendActivated" }, new[] { "PanelPopupSend", "TabGameFriend", "OnGameFriendActivated" } })
 				{
 					MonoBehaviour popup = go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == tab[0]);
 					if (popup == null)
