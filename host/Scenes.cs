@@ -248,6 +248,7 @@ namespace GameHost
 			EngineHost.FieldComponents["PanelPopupShop.scroll.itemPrefab"] = new[] { typeof(CashItem) };
 			EngineHost.Inactive.Add("PanelPopupShop.scroll.itemPrefab");
 			EngineHost.FieldComponents["PanelPopupShop.btnHeart"] = new[] { typeof(BoxCollider) };
+			EngineHost.FieldComponents["PanelPopupShop.btnShowVideoAds"] = new[] { typeof(BoxCollider) };
 			EngineHost.ArrayLengths["PanelPopupItemDetail.items"] = 2;
 			// The pre-game items (use_timing 1), the stage's items (6 to 10) and the six directions.
 			EngineHost.ArrayLengths["PrepareItems.itemData"] = 5;
