@@ -273,6 +273,15 @@ namespace GameHost
 			EngineHost.PrefabTypes["PanelPopupScratch"] = typeof(PanelPopupEventScrach);
 			EngineHost.FieldComponents["PanelPopupMsgBox.scroll.itemPrefab"] = new[] { typeof(MsgboxMessageItem) };
 			EngineHost.Inactive.Add("PanelPopupMsgBox.scroll.itemPrefab");
+			// The mailbox's "No messages." shows with its empty list's object; the rewards popup's title
+			// starts with its text.
+			EngineHost.PrefabMade += go =>
+			{
+				if (go.name == "PanelPopupMsgBox")
+					go.transform.Find("labelDefault").parent = go.transform.Find("objDefault");
+				if (go.name == "PanelPopupReward")
+					go.transform.Find("labetTitle").GetComponent<UILabel>().text = Localization.Localize("Popup_Reward_congratulation");
+			};
 			// The mail button's badge.
 			EngineHost.FieldComponents["OutGameBottom.m_objMailNew"] = new[] { typeof(UISprite) };
 			// The scratch cards' covers.
