@@ -117,16 +117,18 @@ namespace GameHost
 			foreach (string button in new[] { "btnBgm", "btnSe", "btnAlarm" })
 				EngineHost.FieldComponents["PanelPopupOption." + button] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["PanelPopupLanguege.m_sprCheck"] = 5;
-			// The options' buttons are its drop targets; EnableUserGUI keeps support and unregistration
-			// hidden where they don't apply.
+			// The options' buttons are its drop targets; EnableUserGUI keeps support, unregistration and
+			// the coupon hidden where they don't apply.
 			EngineHost.PrefabMade += go =>
 			{
 				PanelPopupOption option = go.GetComponent<PanelPopupOption>();
 				if (option == null)
 					return;
 				Set(option, "dropTargets", typeof(PanelPopupOption).GetFields().Where(f => f.Name.StartsWith("btn")).Select(f => (GameObject)f.GetValue(option)).ToList());
-				Set(option, "dropTargetsControl", new List<GameObject> { option.btnCustomerCounsel, option.btnUnRegistration });
+				Set(option, "dropTargetsControl", new List<GameObject> { option.btnCustomerCounsel, option.btnUnRegistration, option.btnCoupon });
 			};
+			// The coupon's input takes the tap that selects it.
+			EngineHost.FieldComponents["PanelPopupCoupon.input"] = new[] { typeof(BoxCollider) };
 			// PanelPopupReward.Show opens it only while it is hidden.
 			EngineHost.Inactive.Add("PanelPopupReward");
 			// The world map's found-account popup.

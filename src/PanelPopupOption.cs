@@ -12,6 +12,7 @@ public class PanelPopupOption : UIPopupDropAniPanel
     public GameObject btnExit;
     public GameObject btnCopyID;
     public GameObject btnUnRegistration;
+    public GameObject btnCoupon;
 
     public GameObject labelLink1;
     public GameObject labelLink2;
@@ -46,6 +47,7 @@ public class PanelPopupOption : UIPopupDropAniPanel
         UIEventListener.Get(btnExit).onClick += this.OnBtnClick;
         UIEventListener.Get(btnCopyID).onClick += this.OnBtnClick;
         UIEventListener.Get(btnUnRegistration).onClick += this.OnBtnClick;
+        UIEventListener.Get(btnCoupon).onClick += this.OnBtnClick;
 
         UIEventListener.Get(labelLink1).onClick = OnBtnClick;
         UIEventListener.Get(labelLink2).onClick = OnBtnClick;
@@ -95,6 +97,10 @@ public class PanelPopupOption : UIPopupDropAniPanel
             string qboxURL = InfoManager.Instance.GetConfigStringValue("QBOX_URL");
             // Support is hidden when QBOX_URL is null or 5 characters or shorter.
             btnCustomerCounsel.SetActive(qboxURL != null && qboxURL.Length > 5);
+        }
+        else if (go == btnCoupon)
+        {
+            btnCoupon.SetActive(AccountManager.Instance.MainPlayer.IsCouponView);
         }
     }
 
@@ -249,6 +255,10 @@ public class PanelPopupOption : UIPopupDropAniPanel
                 Localization.Localize("Popup_DeleteAccount_Data"),
                 onDeleteAccount
                 );
+        }
+        else if (clicked == btnCoupon)
+        {
+            (OutGameUI.Instance.GetPopupPanel(OutGameUI.PopupType.Coupon) as PanelPopupCoupon).Show();
         }
         #endregion
     }

@@ -98,6 +98,7 @@ static partial class Handlers
 		reply["PushOnOff"] = player.PushOnOff;
 		reply["IsFacebookLike"] = player.FacebookLike;
 		reply["IsReviewReward"] = player.ReviewRewarded;
+		reply["IsCouponView"] = s_coupons.Count > 0;
 		reply["Level"] = 1;
 		reply["AdvertisingStaminaCnt"] = player.AdvertisingDay == DateTime.Today ? player.AdvertisingStaminaCnt : 0;
 		reply["EventInfo"] = CashEvents();
