@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using GalnevexMiniJSON;
 using GameHost;
 using UnityEngine;
@@ -62,6 +64,65 @@ namespace Game.Tests
 				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupSuccess(Clone)/btnNext"));
 				// The play's heart, spent at its start, comes back with a first clear.
 				Assert.Equal(5, AccountManager.Instance.MainPlayer.stamina.Value);
+			}
+			finally
+			{
+				StartTests.EndGame(server);
+			}
+		}
+
+		[Fact]
+		public void TheReadyPopupsPlayStartsTheStageForAHeart()
+		{
+			Host host = StartTests.StartGame(out Process server);
+			try
+			{
+				host.Execute("click AreaManager/panelStage/prefabStageIcon(Clone)");
+				host.Wait(2);
+				host.Execute("click OutGameUI/m_outGameTransform/PanelPopupReady(Clone)/btnPlay");
+				host.Wait(4);
+
+				Assert.Equal(CommonDefine.Phase.Play, PhaseManager.Instance.CurrentPhase);
+				Assert.Equal(1, AccountManager.Instance.SelectedStage.stage_id);
+				Assert.Equal(4, AccountManager.Instance.MainPlayer.stamina.Value);
+			}
+			finally
+			{
+				StartTests.EndGame(server);
+			}
+		}
+
+		[Fact]
+		public void ThePauseMenuShowsHowToPlayPageByPageResumesAndGivesUp()
+		{
+			const string HOWTO = "InGameUI/m_outGameTransform/PanelPopupHowTo(Clone)";
+			Host host = Play(out Process server, 2, Row(5, 1000));
+			try
+			{
+				// The one page of four that shows.
+				Func<int> page = () => Enumerable.Range(0, 4).Single(i => host.Find(HOWTO).transform.Find("objHowto" + i).gameObject.activeSelf);
+				host.Execute("click InGameUI/panelInGameUI/topUI/btnConfig");
+				host.Execute("click InGameUI/panelPause/btnHowTo");
+				Assert.Equal(0, page());
+				host.Execute("click " + HOWTO + "/BtnRight");
+				Assert.Equal(1, page());
+				host.Execute("click " + HOWTO + "/BtnLeft");
+				Assert.Equal(0, page());
+
+				host.Execute("click " + HOWTO + "/BtnExit");
+				host.Execute("click InGameUI/panelPause/btnClose");
+				host.Wait(1);
+				Assert.Throws<ArgumentException>(() => host.Find("InGameUI/panelPause"));
+				Assert.Equal(StageManager.PlayStep.WaitInput, StageManager.Instance.GetCurrentState());
+
+				// Giving up fails the stage: back on the map, its heart spent.
+				host.Execute("click InGameUI/panelInGameUI/topUI/btnConfig");
+				host.Execute("click InGameUI/panelPause/btnExit");
+				host.Execute("click UICamera/PanelPopupImgMsg(Clone)/btnSwitchOk");
+				host.Wait(6);
+				Assert.Equal(CommonDefine.Phase.Worldmap, PhaseManager.Instance.CurrentPhase);
+				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupFail(Clone)"));
+				Assert.Equal(4, AccountManager.Instance.MainPlayer.stamina.Value);
 			}
 			finally
 			{
