@@ -29,13 +29,15 @@ namespace GameHost
 			EngineHost.SceneBuilder = name => EngineHost.CreateSceneObjects(Roots[name]);
 			// Popups wait hidden in the scenes until they are shown.
 			EngineHost.Inactive.Add("UIPopupPanel");
-			// A checkbox tells the popup that its prefab names of a change: the mailbox's and the
-			// shop's tabs.
+			// A checkbox tells the popup that its prefab names of a change: the mailbox's, the shop's,
+			// the ranking's and the send popup's tabs.
 			EngineHost.Empty.Add("UICheckbox.eventReceiver");
 			EngineHost.PrefabMade = go =>
 			{
 				foreach (string[] tab in new[] { new[] { "PanelPopupMsgBox", "btnMsg", "OnMsgActivate" }, new[] { "PanelPopupMsgBox", "btnGift", "OnGiftActivate" },
-					new[] { "PanelPopupShop", "btnCash", "OnCashActivate" }, new[] { "PanelPopupShop", "btnHeart", "OnHeartActivate" } })
+					new[] { "PanelPopupShop", "btnCash", "OnCashActivate" }, new[] { "PanelPopupShop", "btnHeart", "OnHeartActivate" },
+					new[] { "PanelPopupRanking", "btnNormal", "OnNormalActivate" }, new[] { "PanelPopupRanking", "btnEvent", "OnEventActivate" },
+					new[] { "PanelPopupSend", "TabWholeFriend", "OnWholeFriendActivated" }, new[] { "PanelPopupSend", "TabGameFriend", "OnGameFriendActivated" } })
 				{
 					MonoBehaviour popup = go.GetComponents<MonoBehaviour>().FirstOrDefault(c => c.GetType().Name == tab[0]);
 					if (popup == null)
@@ -115,6 +117,18 @@ namespace GameHost
 			foreach (string button in new[] { "btnBgm", "btnSe", "btnAlarm" })
 				EngineHost.FieldComponents["PanelPopupOption." + button] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["PanelPopupLanguege.m_sprCheck"] = 5;
+			// The options' buttons are its drop targets; EnableUserGUI keeps support, unregistration and
+			// the coupon hidden where they don't apply.
+			EngineHost.PrefabMade += go =>
+			{
+				PanelPopupOption option = go.GetComponent<PanelPopupOption>();
+				if (option == null)
+					return;
+				Set(option, "dropTargets", typeof(PanelPopupOption).GetFields().Where(f => f.Name.StartsWith("btn")).Select(f => (GameObject)f.GetValue(option)).ToList());
+				Set(option, "dropTargetsControl", new List<GameObject> { option.btnCustomerCounsel, option.btnUnRegistration, option.btnCoupon });
+			};
+			// The coupon's input takes the tap that selects it.
+			EngineHost.FieldComponents["PanelPopupCoupon.input"] = new[] { typeof(BoxCollider) };
 			// PanelPopupReward.Show opens it only while it is hidden.
 			EngineHost.Inactive.Add("PanelPopupReward");
 			// The world map's found-account popup.
@@ -161,9 +175,22 @@ namespace GameHost
 			{
 				if (go.name.StartsWith("PanelCutin") && go.name != "PanelCutinFireCracker")
 					go.GetComponent<UIPopupPanel>().isAutomaticallyOut = true;
-				// The success popup drops in, then shows its stars.
-				if (go.name == "PanelPopupSuccess")
+				// The success popup drops in, then shows its stars; the options' buttons drop in.
+				if (go.name == "PanelPopupSuccess" || go.name == "PanelPopupOption")
 					typeof(UIPopupDropAniPanel).GetField("dropInAnimations", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(go.GetComponent<UIPopupDropAniPanel>(), new[] { new AnimationClip() });
+			};
+			// How to play: four pictures, each with the Animation that Init looks up, the clips the arrows
+			// play (0 and 4), arrows that turn off at either end.
+			EngineHost.ArrayLengths["PanelPopupHowTo.objHowto"] = 4;
+			EngineHost.FieldComponents["PanelPopupHowTo.objHowto"] = new[] { typeof(UISprite), typeof(Animation) };
+			EngineHost.FieldComponents["PanelPopupHowTo.BtnLeft"] = EngineHost.FieldComponents["PanelPopupHowTo.BtnRight"] = new[] { typeof(BoxCollider), typeof(UISprite) };
+			EngineHost.PrefabMade += go =>
+			{
+				PanelPopupHowTo howTo = go.GetComponent<PanelPopupHowTo>();
+				if (howTo == null)
+					return;
+				Set(howTo, "m_ani", new Animation[4]);
+				Set(howTo, "HowToAniClip", Enumerable.Range(0, 5).Select(i => new AnimationClip()).ToArray());
 			};
 			// The effects of a fired piece, by their kinds.
 			EngineHost.ArrayLengths["EffectManager.prefabParticleCoin"] = 4;
@@ -223,6 +250,7 @@ namespace GameHost
 			EngineHost.FieldComponents["PanelPopupShop.scroll.itemPrefab"] = new[] { typeof(CashItem) };
 			EngineHost.Inactive.Add("PanelPopupShop.scroll.itemPrefab");
 			EngineHost.FieldComponents["PanelPopupShop.btnHeart"] = new[] { typeof(BoxCollider) };
+			EngineHost.FieldComponents["PanelPopupShop.btnShowVideoAds"] = new[] { typeof(BoxCollider) };
 			EngineHost.ArrayLengths["PanelPopupItemDetail.items"] = 2;
 			// The pre-game items (use_timing 1), the stage's items (6 to 10) and the six directions.
 			EngineHost.ArrayLengths["PrepareItems.itemData"] = 5;
@@ -247,6 +275,15 @@ namespace GameHost
 			EngineHost.PrefabTypes["PanelPopupScratch"] = typeof(PanelPopupEventScrach);
 			EngineHost.FieldComponents["PanelPopupMsgBox.scroll.itemPrefab"] = new[] { typeof(MsgboxMessageItem) };
 			EngineHost.Inactive.Add("PanelPopupMsgBox.scroll.itemPrefab");
+			// The mailbox's "No messages." shows with its empty list's object; the rewards popup's title
+			// starts with its text.
+			EngineHost.PrefabMade += go =>
+			{
+				if (go.name == "PanelPopupMsgBox")
+					go.transform.Find("labelDefault").parent = go.transform.Find("objDefault");
+				if (go.name == "PanelPopupReward")
+					go.transform.Find("labetTitle").GetComponent<UILabel>().text = Localization.Localize("Popup_Reward_congratulation");
+			};
 			// The mail button's badge.
 			EngineHost.FieldComponents["OutGameBottom.m_objMailNew"] = new[] { typeof(UISprite) };
 			// The scratch cards' covers.
@@ -292,6 +329,9 @@ namespace GameHost
 				root.Find("ItemName_label").parent = root.Find("ItemResult");
 				root.Find("ItemMenual_label").parent = root.Find("ItemResult");
 				MonoBehaviour popup = root.GetComponents<MonoBehaviour>().First(c => c is PanelPopupDailyScratch || c is PanelPopupEventScrach);
+				// The daily card's OK comes with its result.
+				if (popup is PanelPopupDailyScratch)
+					root.Find("btnSelect").parent = root.Find("ItemResult");
 				Set(popup, "baseTex", new Texture2D(SIZE, SIZE));
 				Set(popup, "BrushColor", Color.clear);
 			}
