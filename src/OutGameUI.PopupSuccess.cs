@@ -77,7 +77,7 @@ public partial class OutGameUI {
 
         private void onCancelFBLogin()
         {
-            AreaManager.Instance.ExeResultProcess(mLayerValue, 0);
+            AreaManager.Instance.ExeResultProcess(mLayerValue, resultType);
         }
         
     //***********************************************************************************

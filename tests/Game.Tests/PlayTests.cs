@@ -50,6 +50,8 @@ namespace Game.Tests
 			Host host = Play(out Process server, 2, Row(1, 10));
 			try
 			{
+				// Stage 1 cleared before, so this clear opens stage 3.
+				AccountManager.Instance.MainPlayer.prevStageNum.Value = 1;
 				Assert.Equal(StageManager.PlayStep.WaitInput, StageManager.Instance.GetCurrentState());
 				host.Execute("drag " + PIECES + " " + PIECES + "#2 " + PIECES + "#3");
 				host.Wait(8);
@@ -62,6 +64,13 @@ namespace Game.Tests
 				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupSuccess(Clone)/btnNext"));
 				// The play's heart, spent at its start, comes back with a first clear.
 				Assert.Equal(5, AccountManager.Instance.MainPlayer.stamina.Value);
+
+				// Exit leaves the map waiting, without stage 3's ready popup that Next opens (for a
+				// player whose review is rewarded, so no rate popup comes between).
+				AccountManager.Instance.MainPlayer.isGetReviewReward = true;
+				host.Execute("click OutGameUI/m_outGameTransform/PanelPopupSuccess(Clone)/btnExit");
+				host.Wait(5);
+				Assert.Throws<System.ArgumentException>(() => host.Find("OutGameUI/m_outGameTransform/PanelPopupReady(Clone)"));
 			}
 			finally
 			{
