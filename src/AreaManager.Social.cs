@@ -308,14 +308,14 @@ public partial class AreaManager
 		RefreshFriendPopups(res.ToUIDList);
 	}
 
-	// The ranking's rows and a friend's open detail show the new waits.
+	// An open ranking's rows and an open friend's detail show the new waits.
 	private void RefreshFriendPopups(string[] uids)
 	{
-		PanelPopupRanking ranking = Popup<PanelPopupRanking>(OutGameUI.PopupType.Ranking);
-		if (ranking.IsActivated())
+		PanelPopupRanking ranking = FindObjectOfType<PanelPopupRanking>();
+		if (ranking != null && ranking.IsActivated())
 			ranking.RefreshList(0);
-		PanelPopupPlayerDetail detail = Popup<PanelPopupPlayerDetail>(OutGameUI.PopupType.Detail);
-		if (detail.IsActivated() && uids.Length == 1)
+		PanelPopupPlayerDetail detail = FindObjectOfType<PanelPopupPlayerDetail>();
+		if (detail != null && detail.IsActivated() && uids.Length == 1)
 			detail.UpdateData(AccountManager.Instance.GetPlayerInfo(uids[0]));
 	}
 

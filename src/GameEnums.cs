@@ -55,7 +55,6 @@ public enum CurrentUIMode
 	eSend,
 	eAskForStamina,
 	eAskForKey,
-	eFriendList,
 }
 
 public enum TabType

@@ -152,7 +152,7 @@ public class PanelPopupPlayerDetail : UIPopupDropAniPanel
             {
                 //  스테미너 주기 - 페이스북
                 PanelPopupSend p = OutGameUI.Instance.GetPopupPanel(OutGameUI.PopupType.SendStamina) as PanelPopupSend;
-                p.eUIMode = CurrentUIMode.eFriendList;
+                p.eUIMode = CurrentUIMode.eSend;
                 p.SendStaminaByFB(playerInfo.UID, playerInfo.Name);
             }
         }

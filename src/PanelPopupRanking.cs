@@ -329,6 +329,7 @@ public class PanelPopupRanking : UIPopupDropAniPanel
 	private void OnClickedSend(string uid)
 	{
 		PanelPopupSend send = OutGameUI.Instance.GetPopupPanel(OutGameUI.PopupType.SendStamina) as PanelPopupSend;
+		send.eUIMode = CurrentUIMode.eSend;
 		send.SendStaminaByFB(uid, string.Empty);
 	}
 

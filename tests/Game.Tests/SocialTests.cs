@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using GameHost;
@@ -79,29 +80,79 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void AFriendSentStaminaWaitsItsRefreshTimeAndStaminaOffBlocksThem()
+		// A Facebook player's game from the title, in its run folder, on the server at url: a new
+		// player connects, one signed in before starts.
+		static Host FacebookLogin(string run, string url, string user, string friends, string button)
 		{
-			AccountManager account = AccountManager.Instance;
-			Defines.PlayerInfo friend = new Defines.PlayerInfo { UID = "2", isRegistered = true, staminaOnOff = true };
-			account.listFriends.Add(friend);
+			EngineHost.Reset();
+			FB.User = user;
+			FB.Friends = friends;
+			Server.Instance.SetBaseUrl(url);
+			Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
+			host.Start();
+			host.Wait(4);
+			host.Execute("click TitleScene/panelTitle/" + button);
+			host.Wait(6);
+			return host;
+		}
+
+		static double HoursLeft(DateTime end)
+		{
+			return (end - DateTime.Now).TotalHours;
+		}
+
+		// Ann and Bob, Facebook friends, each on a device of their own, on one server.
+		[Fact]
+		public void HeartsSentAndAskedReachTheFriendAndStaminaOffBlocksThem()
+		{
+			string ann = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			string bob = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+			Process server = Setup.StartServer(ann, out string url);
+			const string FRIEND = "AreaManager/playerManager/objPlayerParent/1/prefabFriend(Clone)";
 			try
 			{
-				account.UpdateFriendsStaminaInfo("2", 6 * 3600, true);
-				DateTime end = friend.endTimeSendStamina;
-				Assert.InRange((end - DateTime.Now).TotalHours, 5.99, 6);
+				FacebookLogin(bob, url, "102:Bob", "101:Ann", "btnFacebookLogin");
 
-				// A reply without a wait keeps the one running.
-				account.UpdateFriendsStaminaInfo("2", 0, true);
-				Assert.Equal(end, friend.endTimeSendStamina);
-				Assert.False(account.IsBlockedPlayer("2"));
+				// Ann asks Bob for a heart from the shop, then sends him one from his ranking row.
+				Host host = FacebookLogin(ann, url, "101:Ann", "102:Bob", "btnFacebookLogin");
+				host.Execute("click OutGameUI/panelOutGameUI/btnBuyHeart");
+				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnAsk");
+				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/scroll/0/checkBox");
+				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/btnOK");
+				// The ask's reply refreshes no detail that was not open.
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)"));
+				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnExit");
+				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
+				Assert.Equal("Bob", Text(host, POPUPS + "PanelPopupRanking(Clone)/scroll/3/labelName"));
+				host.Execute("click " + POPUPS + "PanelPopupRanking(Clone)/scroll/3/btnSend");
+				Defines.PlayerInfo friend = AccountManager.Instance.GetPlayerInfo("102");
+				Assert.InRange(HoursLeft(friend.endTimeAskStamina), 5.9, 6);
+				Assert.InRange(HoursLeft(friend.endTimeSendStamina), 5.9, 6);
 
-				account.UpdateFriendsStaminaInfo("2", 0, false);
-				Assert.True(account.IsBlockedPlayer("2"));
+				// Bob finds both in his mailbox, presents Ann a heart from her detail, then turns
+				// his stamina off.
+				host = FacebookLogin(bob, url, "102:Bob", "101:Ann", "btnStart");
+				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMail");
+				Assert.Equal(new[] { PuzzleCommon.eEventType.eEventType_SendStamina, PuzzleCommon.eEventType.eEventType_RequestStaminaChoking },
+					AccountManager.Instance.GetMessages().Where(m => m.uid == "101").Select(m => m.event_type).OrderBy(t => t));
+				host.Execute("click " + POPUPS + "PanelPopupMsgBox(Clone)/btnExit");
+				host.Execute("click " + FRIEND);
+				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnPresent");
+				Assert.InRange(HoursLeft(AccountManager.Instance.GetPlayerInfo("101").endTimeSendStamina), 5.9, 6);
+				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnExit");
+				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
+				host.Execute("click " + POPUPS + "PanelPopupRanking(Clone)/itemMine/btnSend");
+				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnOk");
+				Assert.False(AccountManager.Instance.MainPlayer.staminaOnOff);
+
+				// Ann finds Bob's detail blocked.
+				host = FacebookLogin(ann, url, "101:Ann", "102:Bob", "btnStart");
+				host.Execute("click " + FRIEND);
+				Assert.NotNull(host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objDisableRoot"));
 			}
 			finally
 			{
-				account.listFriends.Remove(friend);
+				StartTests.EndGame(server);
 			}
 		}
 	}
