@@ -222,14 +222,18 @@ public partial class AreaManager
 		return AccountManager.Instance.GetFriendUIDList(AccountManager.FindFriendType.RegisterdFriend);
 	}
 
-	// The lap times arrive in hundredths of a second.
+	// The lap times arrive in hundredths of a second. The rows truncate to hundredths, so a lap
+	// whose nearest float lies under its hundredths (23.47) takes the float just above it.
 	private void UpdateBillionRecords(NetCommon.RabTimeData[] array)
 	{
 		if (array == null)
 			return;
 
 		for (int i = 0, max = array.Length; i < max; ++i)
-			AccountManager.Instance.UpdateBillionRecord(array[i].UID, array[i].RabTime * 0.01f);
+		{
+			float lap = array[i].RabTime / 100f;
+			AccountManager.Instance.UpdateBillionRecord(array[i].UID, lap * 100.0 < array[i].RabTime ? System.MathF.BitIncrement(lap) : lap);
+		}
 	}
 
 	// The BillionSelector step: the week's mission and lap times open its ranking.
