@@ -252,7 +252,7 @@ public class RankingPlayerItem : MonoBehaviour {
 		}
 		labelRanking.text = ranking.ToString();
 		labelName.text = data.name;
-		labelStage.text = string.Format(Localization.Localize("Popup_Ranking_Stage"), stageVisibleIndex, InfoManager.Instance.GetAreaData(area_id).name);
+		labelStage.text = string.Format(Localization.Localize("Popup_Ranking_Stage"), stageVisibleIndex, Localization.Localize(InfoManager.Instance.GetAreaData(area_id).name));
 		switch(ranking) {
             case 1:
             case 2:
