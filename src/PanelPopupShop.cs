@@ -247,7 +247,7 @@ public class PanelPopupShop : UIPopupDropAniPanel {
     /// <summary>
     /// The mode is forced before OnCashActivate or OnHeartActivate runs, so their "state changed"
     /// guard does not fire and UpdateList is not called from them here; OnIn calls it when the
-    /// popup opens.
+    /// popup opens, and Show itself when the popup is already open.
     /// </summary>
     public void Show(int type)  // 0 = cash, 1 = heart
     {
@@ -267,6 +267,8 @@ public class PanelPopupShop : UIPopupDropAniPanel {
 
         if (!IsActivated())
             UIPopupPanelManager.PlayPopup(this);
+        else
+            UpdateList();
 
         // The stamina tab cannot be clicked during the Play phase, and its sprite switches to the
         // disabled look to match.

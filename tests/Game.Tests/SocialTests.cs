@@ -121,6 +121,14 @@ namespace Game.Tests
 				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/btnOK");
 				// The ask's reply refreshes no detail that was not open.
 				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)"));
+				// Hearts bought past her 10 gems: "Not enough Gems." turns the open shop to its cash list.
+				for (int i = 0; i < 4; ++i)
+				{
+					host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnBuyHeart");
+					host.Execute("click " + POPUPS + "PanelPopupBuyStamina(Clone)/btnBuy");
+				}
+				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
+				Assert.NotNull(host.Find(POPUPS + "PanelPopupShop(Clone)/scroll/0"));
 				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnExit");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
 				Assert.Equal("Bob", Text(host, POPUPS + "PanelPopupRanking(Clone)/scroll/3/labelName"));
