@@ -1271,7 +1271,7 @@ public class StageManager : MonoBehaviour {
     private void OnResBuyItem(bool is_success, int error_code, string response_data)
     {
         InputManager.Instance.Activate(true);
-        PanelPopupItemDetail panel = OutGameUI.Instance.GetPopupPanel(OutGameUI.PopupType.ItemDetail) as PanelPopupItemDetail;
+        PanelPopupItemDetail panel = InGameUI.Instance.GetPopupPanel(InGameUI.PopupType.ItemDetail) as PanelPopupItemDetail;
         if (panel.IsActivated())
         {
             panel.Close();
