@@ -87,6 +87,7 @@ namespace Game.Tests
 			EngineHost.Reset();
 			FB.User = user;
 			FB.Friends = friends;
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
 			Server.Instance.SetBaseUrl(url);
 			Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
 			host.Start();
