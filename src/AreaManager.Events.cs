@@ -222,18 +222,22 @@ public partial class AreaManager
 		return AccountManager.Instance.GetFriendUIDList(AccountManager.FindFriendType.RegisterdFriend);
 	}
 
-	// The lap times arrive in hundredths of a second. The rows truncate to hundredths, so a lap
-	// whose nearest float lies under its hundredths (23.47) takes the float just above it.
+	// The lap times arrive in hundredths of a second.
 	private void UpdateBillionRecords(NetCommon.RabTimeData[] array)
 	{
 		if (array == null)
 			return;
 
 		for (int i = 0, max = array.Length; i < max; ++i)
-		{
-			float lap = array[i].RabTime / 100f;
-			AccountManager.Instance.UpdateBillionRecord(array[i].UID, lap * 100.0 < array[i].RabTime ? System.MathF.BitIncrement(lap) : lap);
-		}
+			AccountManager.Instance.UpdateBillionRecord(array[i].UID, LapTime(array[i].RabTime));
+	}
+
+	// The rows truncate a lap to hundredths, so a lap whose nearest float lies under its hundredths
+	// (23.47) takes the float just above it.
+	public static float LapTime(int rab_time)
+	{
+		float lap = rab_time / 100f;
+		return lap * 100.0 < rab_time ? System.MathF.BitIncrement(lap) : lap;
 	}
 
 	// The BillionSelector step: the week's mission and lap times open its ranking.

@@ -51,7 +51,7 @@ public class PanelPopupWeeklyRanking : UIPopupDropAniPanel
                 Defines.RecordData data = new Defines.RecordData();
                 data.Init();
                 data.uid = array[i].UID;
-                data.lap_time = array[i].RabTime * 0.01f;
+                data.lap_time = AreaManager.LapTime(array[i].RabTime);
                 mListInfo.Add(data);
             }
         }
