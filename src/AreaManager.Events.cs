@@ -314,10 +314,7 @@ public partial class AreaManager
 			return;
 		}
 
-		AccountManager.Instance.MainPlayer.stamina.Value = res.Stamina;
-		AccountManager.Instance.MainPlayer.UpdateRefreshTime(res.RefreshRemainTime);
-		OutGameUI.Instance.UpdateInfos();
-		StartPlay();
+		StartPlay(res.Stamina, res.RefreshRemainTime);
 	}
 
 	// Sends the billion play's lap; the reply opens its result popup.

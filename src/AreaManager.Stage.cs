@@ -53,16 +53,17 @@ public partial class AreaManager
 			return;
 		}
 
-		Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
-		player.stamina.Value = res.Stamina;
-		player.UpdateRefreshTime(res.RefreshRemainTime);
-		player.freePassToken = res.FreePassToken;
-		OutGameUI.Instance.UpdateInfos();
-		StartPlay();
+		AccountManager.Instance.MainPlayer.freePassToken = res.FreePassToken;
+		StartPlay(res.Stamina, res.RefreshRemainTime);
 	}
 
-	private void StartPlay()
+	// A play start's reply: its hearts show, then the play fades in.
+	private void StartPlay(int stamina, int refresh_remain_time)
 	{
+		Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
+		player.stamina.Value = stamina;
+		player.UpdateRefreshTime(refresh_remain_time);
+		OutGameUI.Instance.UpdateInfos();
 		FadeProcess.Fade(true, FADE_TIME);
 		Invoke("IvkStartPlay", FADE_TIME + 0.05f);
 	}
