@@ -36,10 +36,9 @@ static partial class Handlers
 	{
 		Player player = call.Player;
 		RefillStamina(player);
-		// The refill timer starts when the stamina leaves its maximum.
-		if (player.Stamina >= player.MaxStamina)
-			player.StaminaRefreshTime = DateTime.UtcNow.AddSeconds(STAMINA_REFRESH_SECONDS);
-		player.Stamina = Math.Max(0, player.Stamina - 1);
+		// A free pass keeps the heart.
+		if (FreePassRemain(player) == 0)
+			SpendStamina(player, 1);
 		JsonElement items;
 		foreach (int item_id in call.Param.TryGetProperty("ItemID", out items) ? items.EnumerateArray().Select(e => e.GetInt32()) : Enumerable.Empty<int>())
 		{

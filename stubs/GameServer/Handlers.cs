@@ -86,6 +86,8 @@ static partial class Handlers
 		RefillStamina(player);
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
+		// First, as it opens a lock stage whose wait has run out.
+		LoginSocial(call, player, reply);
 		reply["UserID"] = player.UserID;
 		reply["Token"] = player.Token;
 		reply["LastStageNum"] = player.LastStageNum;
@@ -107,7 +109,6 @@ static partial class Handlers
 		reply["TotalGainStar"] = player.Stages.Sum(stage => stage.GainStar);
 		reply["UserAreaInfo"] = player.AreaStars.Select(area => new Dictionary<string, object> { { "AreaID", area.Key }, { "GainStar", area.Value } }).ToList();
 		LoginEvents(call, player, reply);
-		LoginSocial(call, player, reply);
 		return reply;
 	}
 
