@@ -113,6 +113,10 @@ public partial class AreaManager
 		account.SetCash(res.Cash);
 		account.SetSocialPoint(res.SocialPoint);
 		account.UpdateInventory(res.UserInventory);
+		// A friend's help reply clears its stage with the helper's stars.
+		Defines.MessageData help = account.GetMessages().Find(m => m.gift_id == res.GiftID && m.event_type == PuzzleCommon.eEventType.eEventType_ResponseHelpStoryModeStage);
+		if (help != null)
+			SetClearSteps(help.item_id, help.item_count);
 		OnMessageReceived(res.GiftID);
 	}
 

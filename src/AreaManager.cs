@@ -272,12 +272,18 @@ public partial class AreaManager : MonoBehaviour
 	/// </summary>
 	public void SetClearUnlockSteps()
 	{
+		SetClearSteps(mSelectedIcon.StageID, 1);
+	}
+
+	// A stage cleared off the play (an unlock, a friend's help) shows its stars.
+	private void SetClearSteps(int stage_id, int star)
+	{
 		AccountManager account = AccountManager.Instance;
 		Defines.SelectedStageRecordData stage = account.SelectedStage;
 		stage.Clear();
-		stage.stage_id = mSelectedIcon.StageID;
-		stage.gained_star.Value = 1;
-		account.UpdateStageScore(stage.stage_id, 1, 0);
+		stage.stage_id = stage_id;
+		stage.gained_star.Value = star;
+		account.UpdateStageScore(stage.stage_id, star, 0);
 		mIsProceed = stage.stage_id == account.TargetStageID;
 		account.UpdateStageClearInfo(stage.stage_id);
 		mResultArg = 1;

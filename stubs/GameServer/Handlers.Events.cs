@@ -151,7 +151,11 @@ static partial class Handlers
 			return Fail(ERROR_GIFT_GONE);
 
 		RefillStamina(player);
-		Give(player, gift.PaymentType, gift.ItemID, gift.ItemCount);
+		// A friend's help reply pays nothing: it clears its stage with the helper's stars.
+		if (gift.EventType != EVENT_HELP_RESPONSE)
+			Give(player, gift.PaymentType, gift.ItemID, gift.ItemCount);
+		else if (!IsOpen(player, gift.ItemID))
+			Open(player, gift.ItemID, gift.ItemCount);
 		Dictionary<string, object> reply = Received(player, gift);
 		reply["Cash"] = player.Cash;
 		reply["Stamina"] = player.Stamina;

@@ -112,10 +112,10 @@ static partial class Handlers
 		return player.Stages.Any(s => s.StageNum == stage_num);
 	}
 
-	// A lock stage opens as a stage cleared with one star.
-	static void Open(Player player, int stage_num)
+	// A lock stage opens as a stage cleared with one star; a friend's help clears one with theirs.
+	static void Open(Player player, int stage_num, int star = 1)
 	{
-		player.Stages.Add(new StageRecord { StageNum = stage_num, GainStar = 1 });
+		player.Stages.Add(new StageRecord { StageNum = stage_num, GainStar = star });
 		player.LastStageNum = Math.Max(player.LastStageNum, stage_num);
 	}
 
