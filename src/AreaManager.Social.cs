@@ -367,35 +367,21 @@ public partial class AreaManager
 	#region invite
 
 	/// <summary>
-	/// The invite counts and each friend's wait before the next invite, then the invite popup.
+	/// The invite counts and each friend's wait before the next invite, for the invite popup.
 	/// </summary>
-	private void ProcessFriendsInviteInfo(bool is_show)
+	public void ProcessFriendsInviteInfo()
 	{
 		InputManager.Instance.Activate(false);
-		Server.Instance.ReqGetFriendsInviteInfo(AccountManager.Instance.GetFriendUIDList(AccountManager.FindFriendType.WillInviteFriend),
-			is_show ? (Server.ResponseCallback)OnResFriendsInviteInfoShow : OnResFriendsInviteInfo);
-	}
-
-	private void OnResFriendsInviteInfoShow(bool is_success, int error_code, string response_data)
-	{
-		if (UpdateInviteInfo(is_success, error_code, response_data))
-			Popup<PanelPopupInvite>(OutGameUI.PopupType.Invite).Show();
+		Server.Instance.ReqGetFriendsInviteInfo(AccountManager.Instance.GetFriendUIDList(AccountManager.FindFriendType.WillInviteFriend), OnResFriendsInviteInfo);
 	}
 
 	// The invite popup open on the map, or in a stage.
 	private void OnResFriendsInviteInfo(bool is_success, int error_code, string response_data)
 	{
-		PanelPopupInvite invite = FindObjectOfType(typeof(PanelPopupInvite)) as PanelPopupInvite;
-		if (UpdateInviteInfo(is_success, error_code, response_data) && invite != null && invite.IsActivated())
-			invite.RefreshList();
-	}
-
-	private bool UpdateInviteInfo(bool is_success, int error_code, string response_data)
-	{
 		InputManager.Instance.Activate(true);
 		NetCommon.ResGetFriendsInviteInfo res = ReadRes(new NetCommon.ResGetFriendsInviteInfo(), is_success, error_code, response_data) as NetCommon.ResGetFriendsInviteInfo;
 		if (res == null)
-			return false;
+			return;
 
 		AccountManager account = AccountManager.Instance;
 		account.MainPlayer.today_invite_count = res.TodayInviteCount;
@@ -406,7 +392,9 @@ public partial class AreaManager
 			if (friend != null)
 				friend.endTimeInvitingDelay = System.DateTime.Now.AddSeconds(one.RefreshInviteRemainTime);
 		}
-		return true;
+		PanelPopupInvite invite = FindObjectOfType(typeof(PanelPopupInvite)) as PanelPopupInvite;
+		if (invite != null && invite.IsActivated())
+			invite.RefreshList();
 	}
 
 	public void ProcessInviteFriend(List<string> friend_uids)
@@ -422,8 +410,13 @@ public partial class AreaManager
 		if (res == null)
 			return;
 
-		AccountManager.Instance.SetSocialPoint(res.SocialPoint);
-		ProcessFriendsInviteInfo(false);
+		AccountManager account = AccountManager.Instance;
+		account.SetSocialPoint(res.SocialPoint);
+		account.MainPlayer.stamina.Value = res.Stamina;
+		account.MainPlayer.UpdateRefreshTime(res.RefreshRemainTime);
+		account.UpdateInventory(res.UserInventory);
+		GiveReward(res.Cash, res.NotifyRewardInfo);
+		ProcessFriendsInviteInfo();
 	}
 
 	#endregion

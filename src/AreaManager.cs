@@ -506,7 +506,7 @@ public partial class AreaManager : MonoBehaviour
 			ProcessRanking(true);
 			break;
 		case ShortcutMenu.Type.Invite:
-			ProcessFriendsInviteInfo(true);
+			Popup<PanelPopupInvite>(OutGameUI.PopupType.Invite).Show();
 			break;
 		case ShortcutMenu.Type.Mail:
 			ProcessOpenMessages();

@@ -74,6 +74,8 @@ public class PanelPopupInvite : UIPopupDropAniPanel
     public void Show()
     {
 		UIPopupPanelManager.PlayPopup(this);
+		// The counts and each friend's wait come from the server, however the popup is opened.
+		AreaManager.Instance.ProcessFriendsInviteInfo();
     }
 
     void UpdateList()

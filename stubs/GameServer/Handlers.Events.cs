@@ -105,8 +105,14 @@ static partial class Handlers
 	// Cash given, with its reward notice (NotifyRewardInfo) of event_type.
 	static Dictionary<string, object> CashReward(Player player, int event_type, int cash)
 	{
-		player.Cash += cash;
-		return new Dictionary<string, object> { { "EventType", event_type }, { "PaymentType", PAY_CASH }, { "ItemID", 0 }, { "ItemCount", cash } };
+		return Reward(player, event_type, PAY_CASH, 0, cash);
+	}
+
+	// A reward given, with its notice of event_type.
+	static Dictionary<string, object> Reward(Player player, int event_type, int payment_type, int item_id, int count)
+	{
+		Give(player, payment_type, item_id, count);
+		return new Dictionary<string, object> { { "EventType", event_type }, { "PaymentType", payment_type }, { "ItemID", item_id }, { "ItemCount", count } };
 	}
 
 	static int FreePassRemain(Player player)

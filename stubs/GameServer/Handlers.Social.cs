@@ -31,7 +31,7 @@ partial class Player
 static partial class Handlers
 {
 	// PuzzleCommon.eEventType values.
-	const int EVENT_SEND_STAMINA = 0, EVENT_STAMINA_CHOKING = 1, EVENT_UNLOCK_REQUEST = 2, EVENT_HELP_REQUEST = 4, EVENT_HELP_RESPONSE = 5;
+	const int EVENT_SEND_STAMINA = 0, EVENT_STAMINA_CHOKING = 1, EVENT_UNLOCK_REQUEST = 2, EVENT_HELP_REQUEST = 4, EVENT_HELP_RESPONSE = 5, EVENT_INVITE_FRIEND_10 = 8;
 	const int ERROR_HELP_LATE = 302;
 	const int ERROR_HELP_LIMIT = 303;
 	const string ADVERTISING = "Advertising";
@@ -42,6 +42,7 @@ static partial class Handlers
 	const int REWARD_SOCIAL_SEND_STAMINA = 10;
 	const int REWARD_SOCIAL_INVITE_FRIEND = 5;
 	const int DAY_LIMIT_INVITE_COUNT = 20;
+	const int INVITE_REWARD_STEP = 10;
 	const int HELP_STAGE_LIMIT = 3;
 
 	static string Id(Player player)
@@ -345,12 +346,15 @@ static partial class Handlers
 
 	/// <summary>
 	/// Invites friends not invited in the last day, up to DAY_LIMIT_INVITE_COUNT a day; each gives
-	/// points.
+	/// points. Each INVITE_REWARD_STEP invites in all give _RefRewardItem's reward of that step, as
+	/// the invite popup shows it (situation_type 2 at 10 invites, 3 at 20, ...).
 	/// </summary>
 	public static Dictionary<string, object> InviteFriend(Call call)
 	{
 		Player player = call.Player;
 		NewDay(player);
+		RefillStamina(player);
+		List<object> rewards = new List<object>();
 		foreach (string uid in call.Strs("FriendUID").Where(uid => Remain(player.Invited, uid) == 0))
 		{
 			if (player.TodayInviteCount >= DAY_LIMIT_INVITE_COUNT)
@@ -359,8 +363,13 @@ static partial class Handlers
 			player.TodayInviteCount++;
 			player.TotalInviteCount++;
 			player.SocialPoint += REWARD_SOCIAL_INVITE_FRIEND;
+			int step = player.TotalInviteCount / INVITE_REWARD_STEP;
+			if (player.TotalInviteCount % INVITE_REWARD_STEP == 0)
+				rewards.AddRange(Table(call, "_RefRewardItem").Where(r => Field(r, "situation_type") == step + 1)
+					.Select(r => Reward(player, EVENT_INVITE_FRIEND_10 + step - 1, Field(r, "payment_type"), Field(r, "item_id"), Field(r, "item_count"))));
 		}
-		return new Dictionary<string, object> { { "TodayInviteCount", player.TodayInviteCount }, { "TotalInviteCount", player.TotalInviteCount }, { "SocialPoint", player.SocialPoint } };
+		return new Dictionary<string, object> { { "TodayInviteCount", player.TodayInviteCount }, { "TotalInviteCount", player.TotalInviteCount }, { "SocialPoint", player.SocialPoint },
+			{ "NotifyRewardInfo", rewards }, { "Cash", player.Cash }, { "Stamina", player.Stamina }, { "RefreshRemainTime", StaminaRefreshRemain(player) }, { "UserInventory", Inventory(player) } };
 	}
 
 	/// <summary>
