@@ -13,7 +13,7 @@ namespace Game.Tests
 		const string TILES = "StageManager/field_manager/objTileParent/prefabTile(Clone)";
 
 		// A stage of one row of three tiles and one colour, so its three pieces make a chain.
-		static StageJsonData Row(int turns, int target)
+		internal static StageJsonData Row(int turns, int target)
 		{
 			StageJsonData data = new StageJsonData();
 			data.ReadData((Dictionary<string, object>)Json.Deserialize("{\"level\":5,\"horizontalNum\":3,\"verticalNum\":1,\"gameClearType\":\"turn\",\"turnNum\":" + turns
