@@ -365,21 +365,10 @@ static partial class Handlers
 		{
 			if (player.Stamina == 0)
 				return Fail(ERROR_NO_STAMINA);
-			// The refill timer starts when the stamina leaves its maximum.
-			if (player.Stamina >= player.MaxStamina)
-				player.StaminaRefreshTime = DateTime.UtcNow.AddSeconds(STAMINA_REFRESH_SECONDS);
-			player.Stamina--;
+			SpendStamina(player, 1);
 		}
 		player.BillionPlayDay = DateTime.Today;
-		JsonElement items;
-		if (call.Param.TryGetProperty("ItemID", out items))
-		{
-			foreach (int item_id in items.EnumerateArray().Select(e => e.GetInt32()))
-			{
-				if (player.Items.ContainsKey(item_id) && --player.Items[item_id] <= 0)
-					player.Items.Remove(item_id);
-			}
-		}
+		SpendStartItems(call);
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply["Stamina"] = player.Stamina;

@@ -139,9 +139,7 @@ static partial class Handlers
 		if (error != 0)
 			return Fail(error);
 
-		// The refill timer starts when the stamina leaves its maximum.
-		if (player.Stamina >= player.MaxStamina)
-			player.StaminaRefreshTime = DateTime.UtcNow.AddSeconds(STAMINA_REFRESH_SECONDS);
+		StartRefill(player);
 		if (popup_type == POPUP_BUY_STAMINA)
 			player.Stamina += Field(row, "ItemCount");
 		else

@@ -101,10 +101,15 @@ static partial class Handlers
 	static void SpendStamina(Player player, int count)
 	{
 		RefillStamina(player);
-		// The refill timer starts when the stamina leaves its maximum.
+		StartRefill(player);
+		player.Stamina = Math.Max(0, player.Stamina - count);
+	}
+
+	// The refill timer starts when the stamina leaves its maximum.
+	static void StartRefill(Player player)
+	{
 		if (player.Stamina >= player.MaxStamina)
 			player.StaminaRefreshTime = DateTime.UtcNow.AddSeconds(STAMINA_REFRESH_SECONDS);
-		player.Stamina = Math.Max(0, player.Stamina - count);
 	}
 
 	#region unlock
@@ -228,9 +233,7 @@ static partial class Handlers
 
 	public static Dictionary<string, object> GetFriendsUnlockRequestInfo(Call call)
 	{
-		Player player = call.Player;
-		return new Dictionary<string, object> { { "FriendsUnlockRequestInfo", Friends(call).Select(friend =>
-			Friend(friend, "UID", new Dictionary<string, object> { { "RefreshRemainTime", Remain(player.KeyAsked, Id(friend)) } })).ToList() } };
+		return Waits(call, "FriendsUnlockRequestInfo", call.Player.KeyAsked);
 	}
 
 	#endregion
@@ -329,16 +332,19 @@ static partial class Handlers
 
 	public static Dictionary<string, object> GetFriendsStaminaInfo(Call call)
 	{
-		Player player = call.Player;
-		return new Dictionary<string, object> { { "FriendsStaminaInfo", Friends(call).Select(friend =>
-			Friend(friend, "UID", new Dictionary<string, object> { { "RefreshRemainTime", Remain(player.StaminaSent, Id(friend)) } })).ToList() } };
+		return Waits(call, "FriendsStaminaInfo", call.Player.StaminaSent);
 	}
 
 	public static Dictionary<string, object> GetFriendsStaminaChokingInfo(Call call)
 	{
-		Player player = call.Player;
-		return new Dictionary<string, object> { { "FriendsStaminaInfo", Friends(call).Select(friend =>
-			Friend(friend, "UID", new Dictionary<string, object> { { "RefreshRemainTime", Remain(player.StaminaAsked, Id(friend)) } })).ToList() } };
+		return Waits(call, "FriendsStaminaInfo", call.Player.StaminaAsked);
+	}
+
+	// Each friend's wait before the next of times.
+	static Dictionary<string, object> Waits(Call call, string key, Dictionary<string, DateTime> times)
+	{
+		return new Dictionary<string, object> { { key, Friends(call).Select(friend =>
+			Friend(friend, "UID", new Dictionary<string, object> { { "RefreshRemainTime", Remain(times, Id(friend)) } })).ToList() } };
 	}
 
 	#endregion

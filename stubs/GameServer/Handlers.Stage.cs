@@ -40,17 +40,24 @@ static partial class Handlers
 		// A free pass keeps the heart.
 		if (FreePassRemain(player) == 0)
 			SpendStamina(player, 1);
+		SpendStartItems(call);
+
+		Dictionary<string, object> reply = new Dictionary<string, object>();
+		reply["Stamina"] = player.Stamina;
+		reply["RefreshRemainTime"] = StaminaRefreshRemain(player);
+		return reply;
+	}
+
+	// The start items that the play takes (ItemID), one each.
+	static void SpendStartItems(Call call)
+	{
+		Player player = call.Player;
 		JsonElement items;
 		foreach (int item_id in call.Param.TryGetProperty("ItemID", out items) ? items.EnumerateArray().Select(e => e.GetInt32()) : Enumerable.Empty<int>())
 		{
 			if (player.Items.ContainsKey(item_id) && --player.Items[item_id] <= 0)
 				player.Items.Remove(item_id);
 		}
-
-		Dictionary<string, object> reply = new Dictionary<string, object>();
-		reply["Stamina"] = player.Stamina;
-		reply["RefreshRemainTime"] = StaminaRefreshRemain(player);
-		return reply;
 	}
 
 	/// <summary>
