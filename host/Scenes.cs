@@ -329,9 +329,8 @@ namespace GameHost
 				root.Find("ItemName_label").parent = root.Find("ItemResult");
 				root.Find("ItemMenual_label").parent = root.Find("ItemResult");
 				MonoBehaviour popup = root.GetComponents<MonoBehaviour>().First(c => c is PanelPopupDailyScratch || c is PanelPopupEventScrach);
-				// The daily card's OK comes with its result.
-				if (popup is PanelPopupDailyScratch)
-					root.Find("btnSelect").parent = root.Find("ItemResult");
+				// The card's OK comes with its result.
+				root.Find("btnSelect").parent = root.Find("ItemResult");
 				Set(popup, "baseTex", new Texture2D(SIZE, SIZE));
 				Set(popup, "BrushColor", Color.clear);
 			}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using GalnevexMiniJSON;
 using GameHost;
 using PuzzleCommon;
@@ -58,7 +59,9 @@ namespace Game.Tests
 				int cash = player.cash.Value;
 				Assert.Equal("Scratch_Back_Silver", host.Find("OutGameUI/m_outGameTransform/PanelPopupScratch(Clone)/SpriteBackImage").GetComponent<UISprite>().spriteName);
 
-				host.Execute("click OutGameUI/m_outGameTransform/PanelPopupScratch(Clone)/btnSelect");
+				const string CARD = "OutGameUI/m_outGameTransform/PanelPopupScratch(Clone)/";
+				host.Execute("drag " + string.Join(" ", new[] { "L0", "R0", "L1", "R1", "L2", "R2", "L3" }.Select(p => CARD + "Cover/" + p)));
+				host.Execute("click " + CARD + "ItemResult/btnSelect");
 				host.Wait(1);
 
 				Assert.Equal(cash + 3, player.cash.Value);
