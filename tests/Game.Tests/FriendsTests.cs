@@ -15,24 +15,6 @@ namespace Game.Tests
 	{
 		const string POPUPS = "OutGameUI/m_outGameTransform/";
 
-		// The game of the Facebook player user ("id:name") in its own run folder, on the server at url:
-		// its first start signs in, a later one goes on with the kept sign-in.
-		static Host Start(string run, string url, string user, string friends, string invitable = "")
-		{
-			EngineHost.Reset();
-			FB.User = user;
-			FB.Friends = friends;
-			FB.InvitableFriends = invitable;
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-			Server.Instance.SetBaseUrl(url);
-			Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
-			host.Start();
-			host.Wait(4);
-			host.Execute("click TitleScene/panelTitle/" + (FB.IsLoggedIn ? "btnStart" : "btnFacebookLogin"));
-			host.Wait(6);
-			return host;
-		}
-
 		// The open ready popup's stage, on level, to its result: one chain of the level's three pieces.
 		static void Play(Host host, StageJsonData level)
 		{
@@ -64,9 +46,9 @@ namespace Game.Tests
 			Process server = NewServer(out string run, out string url);
 			try
 			{
-				Start(Path.Combine(run, "bob"), url, "b1:Bob", "a1:Alice");
+				StartTests.StartFacebook(Path.Combine(run, "bob"), url, "b1:Bob", "a1:Alice");
 				// Alice fails stage 1 (a goal out of one move's reach) and asks Bob.
-				Host host = Start(Path.Combine(run, "alice"), url, "a1:Alice", "b1:Bob");
+				Host host = StartTests.StartFacebook(Path.Combine(run, "alice"), url, "a1:Alice", "b1:Bob");
 				host.Execute("click AreaManager/panelStage/prefabStageIcon(Clone)");
 				host.Wait(1);
 				Play(host, PlayTests.Row(1, 1000));
@@ -77,7 +59,7 @@ namespace Game.Tests
 				host.Wait(1);
 
 				// Bob plays it from his mailbox and clears it with three stars; his own map stays.
-				host = Start(Path.Combine(run, "bob"), url, "b1:Bob", "a1:Alice");
+				host = StartTests.StartFacebook(Path.Combine(run, "bob"), url, "b1:Bob", "a1:Alice");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMail");
 				host.Wait(1);
 				host.Execute("click " + POPUPS + "PanelPopupMsgBox(Clone)/scroll/1/btnOk");
@@ -87,7 +69,7 @@ namespace Game.Tests
 				Assert.Equal(-1, AccountManager.Instance.GetGainedStar(1, false));
 
 				// His reply's OK clears Alice's stage 1 with those stars, pays nothing, and stage 2 is next.
-				host = Start(Path.Combine(run, "alice"), url, "a1:Alice", "b1:Bob");
+				host = StartTests.StartFacebook(Path.Combine(run, "alice"), url, "a1:Alice", "b1:Bob");
 				AccountManager account = AccountManager.Instance;
 				int cash = account.MainPlayer.cash.Value;
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMail");
@@ -111,7 +93,7 @@ namespace Game.Tests
 			string friends = string.Join(",", Enumerable.Range(1, 10).Select(i => "i" + i + ":Friend" + i));
 			try
 			{
-				Host host = Start(run, url, "c1:Carol", "", friends);
+				Host host = StartTests.StartFacebook(run, url, "c1:Carol", "", friends);
 				int cash = AccountManager.Instance.MainPlayer.cash.Value;
 				AreaManager.Instance.OnClickShortcutMenu(ShortcutMenu.Type.Invite);
 				host.Wait(1);
@@ -127,7 +109,7 @@ namespace Game.Tests
 				Assert.Equal(cash + InfoManager.Instance.GetRewardData(2).item_count, AccountManager.Instance.MainPlayer.cash.Value);
 
 				// A new session's popup shows the server's count, and none of them to invite again.
-				host = Start(run, url, "c1:Carol", "", friends);
+				host = StartTests.StartFacebook(run, url, "c1:Carol", "", friends);
 				AreaManager.Instance.OnClickShortcutMenu(ShortcutMenu.Type.Invite);
 				host.Wait(1);
 				Assert.Equal(string.Format(Localization.Localize("Popup_Invite_Content"), 10), Text(host, POPUPS + "PanelPopupInvite(Clone)/labelData"));
@@ -145,7 +127,7 @@ namespace Game.Tests
 			Process server = NewServer(out string run, out string url);
 			try
 			{
-				Host host = Start(run, url, "e1:Eve", "");
+				Host host = StartTests.StartFacebook(run, url, "e1:Eve", "");
 				// The week's best lap of mission 1, ahead of its four NPCs; stages 1 to 7 cleared and
 				// the lock stage 8's wait started. Then a week passes.
 				int cash = 0;
@@ -164,7 +146,7 @@ namespace Game.Tests
 				File.WriteAllText(state, saved.ToJsonString());
 				server = Setup.StartServer(run, out url);
 
-				host = Start(run, url, "e1:Eve", "");
+				host = StartTests.StartFacebook(run, url, "e1:Eve", "");
 				// Rank 1: the mission's FirstRewardCount, 30.
 				Assert.StartsWith(string.Format(Localization.Localize("Popup_Reward_Event_Ranking"), 1), Text(host, POPUPS + "PanelPopupReward(Clone)/labelText"));
 				Assert.Equal(cash + 30, AccountManager.Instance.MainPlayer.cash.Value);

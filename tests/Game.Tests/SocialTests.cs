@@ -80,23 +80,6 @@ namespace Game.Tests
 			}
 		}
 
-		// A Facebook player's game from the title, in its run folder, on the server at url: a new
-		// player connects, one signed in before starts.
-		static Host FacebookLogin(string run, string url, string user, string friends, string button)
-		{
-			EngineHost.Reset();
-			FB.User = user;
-			FB.Friends = friends;
-			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
-			Server.Instance.SetBaseUrl(url);
-			Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
-			host.Start();
-			host.Wait(4);
-			host.Execute("click TitleScene/panelTitle/" + button);
-			host.Wait(6);
-			return host;
-		}
-
 		static double HoursLeft(DateTime end)
 		{
 			return (end - DateTime.Now).TotalHours;
@@ -112,10 +95,10 @@ namespace Game.Tests
 			const string FRIEND = "AreaManager/playerManager/objPlayerParent/1/prefabFriend(Clone)";
 			try
 			{
-				FacebookLogin(bob, url, "102:Bob", "101:Ann", "btnFacebookLogin");
+				StartTests.StartFacebook(bob, url, "102:Bob", "101:Ann");
 
 				// Ann asks Bob for a heart from the shop, then sends him one from his ranking row.
-				Host host = FacebookLogin(ann, url, "101:Ann", "102:Bob", "btnFacebookLogin");
+				Host host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
 				host.Execute("click OutGameUI/panelOutGameUI/btnBuyHeart");
 				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnAsk");
 				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/scroll/0/checkBox");
@@ -140,7 +123,7 @@ namespace Game.Tests
 
 				// Bob finds both in his mailbox, presents Ann a heart from her detail, then turns
 				// his stamina off.
-				host = FacebookLogin(bob, url, "102:Bob", "101:Ann", "btnStart");
+				host = StartTests.StartFacebook(bob, url, "102:Bob", "101:Ann");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMail");
 				Assert.Equal(new[] { PuzzleCommon.eEventType.eEventType_SendStamina, PuzzleCommon.eEventType.eEventType_RequestStaminaChoking },
 					AccountManager.Instance.GetMessages().Where(m => m.uid == "101").Select(m => m.event_type).OrderBy(t => t));
@@ -155,7 +138,7 @@ namespace Game.Tests
 				Assert.False(AccountManager.Instance.MainPlayer.staminaOnOff);
 
 				// Ann finds Bob's detail blocked.
-				host = FacebookLogin(ann, url, "101:Ann", "102:Bob", "btnStart");
+				host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
 				host.Execute("click " + FRIEND);
 				Assert.NotNull(host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objDisableRoot"));
 			}

@@ -29,6 +29,24 @@ namespace Game.Tests
 			return host;
 		}
 
+		// The game of the Facebook player user ("id:name") in its own run folder, on the server at url:
+		// its first start signs in, a later one goes on with the kept sign-in.
+		internal static Host StartFacebook(string run, string url, string user, string friends, string invitable = "")
+		{
+			EngineHost.Reset();
+			FB.User = user;
+			FB.Friends = friends;
+			FB.InvitableFriends = invitable;
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+			Server.Instance.SetBaseUrl(url);
+			Host host = new Host(run, Path.Combine(Setup.Repo, "data"));
+			host.Start();
+			host.Wait(4);
+			host.Execute("click TitleScene/panelTitle/" + (FB.IsLoggedIn ? "btnStart" : "btnFacebookLogin"));
+			host.Wait(6);
+			return host;
+		}
+
 		internal static void EndGame(Process server)
 		{
 			server.Kill();
