@@ -8,11 +8,7 @@ namespace Game.Tests
 		[Fact]
 		public void TitleLoadersFillTheTablesFromThePatch()
 		{
-			Setup.PatchedRunFolder();
-			List<Defines.VoidDelegate> loaders = new List<Defines.VoidDelegate>();
-			InfoManager.Instance.GetLoadingFuncs(ref loaders);
-			foreach (Defines.VoidDelegate load in loaders)
-				load();
+			Setup.LoadedTables();
 
 			Assert.Equal(1, InfoManager.Instance.GetConfigIntValue("MAX_AREA_ID"));
 			Assert.Equal(8, InfoManager.Instance.GetConfigStringValue("Stage_EncryptKey").Length);

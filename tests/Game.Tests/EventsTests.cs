@@ -78,12 +78,7 @@ namespace Game.Tests
 		[Fact]
 		public void PauseSchedulesTheHeartsFullPushOnlyWhileHeartsAreMissing()
 		{
-			Setup.PatchedRunFolder();
-			InfoManager.Instance.Clear();
-			List<Defines.VoidDelegate> loaders = new List<Defines.VoidDelegate>();
-			InfoManager.Instance.GetLoadingFuncs(ref loaders);
-			foreach (Defines.VoidDelegate load in loaders)
-				load();
+			Setup.LoadedTables();
 			EventGameManager.Instance.Clear();
 			OptionManager.Instance.SetAlarm(true);
 			Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;

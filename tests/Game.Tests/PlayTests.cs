@@ -200,11 +200,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChainsUpgradeAndGoalsCountAsTheTablesSay()
 		{
-			Setup.PatchedRunFolder();
-			List<Defines.VoidDelegate> loaders = new List<Defines.VoidDelegate>();
-			InfoManager.Instance.GetLoadingFuncs(ref loaders);
-			foreach (Defines.VoidDelegate load in loaders)
-				load();
+			Setup.LoadedTables();
 
 			// The piece at each place of a chain of coins: a bill at the 4th, a wad at the 6th, a
 			// great man at the 8th (PieceUpgrade need_piece 4, 6, 8); an upgraded piece stays as it is.

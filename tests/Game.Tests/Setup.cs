@@ -67,5 +67,16 @@ namespace Game.Tests
 				File.Copy(file, Path.Combine(cache, Path.GetFileName(file)), true);
 			return run;
 		}
+
+		// A patched run folder whose tables are loaded, as the title's loading step leaves them.
+		public static void LoadedTables()
+		{
+			PatchedRunFolder();
+			InfoManager.Instance.Clear();
+			List<Defines.VoidDelegate> loaders = new List<Defines.VoidDelegate>();
+			InfoManager.Instance.GetLoadingFuncs(ref loaders);
+			foreach (Defines.VoidDelegate load in loaders)
+				load();
+		}
 	}
 }

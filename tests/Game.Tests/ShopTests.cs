@@ -12,12 +12,7 @@ namespace Game.Tests
 		[Fact]
 		public void PanelStaminaRefillsAHeartEachRefreshTimeUpToTheCap()
 		{
-			Setup.PatchedRunFolder();
-			InfoManager.Instance.Clear();
-			List<Defines.VoidDelegate> loaders = new List<Defines.VoidDelegate>();
-			InfoManager.Instance.GetLoadingFuncs(ref loaders);
-			foreach (Defines.VoidDelegate load in loaders)
-				load();
+			Setup.LoadedTables();
 			EventGameManager.Instance.Clear();
 			Defines.MainPlayerInfo player = AccountManager.Instance.MainPlayer;
 			player.max_stamina.Value = 5;
