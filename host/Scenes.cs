@@ -349,21 +349,28 @@ namespace GameHost
 			EngineHost.ArrayLengths["PanelPopupInvite.rewards"] = 4;
 			EngineHost.ArrayLengths["PanelPopupUnlockAsk.helpers"] = 3;
 			EngineHost.ArrayLengths["PanelPopupUnlock.helpers"] = 3;
-			EngineHost.FieldComponents["PanelPopupPlayerDetail.timerAsk"] = new[] { typeof(TimerButton) };
-			EngineHost.FieldComponents["PanelPopupPlayerDetail.timerPresent"] = new[] { typeof(TimerButton) };
-		}
-
-		// A friend's detail: each timer shows its button once the wait is over, its countdown until then.
-		public class TimerButton : MonoBehaviour
-		{
-			void Awake()
+			// A friend's detail: each timer shows its button once the wait is over, its countdown until
+			// then. The timers stand in the friend's part, which the player's own detail hides, and show
+			// while the friend is not blocked; the block's note stands there too.
+			EngineHost.PrefabMade += go =>
 			{
-				MonoBehaviour popup = transform.parent.GetComponent<PanelPopupPlayerDetail>();
-				object button = popup.GetType().GetField(name == "timerAsk" ? "btnAsk" : "btnPresent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(popup);
-				OnOffTimer timer = GetComponent<OnOffTimer>();
-				UILabel label = (UILabel)typeof(OnOffTimer).GetField("labelTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(timer);
-				Set(timer, "objects", new[] { (GameObject)button, label.gameObject });
-			}
+				PanelPopupPlayerDetail detail = go.GetComponent<PanelPopupPlayerDetail>();
+				if (detail == null)
+					return;
+				Transform info = Get<GameObject>(detail, "objFriendInfoRoot").transform;
+				List<GameObject> timers = new List<GameObject>();
+				foreach (string name in new[] { "Ask", "Present" })
+				{
+					OnOffTimer timer = Get<OnOffTimer>(detail, "timer" + name);
+					GameObject button = Get<GameObject>(detail, "btn" + name);
+					button.transform.parent = timer.transform;
+					timer.transform.parent = info;
+					Set(timer, "objects", new[] { button, Get<UILabel>(timer, "labelTimer").gameObject });
+					timers.Add(timer.gameObject);
+				}
+				Get<GameObject>(detail, "objDisableRoot").transform.parent = info;
+				Set(detail, "objEnableRoots", timers.ToArray());
+			};
 		}
 
 		// The links between a scene's roots that the scene file holds and the field filling can't make.
@@ -396,6 +403,11 @@ namespace GameHost
 		public static void Set(object target, string field, object value)
 		{
 			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+		}
+
+		static T Get<T>(object target, string field)
+		{
+			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
 		}
 	}
 }

@@ -129,7 +129,7 @@ namespace Game.Tests
 					AccountManager.Instance.GetMessages().Where(m => m.uid == "101").Select(m => m.event_type).OrderBy(t => t));
 				host.Execute("click " + POPUPS + "PanelPopupMsgBox(Clone)/btnExit");
 				host.Execute("click " + FRIEND);
-				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnPresent");
+				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/timerPresent/btnPresent");
 				Assert.InRange(HoursLeft(AccountManager.Instance.GetPlayerInfo("101").endTimeSendStamina), 5.9, 6);
 				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnExit");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
@@ -140,7 +140,8 @@ namespace Game.Tests
 				// Ann finds Bob's detail blocked.
 				host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
 				host.Execute("click " + FRIEND);
-				Assert.NotNull(host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objDisableRoot"));
+				Assert.NotNull(host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/objDisableRoot"));
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/timerPresent"));
 			}
 			finally
 			{
