@@ -256,6 +256,8 @@ namespace GameHost
 			EngineHost.ArrayLengths["PrepareItems.itemData"] = 5;
 			EngineHost.FieldComponents["PreCashItem.objSocialPoint"] = new[] { typeof(UISprite) };
 			EngineHost.ArrayLengths["InGameTop.items"] = 5;
+			// An item's notice waits hidden until the item is used.
+			EngineHost.Inactive.Add("InGameTop.itemNoti");
 			EngineHost.ArrayLengths["PanelPopupSelectDirection.btnDirs"] = (int)Defines.Direction.MAX;
 			EngineHost.FieldComponents["PanelPopupSelectDirection.btnDirs"] = new[] { typeof(BoxCollider) };
 			EngineHost.BeforeAwake += roots =>
