@@ -37,12 +37,14 @@ static partial class Handlers
 	{
 		Player player = call.Player;
 		RefillStamina(player);
-		// A free pass keeps the heart.
-		if (FreePassRemain(player) == 0)
+		// A free pass keeps the heart, and the reply's token tells the game so.
+		bool free_pass = FreePassRemain(player) > 0;
+		if (!free_pass)
 			SpendStamina(player, 1);
 		SpendStartItems(call);
 
 		Dictionary<string, object> reply = new Dictionary<string, object>();
+		reply["FreePassToken"] = free_pass ? 1 : 0;
 		reply["Stamina"] = player.Stamina;
 		reply["RefreshRemainTime"] = StaminaRefreshRemain(player);
 		return reply;

@@ -14,7 +14,7 @@ namespace Game.Tests
 	public class EventsTests
 	{
 		[Fact]
-		public void AcceptedMessagesGiveTheirHeartAndFreePassAndLeaveTheMailbox()
+		public void AcceptedMessagesGiveTheirHeartAndFreePassAndLeaveTheMailboxAndTheFreePassKeepsAFailedStagesHeart()
 		{
 			Host host = StartTests.StartGame(out Process server);
 			try
@@ -34,6 +34,22 @@ namespace Game.Tests
 				Assert.InRange(account.MainPlayer.free_pass_remain_time.Value, 3500, 3600);
 				Assert.Equal(eEventType.eEventType_DeliverUnLockKey, Assert.Single(account.GetMessages()).event_type);
 				Assert.True(account.MainPlayer.isHaveMessage);
+
+				// Stage 1 started and given up under the pass: the fail popup says no heart was lost.
+				host.Execute("click OutGameUI/m_outGameTransform/PanelPopupMsgBox(Clone)/btnExit");
+				host.Wait(1);
+				host.Execute("click AreaManager/panelStage/prefabStageIcon(Clone)");
+				host.Wait(1);
+				host.Execute("click OutGameUI/m_outGameTransform/PanelPopupReady(Clone)/btnPlay");
+				host.Wait(4);
+				host.Execute("click PhasePlay/m_inGameGransform/PanelPopupStageGoal(Clone)");
+				host.Wait(3);
+				host.Execute("click InGameUI/panelInGameUI/topUI/btnConfig");
+				host.Execute("click InGameUI/panelPause/btnExit");
+				host.Execute("click UICamera/PanelPopupImgMsg(Clone)/btnSwitchOk");
+				host.Wait(6);
+				Assert.Equal(Localization.Localize("Popup_Fail_In_FreePass"), host.Find("OutGameUI/m_outGameTransform/PanelPopupFail(Clone)/labelText").GetComponent<UILabel>().text);
+				Assert.Equal(6, account.MainPlayer.stamina.Value);
 			}
 			finally
 			{

@@ -130,7 +130,7 @@ namespace Game.Tests
 				host.Execute("click UICamera/PanelPopupImgMsg(Clone)/btnSwitchOk");
 				host.Wait(6);
 				Assert.Equal(CommonDefine.Phase.Worldmap, PhaseManager.Instance.CurrentPhase);
-				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupFail(Clone)"));
+				Assert.Equal(Localization.Localize("Popup_Fail_Heart_Comsumed"), host.Find("OutGameUI/m_outGameTransform/PanelPopupFail(Clone)/labelText").GetComponent<UILabel>().text);
 				Assert.Equal(4, AccountManager.Instance.MainPlayer.stamina.Value);
 			}
 			finally
