@@ -251,6 +251,18 @@ namespace GameHost
 			EngineHost.Inactive.Add("PanelPopupShop.scroll.itemPrefab");
 			EngineHost.FieldComponents["PanelPopupShop.btnHeart"] = new[] { typeof(BoxCollider) };
 			EngineHost.FieldComponents["PanelPopupShop.btnShowVideoAds"] = new[] { typeof(BoxCollider) };
+			// Each tab's widgets stand under its root, which UpdateList shows for that tab.
+			EngineHost.PrefabMade += go =>
+			{
+				PanelPopupShop shop = go.GetComponent<PanelPopupShop>();
+				if (shop == null)
+					return;
+				foreach (string name in new[] { "scroll", "objEventCash" })
+					go.transform.Find(name).parent = Get<GameObject>(shop, "objCashRoot").transform;
+				foreach (string name in new[] { "objHeartInfo", "btnAsk", "btnBuyHeart", "btnRequestFBFriend", "btnShowVideoAds", "labelHeartPrice", "labelHeartUpgrade",
+					"m_labelHeartNum", "m_labelRemainHeartTime", "objMaxHeart", "objEventHeart" })
+					go.transform.Find(name).parent = Get<GameObject>(shop, "objHeartRoot").transform;
+			};
 			EngineHost.ArrayLengths["PanelPopupItemDetail.items"] = 2;
 			// The pre-game items (use_timing 1), the stage's items (6 to 10) and the six directions.
 			EngineHost.ArrayLengths["PrepareItems.itemData"] = 5;
@@ -296,6 +308,12 @@ namespace GameHost
 			// The billion rankings' rows, and the ready popup's two goals.
 			EngineHost.FieldComponents["PanelPopupBillionRanking.scroll.itemPrefab"] = new[] { typeof(BillionRankingPlayerItem) };
 			EngineHost.Inactive.Add("PanelPopupBillionRanking.scroll.itemPrefab");
+			// An NPC's reward shows in its row's reward root, which hides once the NPC is beaten.
+			EngineHost.PrefabMade += go =>
+			{
+				foreach (BillionRankingPlayerItem row in go.GetComponentsInChildren<BillionRankingPlayerItem>(true))
+					Get<UILabel>(row, "labelRewardCount").transform.parent = Get<GameObject>(row, "objRewardRoot").transform;
+			};
 			EngineHost.FieldComponents["PanelPopupWeeklyRanking.scroll.itemPrefab"] = new[] { typeof(WeeklyRankingPlayerItem) };
 			EngineHost.Inactive.Add("PanelPopupWeeklyRanking.scroll.itemPrefab");
 			EngineHost.ArrayLengths["PanelPopupBillionReady.goals"] = 2;
@@ -348,12 +366,16 @@ namespace GameHost
 				EngineHost.FieldComponents[list + ".scroll.itemPrefab"] = new[] { list == "PanelPopupRanking" ? typeof(RankingPlayerItem) : list == "PanelPopupInvite" ? typeof(InvitePlayerItem) : typeof(AskPlayerItem) };
 				EngineHost.Inactive.Add(list + ".scroll.itemPrefab");
 			}
+			// The send and ask popups wait hidden: a detail or a ranking row fetches them only to send.
+			EngineHost.Inactive.Add("PanelPopupSend");
+			EngineHost.Inactive.Add("PanelPopupChoking");
 			EngineHost.ArrayLengths["PanelPopupInvite.rewards"] = 4;
 			EngineHost.ArrayLengths["PanelPopupUnlockAsk.helpers"] = 3;
 			EngineHost.ArrayLengths["PanelPopupUnlock.helpers"] = 3;
 			// A friend's detail: each timer shows its button once the wait is over, its countdown until
 			// then. The timers stand in the friend's part, which the player's own detail hides, and show
-			// while the friend is not blocked; the block's note stands there too.
+			// while the friend is not blocked; the block's note, with its text, stands there too.
+			EngineHost.FieldComponents["PanelPopupPlayerDetail.objDisableRoot"] = new[] { typeof(UILabel) };
 			EngineHost.PrefabMade += go =>
 			{
 				PanelPopupPlayerDetail detail = go.GetComponent<PanelPopupPlayerDetail>();
@@ -370,7 +392,9 @@ namespace GameHost
 					Set(timer, "objects", new[] { button, Get<UILabel>(timer, "labelTimer").gameObject });
 					timers.Add(timer.gameObject);
 				}
-				Get<GameObject>(detail, "objDisableRoot").transform.parent = info;
+				GameObject disable = Get<GameObject>(detail, "objDisableRoot");
+				disable.transform.parent = info;
+				disable.GetComponent<UILabel>().text = Localization.Localize("Popup_KakaoMessage_Block");
 				Set(detail, "objEnableRoots", timers.ToArray());
 			};
 		}

@@ -144,6 +144,8 @@ namespace Game.Tests
 
 				host.Execute("click OutGameUI/panelOutGameUI/eventStageUI/btnEventWeeklyRank");
 				host.Wait(1);
+				// Max, not beaten yet, shows his reward.
+				Assert.Equal("6", host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/scroll/1/objRewardRoot/labelRewardCount").GetComponent<UILabel>().text);
 				host.Execute("click " + POPUPS + "PanelPopupBillionRanking(Clone)/btnStart");
 				host.Execute("click " + POPUPS + "PanelPopupBillionReady(Clone)/btnPlay");
 				host.Wait(4);
@@ -163,6 +165,7 @@ namespace Game.Tests
 				Assert.Equal(Mathf.RoundToInt(lap * 100f) * 0.01f, player.lapTime, 4);
 				Assert.Equal("1", host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/itemMine/labelRanking").GetComponent<UILabel>().text);
 				Assert.Equal("2", host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/scroll/0/labelRanking").GetComponent<UILabel>().text);
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupBillionRanking(Clone)/scroll/1/objRewardRoot"));
 			}
 			finally
 			{

@@ -74,7 +74,7 @@ namespace Game.Tests
 				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
 				Assert.Equal(cash, AccountManager.Instance.MainPlayer.cash.Value);
 				Assert.Null(AccountManager.Instance.GetItem(6));
-				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupShop(Clone)/scroll"));
+				Assert.NotNull(host.Find("OutGameUI/m_outGameTransform/PanelPopupShop(Clone)/objCashRoot/scroll"));
 			}
 			finally
 			{

@@ -100,7 +100,9 @@ namespace Game.Tests
 				// Ann asks Bob for a heart from the shop, then sends him one from his ranking row.
 				Host host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
 				host.Execute("click OutGameUI/panelOutGameUI/btnBuyHeart");
-				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnAsk");
+				// The heart tab shows no cash list.
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupShop(Clone)/objCashRoot/scroll/0"));
+				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/objHeartRoot/btnAsk");
 				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/scroll/0/checkBox");
 				host.Execute("click " + POPUPS + "PanelPopupSend(Clone)/btnOK");
 				// The ask's reply refreshes no detail that was not open.
@@ -108,11 +110,12 @@ namespace Game.Tests
 				// Hearts bought past her 10 gems: "Not enough Gems." turns the open shop to its cash list.
 				for (int i = 0; i < 4; ++i)
 				{
-					host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnBuyHeart");
+					host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/objHeartRoot/btnBuyHeart");
 					host.Execute("click " + POPUPS + "PanelPopupBuyStamina(Clone)/btnBuy");
 				}
 				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnCenterOk");
-				Assert.NotNull(host.Find(POPUPS + "PanelPopupShop(Clone)/scroll/0"));
+				Assert.NotNull(host.Find(POPUPS + "PanelPopupShop(Clone)/objCashRoot/scroll/0"));
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupShop(Clone)/objHeartRoot/btnBuyHeart"));
 				host.Execute("click " + POPUPS + "PanelPopupShop(Clone)/btnExit");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
 				Assert.Equal("Bob", Text(host, POPUPS + "PanelPopupRanking(Clone)/scroll/3/labelName"));
@@ -131,6 +134,8 @@ namespace Game.Tests
 				host.Execute("click " + FRIEND);
 				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/timerPresent/btnPresent");
 				Assert.InRange(HoursLeft(AccountManager.Instance.GetPlayerInfo("101").endTimeSendStamina), 5.9, 6);
+				// The send popup, fetched only to send, stays hidden.
+				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupSend(Clone)"));
 				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnExit");
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMap");
 				host.Execute("click " + POPUPS + "PanelPopupRanking(Clone)/itemMine/btnSend");
@@ -140,7 +145,7 @@ namespace Game.Tests
 				// Ann finds Bob's detail blocked.
 				host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
 				host.Execute("click " + FRIEND);
-				Assert.NotNull(host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/objDisableRoot"));
+				Assert.Equal(Localization.Localize("Popup_KakaoMessage_Block"), Text(host, POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/objDisableRoot"));
 				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/timerPresent"));
 			}
 			finally
