@@ -35,6 +35,7 @@ public class BillionRankingPlayerItem : MonoBehaviour
         labelRanking.text = ranking.ToString();
         labelName.text = Localization.Localize(data.name);
         mUID = data.UID;
+        mProfileURL = null;
 
         // The default lap time means no recorded time, so both fields show dashes. This is an
         // exact float comparison.
@@ -157,7 +158,7 @@ public class BillionRankingPlayerItem : MonoBehaviour
 			{
 				// A cache miss downloads asynchronously, and the result is written to the cache
 				// for next time.
-				WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete );
+				WWWManager.Instance.LoadWWWAsync(strProfileURL, w => { if (strProfileURL == mProfileURL) OnProfileLoadComplete(w); } );
 			}
 		}
 	}
@@ -172,8 +173,7 @@ public class BillionRankingPlayerItem : MonoBehaviour
 		texPhoto.mainTexture = wwwObject.Texture;
 		texPhoto.gameObject.SetActive(true);
 
-		// Uses mProfileURL as it stands when the download completes. After Clear it is null and
-		// nothing is written.
+		// Only called while mProfileURL still matches the URL the download was started for.
 		saveProfileImageToLocal(mProfileURL, wwwObject.Texture);
 	}
 
