@@ -29,6 +29,9 @@ public class CameraResolution : MonoBehaviour
     int m_screenHeight;
     float m_defaultFov;
     float m_defaultOrthographicSize;
+    float m_defaultViewportSize;
+    Vector3 m_defaultPosition;
+    bool m_hasDefaultPosition;
 
     float DefaultFov
     {
@@ -51,6 +54,20 @@ public class CameraResolution : MonoBehaviour
                 m_defaultOrthographicSize = gameObject.camera.orthographicSize;
 
             return m_defaultOrthographicSize;
+        }
+    }
+
+    Vector3 DefaultPosition
+    {
+        get
+        {
+            if( !m_hasDefaultPosition )
+            {
+                m_defaultPosition = gameObject.transform.position;
+                m_hasDefaultPosition = true;
+            }
+
+            return m_defaultPosition;
         }
     }
 
@@ -88,7 +105,9 @@ public class CameraResolution : MonoBehaviour
         UIViewport viewport = GetComponent<UIViewport>();
         if( viewport != null )
         {
-            viewport.fullSize = viewport.fullSize * ( fHeght / fWidth ) / fDefaultRatio;
+            if( m_defaultViewportSize == 0 )
+                m_defaultViewportSize = viewport.fullSize;
+            viewport.fullSize = m_defaultViewportSize * ( fHeght / fWidth ) / fDefaultRatio;
         }
         else if( gameObject.camera.isOrthoGraphic )
         {
@@ -111,7 +130,7 @@ public class CameraResolution : MonoBehaviour
             // 1.5.
             float fWidthSize = ( fRatio * DEFAULT_SCREEN_WIDTH ) - ( fDefaultRatio * DEFAULT_SCREEN_WIDTH );
 
-            Vector3 vPos = gameObject.transform.position;
+            Vector3 vPos = DefaultPosition;
 
             switch( cameraOption )
             {
@@ -148,7 +167,7 @@ public class CameraResolution : MonoBehaviour
                 gameObject.camera.fieldOfView = DefaultFov;
             }
 
-            Vector3 vPos = gameObject.transform.position;
+            Vector3 vPos = DefaultPosition;
 
             // Both offsets are 0 when the screen matches the reference ratio.
             float fHeghtSize = ( ( fRatio * DEFAULT_SCREEN_HEIGHT ) - ( fDefaultRatio * DEFAULT_SCREEN_HEIGHT ) ) / gameObject.camera.fieldOfView;
