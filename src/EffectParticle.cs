@@ -25,6 +25,7 @@ public class EffectParticle : BaseEffect
 		for(int i = 0, icnt = particles.Length ; i < icnt ; ++i)
 		{
 			particles[i].enableEmission = true;
+			particles[i].gameObject.SetActive (true);
 			
 			// A count above zero adds an extra burst on top of normal emission.
 			if(count > 0)
