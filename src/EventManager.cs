@@ -58,10 +58,11 @@ public class EventManager : MonoBehaviour {
 	public void Clear()
 	{
 		// The sync counter restarts and any pending energy invoke is dropped. Queued energy
-		// entries are not cleared here.
+		// entries are cleared as well.
 		this.mEventSyncValue = 0;
 		this.mShutterTarget = 0;
 		CancelInvoke("IvkApplyEnergy");
+		this.dicEnergyEvents.Clear();
 
 		this.ClearPieceEvents();
 	}
@@ -837,10 +838,10 @@ public class EventManager : MonoBehaviour {
 					continue;
 				}
 				Defines.PieceType _piece_type = _list[i].PieceType;
-				// This is reassigned on every object, so after the loop it reflects only the last
-				// breakable object, not whether any lock was seen.
-				_is_exist_lock = (_piece_type == Defines.PieceType.LOCK_MODE);
-				if(_is_exist_lock
+				// This stays true once any breakable lock has been seen.
+				bool _is_lock = (_piece_type == Defines.PieceType.LOCK_MODE);
+				_is_exist_lock = _is_exist_lock || _is_lock;
+				if(_is_lock
 				   || _piece_type == Defines.PieceType.FENCE_MODE
 				   || _piece_type == Defines.PieceType.FENCE_MODE2
 				   )
