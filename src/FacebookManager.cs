@@ -445,7 +445,7 @@ public class FacebookManager : MonoBehaviour
 
 		Dictionary<string, object> dict = GalnevexMiniJSON.Json.Deserialize(stResult) as Dictionary<string, object>;
 
-		if (dict.ContainsKey("data"))
+		if (dict != null && dict.ContainsKey("data"))
 		{
 			List<object> siblingList = (List<object>)(dict["data"]);
 
@@ -509,7 +509,7 @@ public class FacebookManager : MonoBehaviour
 		List<object> listData;
 		Dictionary<string, object> dataDic;
 
-		if (dic.ContainsKey("data"))
+		if (dic != null && dic.ContainsKey("data"))
 		{
 			listData = (List<object>)(dic["data"]);
 
@@ -668,7 +668,7 @@ public class FacebookManager : MonoBehaviour
 
 		int? maxRecipients = null;
 
-		FB.AppRequest(msg, null, inviteFriends, arrayTo, maxRecipients, "{}", title, ResultCallback);
+		FB.AppRequest(msg, arrayTo, inviteFriends, null, maxRecipients, "{}", title, ResultCallback);
 
 		return true;
 	}
