@@ -356,7 +356,7 @@ public class GooglePlayGame
 				
 				// Ratio clamped to 0..1, e.g. 30 of 50 gives 0.6.
 				float fRate = Mathf.Clamp((float)nCurPoint/(float)data.completePoint, 0.0f, 1.0f);
-				Social.ReportProgress(data.strAchievementId, fRate, (bool success) =>
+				Social.ReportProgress(data.strAchievementId, fRate * 100.0d, (bool success) =>
 				{
 				});
 			}

@@ -81,8 +81,8 @@ namespace Game.Tests
 			Assert.Equal(50, PlayerPrefs.GetInt("CgkI4YCKj40WEAIQAA"));
 			Assert.Equal(55, PlayerPrefs.GetInt("CgkI4YCKj40WEAIQAQ"));
 			PlayGamesPlatform platform = (PlayGamesPlatform)Social.Active;
-			Assert.Equal(1.0, platform.Achievements["CgkI4YCKj40WEAIQAA"]);
-			Assert.Equal(55 / 200.0, platform.Achievements["CgkI4YCKj40WEAIQAQ"], 5);
+			Assert.Equal(100.0, platform.Achievements["CgkI4YCKj40WEAIQAA"]);
+			Assert.Equal(55 * 100 / 200.0, platform.Achievements["CgkI4YCKj40WEAIQAQ"], 5);
 		}
 	}
 }
