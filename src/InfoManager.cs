@@ -615,7 +615,7 @@ public class InfoManager : MonoBehaviour {
 
         if (time.Year < curTime.Year)
         {
-            time = time.AddYears(curTime.Year - time.Year);
+            time = time.AddMonths((curTime.Year - time.Year) * 12 + curTime.Month - time.Month);
         }
         if (time.Month < curTime.Month)
         {
@@ -877,7 +877,7 @@ public class InfoManager : MonoBehaviour {
         var enumer = dicStageData.GetEnumerator();
         while (enumer.MoveNext())
         {
-            if (temp_index == visible_index)
+            if (temp_index == visible_index && dicStageData[enumer.Current.Key].is_locked == false)
             {
                 return enumer.Current.Key;
             }
