@@ -57,6 +57,7 @@ public class MsgboxMessageItem : MonoBehaviour
         CancelInvoke("IvkUpdateTime");
 
         texPhoto.mainTexture = null;
+        m_ProfileURL = null;
         SetPhoto(null);
         mCallback = null;
         mMsgData = null;
@@ -85,6 +86,7 @@ public class MsgboxMessageItem : MonoBehaviour
         mCallback = callback;
         mMsgData = data;
         m_uid = data.uid;
+        m_ProfileURL = null;
 
         // Either lookup may return null, so every use below checks first. An unknown sender gets
         // the default sprite, and an unknown item shows "???".
@@ -418,7 +420,11 @@ public class MsgboxMessageItem : MonoBehaviour
 		{
 			_target_player = AccountManager.Instance.GetPlayerInfoInvate(uid);
 			if( _target_player != null )
+			{
 				setPhoto(_target_player.photoURL);
+				texPhoto.gameObject.SetActive(true);
+				sprDefault.gameObject.SetActive(false);
+			}
 			else
 				SetPhoto(null);
 		}
@@ -461,7 +467,7 @@ public class MsgboxMessageItem : MonoBehaviour
             }
             else
             {
-                WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete);
+                WWWManager.Instance.LoadWWWAsync(strProfileURL, wwwObj => { if (m_ProfileURL == strProfileURL) OnProfileLoadComplete(wwwObj); });
             }
         }
     }
@@ -477,8 +483,7 @@ public class MsgboxMessageItem : MonoBehaviour
 
         texPhoto.mainTexture = wwwObject.Texture;
 
-        // Uses m_ProfileURL as it is now. If SetData ran again before this callback, the image is
-        // saved under the newer URL's name.
+        // Only called while m_ProfileURL still matches the URL the download was started for.
         saveProfileImageToLocal(m_ProfileURL, wwwObject.Texture);
     }
 
