@@ -18,6 +18,7 @@ public class ObjectManager : MonoBehaviour
 	private const float	SHUFFLE_SPEED = 0.04f;
 	private const float SHUFFLE_MIN_SPEED = 0.05f;
 	private const float	SHUFFLE_FADE_TIME = 0.6f;
+	private const int	SHUFFLE_MAX_TRY = 100;
 
 	public FieldManager	field_Manager;
 
@@ -1750,12 +1751,13 @@ public class ObjectManager : MonoBehaviour
 				no_shuffle_list.Add(new KeyValuePair<Tile, BaseObject>(kv.Key, kv.Value));
 		}
 
-		// Layouts are redrawn until at least one chain of MIN_INPUT_COUNT pieces exists; if the
-		// fixed pieces make that impossible this loop never ends.
+		// Layouts are redrawn until at least one chain of MIN_INPUT_COUNT pieces exists, for at
+		// most SHUFFLE_MAX_TRY tries in case the fixed pieces make that impossible.
+		int n_try = 0;
 		do
 		{
 			ReplacePieces(no_shuffle_list);
-		} while (IsNeedShuffle());
+		} while (IsNeedShuffle() && ++n_try < SHUFFLE_MAX_TRY);
 		
 		no_shuffle_list.Clear();
 	}
