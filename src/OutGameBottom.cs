@@ -123,6 +123,7 @@ public class OutGameBottom : MonoBehaviour
     {
         // Subscribes so that the popup opens once authentication finishes. If already
         // authenticated, the popup opens right away.
+        GooglePlayGame.Instance.loginComplete -= loginGpgComplete;
         GooglePlayGame.Instance.loginComplete += loginGpgComplete;
         if (!GooglePlayGame.Instance.Authenticated)
         {
