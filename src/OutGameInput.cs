@@ -284,8 +284,9 @@ public class OutGameInput : MonoBehaviour
 
     private void OnDragEnd(Vector3 pos)
     {
-        if (mIsDragging = false || mIsExistPopup == true)
+        if (mIsDragging == false || mIsExistPopup == true)
         {
+            mIsPinchZoom = false;
             Stop();
             return;
         }
