@@ -188,7 +188,7 @@ public partial class OutGameUI {
                 }
                 else {
                     helpers[i].Clear();
-                    if (this.m_uids[i].Contains("Advertising")) {
+                    if (this.m_uids[i] != null && this.m_uids[i].Contains("Advertising")) {
                         Texture2D   texture     = Resources.Load("Portrait/ranking_character" + (i+1)) as Texture2D;
                         helpers[i].SetTexPhoto(texture);
                     }
