@@ -31,7 +31,9 @@ public class PanelCutinFireCracker : UIPopupCallbackPanel
         }
 
         // Skips starting a second spawn loop when one is already scheduled.
-        if (!IsInvoking("IvkPlayNext"))
+        if (mType == Type.Bonus)
+            ActivateFireCrackers(mMaxCreate, 0.1f, 0.3f);
+        else if (!IsInvoking("IvkPlayNext"))
             IvkPlayNext();
 
         mIsActivated = true;
