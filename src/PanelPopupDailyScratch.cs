@@ -439,7 +439,7 @@ public class PanelPopupDailyScratch : UIPopupDropAniPanel
 	/// Puts the visuals back to their unscratched state for the next time the popup is shown.
 	/// </summary>
 	void OnDisable () {
-        SpriteGuide.SetActive(false);
+        SpriteGuide.SetActive(true);
         ItemResult.SetActive(false);
         PopUpHeadName.SetActive(true);
         PopUpHeadName.SetActive(true);
