@@ -116,6 +116,11 @@ public class PanelPopupItemDetail : UIPopupDropAniPanel
             labelCash.text = string.Format("{0:#,0}", Mathf.Min(player.cash.Value, 9999));
             sprCashIcon.spriteName = "IconCash";
         }
+        else
+        {
+            labelCash.text = string.Format("{0:#,0}", Mathf.Min(player.social_point.Value, 9999));
+            sprCashIcon.spriteName = "IconSocialPoint";
+        }
 
         sprCashIcon.MakePixelPerfect();
     }

@@ -87,6 +87,7 @@ namespace Game.Tests
 		public void AnItemBoughtInPlayIsUsedOnATileThroughTheServer()
 		{
 			const string TILES = "StageManager/field_manager/objTileParent/prefabTile(Clone)";
+			const string DETAIL = "InGameUI/m_outGameTransform/PanelPopupItemDetail(Clone)";
 			Host host = StartTests.StartGame(out Process server);
 			try
 			{
@@ -101,6 +102,15 @@ namespace Game.Tests
 				host.Wait(4);
 				host.Execute("click InGameUI/m_inGameGransform/PanelPopupTutorial(Clone)");
 				host.Wait(4);
+
+				// Item 9 is paid with social points: its detail shows the points, not the cash.
+				host.Execute("click InGameUI/panelInGameUI/topUI/items3");
+				host.Wait(1);
+				Assert.Equal(AccountManager.Instance.MainPlayer.social_point.Value.ToString(), host.Find(DETAIL + "/labelCash").GetComponent<UILabel>().text);
+				Assert.Equal("IconSocialPoint", host.Find(DETAIL + "/sprCashIcon").GetComponent<UISprite>().spriteName);
+				host.Execute("click " + DETAIL + "/btnExit");
+				host.Wait(1);
+
 				StageManager.Instance.ProcessBuyItem(7, 1);
 				host.Wait(1);
 				Assert.Equal(1, AccountManager.Instance.GetItem(7).count.Value);
