@@ -52,8 +52,8 @@ public class PanelTest : UIPopupPanel
 
 	public void DeleteAllItem()
 	{
-		// Loops over the count of listItems but indexes listMenuItems.
-		for (int i = 0; i < listItems.Count; ++i) 
+		// Loops over listMenuItems and destroys each menu checkbox.
+		for (int i = 0; i < listMenuItems.Count; ++i) 
 		{
 			DestroyObject( listMenuItems[i].gameObject );
 		}
