@@ -161,9 +161,14 @@ public class Player : MonoBehaviour
 		if (!WWWManager.IsSuccessWWWObject(wwwObject))
 			return;
 
-		texPhoto.mainTexture = wwwObject.Texture;
+		// A download for an avatar since cleared, or refilled with another photo, is dropped.
+		if (mPlayerInfo == null || mPlayerInfo.photoURL != wwwObject.url)
+			return;
 
-		// This saves under mPlayerInfo.photoURL as it is when the download finishes.
+		texPhoto.mainTexture = wwwObject.Texture;
+		texPhoto.gameObject.SetActive(true);
+
+		// This saves under mPlayerInfo.photoURL, the URL that was downloaded.
 		saveProfileImageToLocal(mPlayerInfo.photoURL, wwwObject.Texture);
 	}
 
