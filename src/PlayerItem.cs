@@ -54,9 +54,9 @@ public class PlayerItem : MonoBehaviour
             labelName.text = (data.name == "Guest") ? Localization.Localize("GUEST_NAME") : data.name;
             mHashedUID = data.hashedUID;
             mName = data.name;
+            mProfileURL = data.photoURL;
             if (string.IsNullOrEmpty(data.photoURL) == false)
             {
-                mProfileURL = data.photoURL;
                 setPhoto(data.photoURL);
             }
             else
@@ -112,7 +112,7 @@ public class PlayerItem : MonoBehaviour
             }
             else
             {
-                WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete);
+                WWWManager.Instance.LoadWWWAsync(strProfileURL, w => { if (strProfileURL == mProfileURL) OnProfileLoadComplete(w); });
                 // The private key is read right after the request is queued, so it belongs to this
                 // request.
                 m_privatekey = WWWManager.Instance.LastWWWPrivateKey;
@@ -133,8 +133,7 @@ public class PlayerItem : MonoBehaviour
 		texPhoto.mainTexture = wwwObject.Texture;
         texPhoto.gameObject.SetActive( true );
 
-		// Saves the image using mProfileURL at completion time, which may have changed if the item
-		// was reused while the download ran.
+		// Saves the image using mProfileURL, which still matches the requested URL here.
 		saveProfileImageToLocal( mProfileURL, wwwObject.Texture );
 		//라벨 갱신때문에 IndexChange활성화.
 		m_isIndexChange = true;
