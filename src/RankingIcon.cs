@@ -29,6 +29,7 @@ public class RankingIcon : MonoBehaviour {
         texPhoto.mainTexture = null;
         SetPhoto(null);
 		mUID = string.Empty;
+		mProfileURL = null;
 		UIEventListener.Get( btnObj ).onClick = null;
 		gameObject.SetActive(false);
 	}
@@ -70,6 +71,7 @@ public class RankingIcon : MonoBehaviour {
         }
         else
         {
+            mProfileURL = null;
             SetPhoto(null);
         }
 
@@ -89,6 +91,7 @@ public class RankingIcon : MonoBehaviour {
 		}
 		
 		mUID = npcUId;
+		mProfileURL = null;
 
 		labelRanking.text = ranking.ToString();
 
@@ -170,7 +173,7 @@ public class RankingIcon : MonoBehaviour {
             else
             {
                 //프로필	파일이 캐쉬파일에	저장되	있지	않은	경우
-                WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete);
+                WWWManager.Instance.LoadWWWAsync(strProfileURL, w => { if (strProfileURL == mProfileURL) OnProfileLoadComplete(w); });
 
             }
         }
@@ -184,7 +187,7 @@ public class RankingIcon : MonoBehaviour {
             return;
         }
 
-        texPhoto.mainTexture = wwwObject.Texture;
+        SetPhoto(wwwObject.Texture);
         saveProfileImageToLocal(mProfileURL, wwwObject.Texture);
     }
 
