@@ -314,7 +314,7 @@ public class RankingPlayerItem : MonoBehaviour {
             else
             {
                 //프로필	파일이 캐쉬파일에	저장되	있지	않은	경우
-                WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete);
+                WWWManager.Instance.LoadWWWAsync(strProfileURL, w => { if (strProfileURL == mStrProfileURL) OnProfileLoadComplete(w); });
             }
         }
     }
@@ -369,6 +369,7 @@ public class RankingPlayerItem : MonoBehaviour {
         }
         else
         {
+            mStrProfileURL = null;
             texPhoto.gameObject.SetActive(false);
         }
     }
