@@ -138,7 +138,7 @@ public class StageManager : MonoBehaviour {
 
     void Update()
     {
-        if (mStageStep == PlayStep.WaitItemInput && Input.GetKeyDown(KeyCode.Escape))
+        if (mStageStep == PlayStep.WaitItemInput && mItemTargetTile == null && Input.GetKeyDown(KeyCode.Escape))
         {
             OnStepEnd();
             return;

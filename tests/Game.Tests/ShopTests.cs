@@ -117,7 +117,9 @@ namespace Game.Tests
 
 				Assert.True(StageManager.Instance.UseInputItems(7));
 				host.Wait(1);
-				host.Execute("click " + TILES + "#18");
+				// Escape pressed before the server answers does not take back the item being spent.
+				UICamera.Notify(host.Find(TILES + "#18"), "OnClick", null);
+				host.Execute("key Escape");
 				host.Wait(6);
 
 				Assert.Equal(0, AccountManager.Instance.GetItem(7).count.Value);
