@@ -88,11 +88,14 @@ public class TextEncrypt {
 
 
         Byte[] readByte = new Byte[lngEnclength];
-        UTF8Encoding utf = new UTF8Encoding(true);
-        while (cs.Read(readByte, 0, readByte.Length) > 0)
+        UnicodeEncoding utf = new UnicodeEncoding();
+        int total = 0;
+        int n;
+        while (total < readByte.Length && (n = cs.Read(readByte, total, readByte.Length - total)) > 0)
         {
-            textInfomation = utf.GetString(readByte);
+            total += n;
         }
+        textInfomation = utf.GetString(readByte, 0, total);
     }
 
     /// <summary>
