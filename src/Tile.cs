@@ -340,6 +340,7 @@ public class Tile : MonoBehaviour {
 		obj.SetActive(false);
 		objRoot.SetActive(false);
 		objFlip.SetActive(false);
+		objCap.SetActive(false);
 		
 		transAni.localScale = Vector3.one;
 		transShakeRoot.localPosition = Vector3.zero;
