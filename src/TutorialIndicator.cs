@@ -43,6 +43,10 @@ public class TutorialIndicator : MonoBehaviour
         }
 
         mTrans.localPosition = listMoveTarget[mStep++];
+        if (mStep >= listMoveTarget.Count)
+        {
+            mStep = 0;
+        }
         mCachedObject.SetActive(true);
 
         Move();
