@@ -98,8 +98,8 @@ public class TutorialManager {
 
         int index;
         Tile[,] tiles = mFieldManager.GetTileInfos();
-        string[] str_arr = mActivatedData.fixed_color_data.Split(',');
         bool is_empty = string.IsNullOrEmpty(mActivatedData.fixed_color_data);
+        string[] str_arr = is_empty ? new string[0] : mActivatedData.fixed_color_data.Split(',');
 
         for (int j = 0, jcnt = mHeight; j < jcnt; ++j)
         {
