@@ -323,7 +323,7 @@ public class UIPopupDropAniPanel : UIPopupLayerPanel
     {
         // With a positive delay, one target drops per tick, delayValue apart. IvkDropEnd then
         // waits for the length of the last clip.
-        if (delayValue > 0.0f)
+        if (delayValue > 0.0f && queueTargetIndex.Count > 0)
         {
             int randIdx = Random.Range(0, dropInAnimations.Length);
             AnimationClip randAni = dropInAnimations[randIdx];
@@ -331,6 +331,7 @@ public class UIPopupDropAniPanel : UIPopupLayerPanel
             GameObject targetObj = dropTargets[queueTargetIndex.Dequeue()];
             if (targetObj != null)
             {
+                targetObj.SetActive(true);
                 ActiveClip(targetObj, randAni);
 
                 if (queueTargetIndex.Count > 0)
@@ -358,6 +359,7 @@ public class UIPopupDropAniPanel : UIPopupLayerPanel
                 GameObject targetObj = dropTargets[queueTargetIndex.Dequeue()];
                 if (targetObj != null)
                 {
+                    targetObj.SetActive(true);
                     ActiveClip(targetObj, randAni);
                 }
             }
