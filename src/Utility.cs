@@ -214,7 +214,7 @@ public static class Utility
                 CryptoStreamMode.Read);
 
             // Create a reader for the decrypted data.
-            StreamReader srDecrypt = new System.IO.StreamReader(csDecrypt);
+            StreamReader srDecrypt = new System.IO.StreamReader(csDecrypt, Encoding.GetEncoding("iso-8859-1"), false);
 
             // return the decrypted text.
             return srDecrypt.ReadToEnd();
