@@ -24,6 +24,7 @@ public class WeeklyRankingPlayerItem : MonoBehaviour
         texPhoto.mainTexture = null;
         SetPhoto(null);
         mUID = null;
+        mProfileURL = null;
     }
 
     /// <summary>
@@ -37,6 +38,7 @@ public class WeeklyRankingPlayerItem : MonoBehaviour
         labelRanking.text = ranking.ToString();
         labelName.text = data.name;
         mUID = data.UID;
+        mProfileURL = null;
 
         // The default lap time marks a player with no recorded time.
         if (lap_time == InfoManager.Instance.GetDefaultLapTime())
@@ -120,7 +122,12 @@ public class WeeklyRankingPlayerItem : MonoBehaviour
             }
             else
             {
-                WWWManager.Instance.LoadWWWAsync(strProfileURL, OnProfileLoadComplete);
+                WWWManager.Instance.LoadWWWAsync(strProfileURL, (wwwObject) =>
+                {
+                    // Ignore a download that finishes after this item has moved to another entry.
+                    if (strProfileURL == mProfileURL)
+                        OnProfileLoadComplete(wwwObject);
+                });
             }
         }
     }
