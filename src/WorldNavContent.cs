@@ -56,11 +56,11 @@ public class WorldNavContent : MonoBehaviour
         int totalAreaSatrCount = InfoManager.Instance.GetStages(areaID).FindAll(x=> { return !x.is_locked; }).Count * 3;
         // This is an integer percent, truncated: 7 of 12 stars gives 58%, while the fill below is
         // 0.583.
-        int ratio = Mathf.Clamp(areaGainedStar * 100 / totalAreaSatrCount, 0, 100);
+        int ratio = totalAreaSatrCount > 0 ? Mathf.Clamp(areaGainedStar * 100 / totalAreaSatrCount, 0, 100) : 0;
         
         m_strArchieveRatio.text = ratio+"%";
         m_strArchieveRatio.gameObject.SetActive(true);
-        m_spriteStar.fillAmount = (float)areaGainedStar / (float)totalAreaSatrCount;
+        m_spriteStar.fillAmount = totalAreaSatrCount > 0 ? (float)areaGainedStar / (float)totalAreaSatrCount : 0f;
 
         tempID = areaID + 1;
 
