@@ -69,7 +69,7 @@ public class WorldMapContent : MonoBehaviour {
         if (areaGainedStar > 0)
         {
             int totalAreaSatrCount = InfoManager.Instance.GetStages(m_areaID).FindAll(x => { return !x.is_locked; }).Count * 3;
-            int ratio = Mathf.Clamp(areaGainedStar * 100 / totalAreaSatrCount, 0, 100);
+            int ratio = totalAreaSatrCount > 0 ? Mathf.Clamp(areaGainedStar * 100 / totalAreaSatrCount, 0, 100) : 0;
             if (ratio >= 100)
             {
                 goldStarIcon = true;
