@@ -339,7 +339,7 @@ public class ResVersionCheck : ResBase
             if (_dic.ContainsKey("noticeurl") == true)
                 NoticeURL = (string)_dic["noticeurl"];
             if (_dic.ContainsKey("isrequirednotice") == true)
-                IsRequiredNotice = (bool)Convert.ToBoolean(_dic["isrequirednotice"]);
+                IsRequiredNotice = Convert.ToBoolean(_dic["isrequirednotice"]);
         }
     }   //NoticeData
 
