@@ -743,9 +743,8 @@ public class AccountManager : MonoBehaviour
 		mainPlayer.RemainUnlockSecStartup = System.DateTime.Now;
 
 		mainPlayer.prevStageNum.Value = data.LastStageNum;
-		mainPlayer.targetAreaID = data.LastStageNum < 0 ? 0 : CalcTargetAreaID(data.LastStageNum);
 		// A negative LastStageNum forces area 0, without looking up any stage data for it.
-		if (data.LastStageNum < 0) mainPlayer.targetAreaID = 0;
+		mainPlayer.targetAreaID = data.LastStageNum < 0 ? 0 : CalcTargetAreaID(data.LastStageNum);
 		CalcMaxStage();
 		mainPlayer.stamina.Value = data.Stamina;
 		mainPlayer.max_stamina.Value = data.MaxStamina;
