@@ -208,7 +208,7 @@ public class StageManager : MonoBehaviour {
                     ChangeStep(PlayStep.GameResult, 0);
                 }
             }
-            else if (mGameStep.Value >= StageGoalManager.Instance.ActivatedLevelData.totalSecond - 10)
+            else if (mGameStep.Value >= StageGoalManager.Instance.ActivatedLevelData.totalSecond - TIMER_PLAY_START_TIME)
             {
                 is_doing_timer = true;
             }
