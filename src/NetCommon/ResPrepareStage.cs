@@ -102,10 +102,7 @@ namespace NetCommon
 				}
 				if (_dic.ContainsKey("StaminaOnOff")) 
 				{
-					// The parsed value is overwritten on the next line, so the flag ends up true
-					// whenever the key exists and false only when it is absent.
 					StaminaOnOff  = System.Convert.ToBoolean(_dic["StaminaOnOff"]);
-					StaminaOnOff = true;
 				}
 				
 				if (_dic.ContainsKey("Seed")) 

@@ -29,7 +29,7 @@ static partial class Handlers
 		Dictionary<string, object> reply = new Dictionary<string, object>();
 		reply["FriendInfo"] = call.Strs("FriendUID").Select(call.State.FindPlatform).Where(friend => friend != null)
 			.Select(friend => new Dictionary<string, object> { { "FriendUID", friend.PlatformUID },
-				{ "StageGold", friend.Stages.Where(s => s.StageNum == stage_num).Sum(s => s.StageGold) }, { "StaminaOnOff", true } }).ToList();
+				{ "StageGold", friend.Stages.Where(s => s.StageNum == stage_num).Sum(s => s.StageGold) }, { "StaminaOnOff", friend.StaminaOnOff } }).ToList();
 		return reply;
 	}
 

@@ -125,8 +125,9 @@ namespace Game.Tests
 				Assert.InRange(HoursLeft(friend.endTimeSendStamina), 5.9, 6);
 
 				// Bob finds both in his mailbox, presents Ann a heart from her detail, then turns
-				// his stamina off.
+				// his stamina off. He has cleared stage 1.
 				host = StartTests.StartFacebook(bob, url, "102:Bob", "101:Ann");
+				Server.Instance.ReqPlayEndForStoryMode(1, 0, 1, 300, null);
 				host.Execute("click OutGameUI/panelOutGameUI/bottomUI/m_BtnMail");
 				Assert.Equal(new[] { PuzzleCommon.eEventType.eEventType_SendStamina, PuzzleCommon.eEventType.eEventType_RequestStaminaChoking },
 					AccountManager.Instance.GetMessages().Where(m => m.uid == "101").Select(m => m.event_type).OrderBy(t => t));
@@ -142,11 +143,18 @@ namespace Game.Tests
 				host.Execute("click UICamera/PanelPopupMsg(Clone)/btnOk");
 				Assert.False(AccountManager.Instance.MainPlayer.staminaOnOff);
 
-				// Ann finds Bob's detail blocked.
+				// Ann finds Bob's detail blocked, his mark past stage 1.
 				host = StartTests.StartFacebook(ann, url, "101:Ann", "102:Bob");
-				host.Execute("click " + FRIEND);
+				host.Execute("click " + FRIEND.Replace("/1/", "/2/"));
 				Assert.Equal(Localization.Localize("Popup_KakaoMessage_Block"), Text(host, POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/objDisableRoot"));
 				Assert.Throws<ArgumentException>(() => host.Find(POPUPS + "PanelPopupPlayerDetail(Clone)/objFriendInfoRoot/timerPresent"));
+				// Stage 1's records before its play keep his stamina off.
+				host.Execute("click " + POPUPS + "PanelPopupPlayerDetail(Clone)/btnExit");
+				host.Wait(1);
+				host.Execute("click AreaManager/panelStage/prefabStageIcon(Clone)");
+				host.Execute("click " + POPUPS + "PanelPopupReady(Clone)/btnPlay");
+				host.Wait(3);
+				Assert.False(AccountManager.Instance.GetPlayerInfo("102").staminaOnOff);
 			}
 			finally
 			{
