@@ -662,8 +662,8 @@ public class TitleScene : MonoBehaviour
 			}
 			else if (error_code == ERROR_CODE_USER_DATA) 
 			{
-				// For code 51 under Facebook, the login type becomes 1, and the login repeats only
-				// when the stored UID differs from the Facebook id.
+				// For code 51 under Facebook, the login type becomes 1, the stored UID becomes the
+				// Facebook id where it differs, and the login runs.
 				if (FB.IsLoggedIn)
 				{
 					string this_uid = AccountManager.Instance.GetMainPlayerUID();
@@ -673,8 +673,8 @@ public class TitleScene : MonoBehaviour
 					if (this_uid != fs_uid)
 					{
 						AccountManager.Instance.SaveMainPlayerUID(fs_uid);	    
-						LogIn();
 					}
+					LogIn();
 					
 				} else {
 					
