@@ -1189,14 +1189,18 @@ public class AccountManager : MonoBehaviour
     public void SetLoginType(int type)
     {
         string path = pathForDocFile(UID_FILE_NAME);
+        string[] lines = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
 
-        using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
+        using (FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write))
         {
             using (StreamWriter writer = new StreamWriter(fs))
             {
-                // The login type goes onto the first line of the same file that WriteUID and
-                // ReadUID use for the device id, so both layouts share that first line.
+                // The login type replaces the first line of the same file that WriteUID and
+                // ReadUID use for the device id, so both layouts share that first line; the
+                // lines after it stay.
                 writer.WriteLine(type);
+                for (int i = 1; i < lines.Length; ++i)
+                    writer.WriteLine(lines[i]);
             }
         }
     }
