@@ -431,7 +431,6 @@ public class FacebookManager : MonoBehaviour
 		if (FB.IsLoggedIn == false)
 			return;
 
-		m_eCurLoadingState = SOCILA_STATE.SC_FRIEND_LIST;
 		// This response bypasses ResultCallback, so SDK errors reach no error delegate and an
 		// error text reaches the JSON parse.
 		FB.API(FaceBookApiDefine.stAppInstalledFriends, HttpMethod.GET, ResponseGetFBAppFriendList);
@@ -492,7 +491,6 @@ public class FacebookManager : MonoBehaviour
 		if (FB.IsLoggedIn == false)
 			return;
 
-		m_eCurLoadingState = SOCILA_STATE.SC_INVITE_FRIEND;
 		FB.API(FaceBookApiDefine.stInvitableFriends, HttpMethod.GET, ResponseGetInvitableFriendList);
 	}
 
