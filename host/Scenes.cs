@@ -317,10 +317,10 @@ namespace GameHost
 			EngineHost.FieldComponents["PanelPopupWeeklyRanking.scroll.itemPrefab"] = new[] { typeof(WeeklyRankingPlayerItem) };
 			EngineHost.Inactive.Add("PanelPopupWeeklyRanking.scroll.itemPrefab");
 			EngineHost.ArrayLengths["PanelPopupBillionReady.goals"] = 2;
-			// GCMManager's push server is the game server stand-in.
+			// GCMManager's push server is the game server stand-in, which speaks plain HTTP on this machine.
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
 			if (server != null)
-				EngineHost.HostMap["push.example"] = new Uri(server).Authority;
+				EngineHost.HostMap["push.example"] = new Uri(server).GetLeftPart(UriPartial.Authority);
 		}
 
 		// A scratch card as its prefab has it. The cover is on the "ScrachMove" layer, the size of its

@@ -166,7 +166,7 @@ public class GCMManager : MonoBehaviour {
 		form.AddField("data", TS_APIEncryptor.Encrypt(msg));
 		form.AddField("secretKey", strSecretKey);
 		
-		WWW www = new WWW("http://push.example:20000/pushReg.aspx", form);
+		WWW www = new WWW("https://push.example:20000/pushReg.aspx", form);
 		yield return www;
 		
 		if(www.error == null)

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's WWW: real HTTP through HttpClient, started at once and polled
-// through isDone. A URL whose host is a key of EngineHost.HostMap goes to the mapped "host:port".
+// through isDone. A URL whose host is a key of EngineHost.HostMap goes to the mapped "host:port",
+// or to the mapped "scheme://host:port" with that scheme.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +30,7 @@ namespace UnityEngine
 		{
 			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri u) || !EngineHost.HostMap.TryGetValue(u.Host, out string hostPort))
 				return url;
-			return u.Scheme + "://" + hostPort + u.PathAndQuery;
+			return (hostPort.Contains("://") ? hostPort : u.Scheme + "://" + hostPort) + u.PathAndQuery;
 		}
 
 		internal static int s_pending;
